@@ -1,0 +1,8 @@
+namespace zenlera.Vending.Core
+{
+    public interface IVBTools
+    {
+        string Decrypt(string _str);
+        string Encrypt(string _str);
+    }
+}

@@ -1,0 +1,37 @@
+/*
+ * Two exception types that carry extra data for whoever catches them: SourceException keeps the
+ * object the error concerns, and MessageException keeps the caption, buttons and icon for a
+ * message box.
+ */
+using System;
+using System.Windows;
+
+namespace zenlera.Vending.Core
+{
+    public class SourceException : Exception
+    {
+        public object SourceObject { get; }
+
+        public SourceException(string message, object source) : base(message) { SourceObject = source; }
+        public SourceException(string message, Exception innerException, object source) : base(message, innerException) { SourceObject = source; }
+    }
+
+    public class MessageException : Exception
+    {
+        public MessageBoxButton Button { get; private set; }
+        public MessageBoxImage Icon { get; private set; }
+        public string Caption { get; private set; }
+
+        /// <summary>
+        /// Leaves Caption null and Button and Icon at their zero values, MessageBoxButton.OK and
+        /// MessageBoxImage.None.
+        /// </summary>
+        public MessageException(string _Message) : base(_Message) { }
+        public MessageException(string _Message, string _Title, MessageBoxButton _Button, MessageBoxImage _Icon) : base(_Message)
+        {
+            Caption = _Title;
+            Button = _Button;
+            Icon = _Icon;
+        }
+    }
+}

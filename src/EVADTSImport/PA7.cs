@@ -1,0 +1,9 @@
+namespace zenlera.Vending.EVADTSImport
+{
+    public class PA7
+    {
+        public PA7()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Sagede.OfficeLine.Interop90;
+
+namespace zenlera.Vending.Fuellzettel.Interfaces
+{
+    public interface IFuellzettelLagerbuchung
+    {
+        void Init(Mandant _Mandant);
+        bool DoLagerbuchungen(int _ProtokollTyp);
+    }
+}

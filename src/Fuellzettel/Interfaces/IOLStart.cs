@@ -1,0 +1,9 @@
+using Sagede.OfficeLine.Interop90;
+
+namespace zenlera.Vending.Fuellzettel.Interfaces
+{
+    public interface IOLStart
+    {
+        void ShowFuellzetteldruckNewOL(Mandant _Mandant, int _HandleID);
+    }
+}

@@ -1,0 +1,13 @@
+using zenlera.Tourenplanung.Sprache;
+using Sagede.OfficeLine.Data;
+
+namespace zenlera.Tourenplanung.ClassBase
+{
+    public class CObjektInfos
+    {
+        public CObjektInfos(IGenericReader _Reader)
+        {
+
+        }
+    }
+}
