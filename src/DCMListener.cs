@@ -123,7 +123,7 @@ namespace zenlera.Vending
         private bool AutomatAfterUpdate(Mandant _Mandant, string _Objektnummer)
         {
             AppCore.Mandant = _Mandant;
-            var automat = AppCore.DBLayerAT.GetAutomat(_Objektnummer, loadStHistory: true); // loadStHistory = true, wenn vensoft wegen automatischem enable/disable beschreiben soll.
+            var automat = AppCore.DBLayerAT.GetAutomat(_Objektnummer, _MitFuellartikel: true); // _MitFuellartikel = true, wenn vensoft wegen automatischem enable/disable beschreiben soll.
             if (automat == null) throw new Exception("Automat konnte nicht geladen werden (Objektnummer: " + _Objektnummer + ")");
             if (automat.TelemetrieTyp == "Vensoft")
             {

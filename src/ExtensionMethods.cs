@@ -547,5 +547,12 @@ namespace zenlera.Vending
        c.G * c.G * .587 +
        c.B * c.B * .114);
         }
+        /// <summary>
+        /// Kürzt den Text auf höchstens _Length Zeichen; null bleibt null.
+        /// </summary>
+        public static string LimitTo(this string _Str, int _Length)
+        {
+            return _Str != null && _Str.Length > _Length ? _Str.Substring(0, _Length) : _Str;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using zenlera.Vending.RealTimeData.Models.VendMachine;
 using System;
 using System.Windows;
 

@@ -40,7 +40,7 @@ namespace zenlera.Vending.Core
         /// <summary>
         /// Liefert Zugriff auf gelagerte statische Funktionen und SQL-Statements des Füllzettels an den Automaten
         /// </summary>
-        public static readonly Fuellzettel DBLayerFZ = new Fuellzettel();
+        public static readonly DBLayers.Fuellzettel DBLayerFZ = new DBLayers.Fuellzettel();
         /// <summary>
         /// Liefert Zugriff auf gelagerte statische Funktionen und SQL-Statements aller Vertragsarten
         /// </summary>
@@ -233,7 +233,7 @@ namespace zenlera.Vending.Core
             vmAutomatensuche.FilterArten? suche;
 
             var result = DBLayerAT.FindAutomat(out foundCode, out suche, _Matchcode);
-            if ((result == SearchResult.FoundSingle) && (foundCode != null))
+            if ((result == SearchResult.Found) && (foundCode != null))
                 return foundCode;
 
             // Several hits without a reported filter kind skip the dialog and fall through to

@@ -6,7 +6,7 @@
  * AppCore.Mandant, which the other helpers read.
  */
 using combit.Reporting;
-using zenlera.Vending.Fuellzettel.Models.Drucker;
+using static zenlera.Vending.Fuellzettel.Models.Drucker;
 using zenlera.Vending.Properties;
 using Sagede.OfficeLine.Engine;
 using System;

@@ -240,8 +240,8 @@ namespace zenlera.Vending.DBLayers
         /// <param name="_Pos">Die Positon des Belegs, welche den Beleg trigert</param>
         public void AutomatAbholung(Beleg _Beleg, BelegPosition _Pos)
         {
-            string objektnummer = _Pos.UserProperty("USER_Objektnummer").ToString();
-            int? vertrag = _Pos.UserProperty("USER_Vertrag").ToInt();
+            string objektnummer = _Pos.get_UserProperty("USER_Objektnummer").ToString();
+            int? vertrag = _Pos.get_UserProperty("USER_Vertrag").ToInt();
 
             IGenericCommand cmd = AppCore.Mandant.CreateCommand();
             cmd.CommandText = "UPDATE netSMObjekte SET Kto=NULL, Adresse=NULL, Vereinbarung=NULL, Standort=NULL WHERE Objektnummer=@Objektnummer AND Mandant=@Mandant";
@@ -260,15 +260,15 @@ namespace zenlera.Vending.DBLayers
         /// <param name="_Pos">Die Positon des Belegs, welche den Beleg trigert</param>
         internal void AutomatAufstellung(Beleg _Beleg, BelegPosition _Pos)
         {
-            string objektnummer = _Pos.UserProperty("USER_Objektnummer").ToString();
-            int? vertrag = _Pos.UserProperty("USER_Vertrag").ToInt();
+            string objektnummer = _Pos.get_UserProperty("USER_Objektnummer").ToString();
+            int? vertrag = _Pos.get_UserProperty("USER_Vertrag").ToInt();
 
             IGenericCommand cmd = AppCore.Mandant.CreateCommand();
             cmd.CommandText = "UPDATE netSMObjekte SET Kto=@Kto, Adresse=@Adresse, Vereinbarung=@Vereinbarung, Reserve=@Reserve, Inbetriebnahme=ISNULL(Inbetriebnahme, @Inbetriebnahme) WHERE Objektnummer=@Objektnummer AND Mandant=@Mandant";
             cmd.AppendInParameter("Kto", typeof(string), _Beleg.A0Konto);
             cmd.AppendInParameter("Adresse", typeof(int), _Beleg.A1AdressNummer);
             cmd.AppendInParameter("Vereinbarung", typeof(int), vertrag);
-            cmd.AppendInParameter("Reserve", typeof(bool), _Pos.UserProperty("USER_Reserve").ToInt());
+            cmd.AppendInParameter("Reserve", typeof(bool), _Pos.get_UserProperty("USER_Reserve").ToInt());
             cmd.AppendInParameter("Inbetriebnahme", typeof(DateTime), _Beleg.Liefertermin);
             cmd.AppendInParameter("Objektnummer", typeof(string), objektnummer);
             cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);

@@ -1,7 +1,6 @@
 using zenlera.Vending.Automatenstamm;
 using zenlera.Vending.Automatenstamm.Models;
 using zenlera.Vending.Core;
-using zenlera.Vending.Fuellzettel.BL;
 using zenlera.Vending.Fuellzettel.Models;
 using zenlera.Vending.Fuellzettel.ViewModels;
 using zenlera.Vending.Models;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Web;
 
 using zenlera.Vending.EVADTSImport;
-using zenlera.Vending.Vendon.API;
 
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Wawi.BelegEngine;

@@ -8,7 +8,6 @@ using Sagede.OfficeLine.Data;
 using zenlera.Vending.Core;
 using zenlera.Vending.Fuellzettel.Models;
 using zenlera.Vending.Fuellzettel.Functions;
-using AppCore;
 
 namespace zenlera.Vending.Tourenuebersicht
 {

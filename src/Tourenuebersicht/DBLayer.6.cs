@@ -2,7 +2,6 @@ using Sagede.OfficeLine.Engine.DataSource;
 using Sagede.OfficeLine.Wawi.Data;
 using Sagede.OfficeLine.Wawi.Interop.Schema;
 using zenlera.Vending.Core;
-using zenlera.Vending.Tourenuebersicht.TourenplanungKarte.ViewModels;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
 using zenlera.Vending.Core;
-using zenlera.Vending.Constants;
 using Sagede.OfficeLine.Engine;
 using Sagede.OfficeLine.Data;
 using System.Collections.ObjectModel;

@@ -4,8 +4,6 @@ using System.Data;
 using System.Runtime.InteropServices;
 using Sagede.OfficeLine.Data;
 using zenlera.Vending.Core;
-using zenlera.Vending.Vendon.Models;
-using zenlera.Vending.Vendon.Controller;
 
 namespace zenlera.Vending.Automatenstamm.Models
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using zenlera.Vending.Core;
 using zenlera.Vending.Automatenstamm.ViewModels;
-using zenlera.Vending.Tourenuebersicht;
 
 namespace zenlera.Vending.Automatenstamm.Views
 {

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-namespace zenlera.Vending.Core.DBReaders
+namespace zenlera.Vending.Core
 {
     [ComVisible(false)]
     public class SqlListReader<T> : IDisposable where T : new()

@@ -6,7 +6,7 @@ using Sagede.OfficeLine.Data;
 using System;
 using System.Runtime.InteropServices;
 
-namespace zenlera.Vending.Core.DBReaders
+namespace zenlera.Vending.Core
 {
     [ComVisible(false)]
     public class SqlObjectReader<T> : IDisposable where T : new()

@@ -14,7 +14,6 @@ using Sagede.OfficeLine.Wawi.BelegEngine;
 using Sagede.OfficeLine.Engine;
 using System.Windows.Threading;
 using Sagede.OfficeLine.Wawi.BelegProxyEngine;
-using zenlera.Vending.Servicemanagement.MobilSearch;
 
 namespace zenlera.Vending.Datensatzsuche.Models
 {

@@ -1,7 +1,6 @@
 using zenlera.Vending.Core;
 using zenlera.Vending.Fuellzettel.Views;
 using zenlera.Vending.Models;
-using zenlera.Vending.Views;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -4,8 +4,6 @@ using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Interop;
 
 namespace zenlera.Vending.Servicemanagement.Models {
-	using static Globals;
-	using static Helfer;//bei statischer Klasse für static using klammer auf für Using
 
 	[System.Runtime.InteropServices.ComVisible(true)]
 	[System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.None)]

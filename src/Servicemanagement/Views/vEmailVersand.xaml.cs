@@ -1,4 +1,3 @@
-using zenlera.Vending.WPF;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using zenlera.Vending.Core;
-using zenlera.Vending.Tourenuebersicht.Numeratoren;
 using Newtonsoft.Json;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Data.Devices.Main;

@@ -6,7 +6,6 @@
  */
 using Newtonsoft.Json;
 using zenlera.Vending.Core;
-using zenlera.Vending.Core.Models;
 using Sagede.OfficeLine.Compatibility;
 using Sagede.OfficeLine.Data;
 using System;

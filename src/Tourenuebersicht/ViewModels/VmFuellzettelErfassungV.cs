@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using zenlera.Vending.Core;
 using zenlera.Vending.Fuellzettel.Models;
-using zenlera.Vending.dbLayer;
 
 namespace zenlera.Vending.Tourenuebersicht.ViewModels
 {

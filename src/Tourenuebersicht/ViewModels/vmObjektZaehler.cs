@@ -5,9 +5,7 @@
  * decimal places in NKS decide how the reading is rendered as text.
  */
 using Newtonsoft.Json;
-using zenlera.Vending.Tools;
 using zenlera.Vending.Core;
-using zenlera.Vending.Core.Models;
 using Sagede.OfficeLine.Compatibility;
 using Sagede.OfficeLine.Data;
 using System;

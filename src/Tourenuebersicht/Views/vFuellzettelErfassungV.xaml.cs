@@ -1,6 +1,5 @@
 using zenlera.Vending.Automatenstamm;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
-using zenlera.Tools;
 using Sagede.Common.Framework.WPF;
 using System;
 using System.Linq;

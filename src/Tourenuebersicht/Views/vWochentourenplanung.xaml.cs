@@ -2,7 +2,6 @@ using GongSolutions.Wpf.DragDrop.Utilities;
 using zenlera.Tourenplanung;
 using zenlera.Vending.Fuellzettel.Views;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
-using zenlera.Vending.Vensoft;
 using zenlera.Vending.Vensoft.DataModel;
 using zenlera.Vending;
 using Sagede.OfficeLine.Data;

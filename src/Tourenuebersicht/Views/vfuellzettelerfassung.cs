@@ -7,7 +7,6 @@ using System.Windows.Media;
 using zenlera.Vending.Core;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
 using zenlera.Vending.Tourenuebersicht.Exceptions;
-using zenlera.Vending.Library.WPFExtensions;
 
 namespace zenlera.Vending.Tourenuebersicht.Views
 {

@@ -10,7 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
-namespace zenlera.Vending.ViewModels.Core
+namespace zenlera.Vending.Core
 {
     public abstract class vmBase : INotifyPropertyChanged
     {

@@ -6,7 +6,7 @@
 using zenlera.Vending.Core;
 using Sagede.OfficeLine.Data;
 
-namespace zenlera.Vending.ViewModels.Core
+namespace zenlera.Vending.Core
 {
     public class vmSelectableViewModel : vmBase
     {

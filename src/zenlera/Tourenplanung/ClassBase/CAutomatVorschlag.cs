@@ -1,4 +1,3 @@
-using zenlera.Tourenplanung.Sprache;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.ProxyEngine.Localization;
 using System.Text;

@@ -1,5 +1,3 @@
-using zenlera.Tourenplanung.Enum;
-using zenlera.Tourenplanung.Sprache;
 using Sagede.OfficeLine.Data;
 using System;
 

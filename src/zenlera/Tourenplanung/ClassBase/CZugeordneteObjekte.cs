@@ -1,5 +1,4 @@
 using System.Text;
-using zenlera.Vending.Abrechnung.Contracts;
 
 using Sagede.OfficeLine.Data;
 
