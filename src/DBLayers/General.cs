@@ -371,11 +371,8 @@ namespace zenlera.Vending.DBLayers
 			}
 			catch
 			{
-				throw;
-			}
-			finally
-			{
 				AppCore.Mandant.RollbackTransaction();
+				throw;
 			}
 		}
 
