@@ -1,0 +1,131 @@
+/*
+ * The start: does the ERP host's part and no more. It creates the stand-in Mandant over the data
+ * stand-in, registers the rows of the input file, calls the one entry point the input names the way
+ * the host does, and prints what came back and the statements that were executed.
+ *   mono Example.exe input.json        (entry: macro | function | process | dcm | com)
+ *   mono Example.exe --evadts audit.txt
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Sagede.Core.Data;
+using Sagede.OfficeLine.Data;
+using Sagede.OfficeLine.Engine;
+using Sagede.OfficeLine.Shared.Customizing;
+using Sagede.OfficeLine.Shared.RealTimeData.BusinessProcesses;
+using Sagede.OfficeLine.Shared.RealTimeData.MacroProcess;
+using Sagede.Shared.RealTimeData.Common;
+
+namespace zenlera.Vending.Example
+{
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            if (args.Length == 0)
+            {
+                Console.Error.WriteLine("usage: Example.exe input.json | --evadts audit.txt");
+                return 2;
+            }
+            if (args[0] == "--evadts") return EvaDts.Show(args[1]);
+
+            var input = JObject.Parse(File.ReadAllText(args[0]));
+            var db = new StandInDatabase();
+            foreach (var fragment in (input["rows"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+                db.AddRows(fragment.Name, fragment.Value.Select(r => (object)r.ToObject<Dictionary<string, object>>()).ToArray());
+            var mandant = new Mandant((short)(input.Value<int?>("mandant") ?? 1), db);
+            zenlera.Vending.Core.AppCore.Mandant = mandant;
+
+            Type type = FindType((string)input["class"]);
+            switch ((string)input["entry"])
+            {
+                case "macro":
+                    {
+                        var macro = (MacroProcessBase)Activator.CreateInstance(type);
+                        macro.HostInit(mandant, Values(input["values"]), Values(input["oldValues"]), Values(input["parentValues"]), input.Value<bool?>("isUpdate") ?? false);
+                        var parameters = new NamedParameters();
+                        foreach (var p in Values(input["parameters"]) ?? new Dictionary<string, object>()) parameters.Add(p.Key, p.Value?.ToString());
+                        var result = macro.HostRun(parameters, out bool cancel, out string cancelMessage);
+                        Console.WriteLine("Parameters:");
+                        foreach (NamedParameter p in result ?? parameters) Console.WriteLine($"  {p.Name} = {p.Value}");
+                        Console.WriteLine($"Cancel: {cancel}{(cancelMessage != null ? " (" + cancelMessage + ")" : "")}");
+                        break;
+                    }
+                case "function":
+                    {
+                        var function = (AppLibraryExecuteBase)Activator.CreateInstance(type);
+                        var data = new DataContainer();
+                        foreach (var p in Values(input["data"]) ?? new Dictionary<string, object>()) data[p.Key] = p.Value;
+                        string returned = function.HostRun(mandant, (string)input["function"], data);
+                        Console.WriteLine("Returned: " + returned);
+                        Console.WriteLine("Data: " + JsonConvert.SerializeObject(function.HostData));
+                        break;
+                    }
+                case "process":
+                    {
+                        var process = (BusinessProcessBase)Activator.CreateInstance(type);
+                        var rows = process.HostRun(mandant, Values(input["parameters"]));
+                        Console.WriteLine("Rows: " + JsonConvert.SerializeObject(rows));
+                        break;
+                    }
+                case "dcm":
+                    {
+                        var context = (IDcmContext)Build(type, input["context"] as JObject, mandant);
+                        bool ok = new DCMListener().Entry(context);
+                        Console.WriteLine("Entry: " + ok);
+                        break;
+                    }
+                case "com":
+                    {
+                        var argsIn = (input["args"] as JArray)?.ToList() ?? new List<JToken>();
+                        var method = type.GetMethods().First(m => m.Name == (string)input["method"]
+                            && m.GetParameters().Count(p => !IsMandant(p.ParameterType)) == argsIn.Count);
+                        int next = 0;
+                        var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : argsIn[next++].ToObject(p.ParameterType)).ToArray();
+                        object instance = method.IsStatic ? null : Activator.CreateInstance(type);
+                        object returned = method.Invoke(instance, values);
+                        Console.WriteLine("Returned: " + (returned is string s ? s : JsonConvert.SerializeObject(returned)));
+                        break;
+                    }
+                default:
+                    throw new ArgumentException("entry must be macro, function, process, dcm or com");
+            }
+
+            Console.WriteLine("Executed:");
+            foreach (var command in db.Executed)
+                Console.WriteLine($"  {string.Join(" ", command.Text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))}"
+                    + (command.Parameters.Count > 0 ? "  [" + string.Join(", ", command.Parameters.Select(p => $"{p.Key}={p.Value ?? "NULL"}")) + "]" : "")
+                    + (command.RolledBack ? "  (rolled back)" : ""));
+            return 0;
+        }
+
+        private static bool IsMandant(Type t) => t == typeof(Mandant) || t == typeof(Sagede.OfficeLine.Interop90.Mandant);
+
+        private static Dictionary<string, object> Values(JToken token) => (token as JObject)?.ToObject<Dictionary<string, object>>();
+
+        private static Type FindType(string name) =>
+            new[] { typeof(DCMListener).Assembly, typeof(Mandant).Assembly }.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+            ?? throw new ArgumentException("unknown class " + name);
+
+        // A context or a value held by it: created with the Mandant where it takes one, then filled from the input.
+        private static object Build(Type type, JObject values, Mandant mandant)
+        {
+            var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => IsMandant(p.ParameterType)));
+            object o = ctor.Invoke(ctor.GetParameters().Select(p => (object)mandant).ToArray());
+            foreach (var v in values?.Properties() ?? Enumerable.Empty<JProperty>())
+            {
+                var prop = type.GetProperty(v.Name);
+                object value = v.Value is JObject jo && prop.PropertyType.GetConstructors().Any(c => c.GetParameters().All(p => IsMandant(p.ParameterType)))
+                    ? Build(prop.PropertyType, jo, mandant) : v.Value.ToObject(prop.PropertyType);
+                prop.SetValue(o, value);
+            }
+            var mandantProp = type.GetProperty("Mandant");
+            if (mandantProp?.CanWrite == true && values?["Mandant"] == null) mandantProp.SetValue(o, mandant);
+            return o;
+        }
+    }
+}
