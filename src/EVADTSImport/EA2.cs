@@ -15,6 +15,8 @@ namespace zenlera.Vending.EVADTSImport
             ID = _Reader.GetElement();
             if (AppCore.EventInfoDictionary.ContainsKey(ID))
                 EventInfo = AppCore.EventInfoDictionary[ID];
+            else if (ID.Contains("_") && AppCore.EventInfoDictionary.ContainsKey(ID.Substring(0, ID.IndexOf('_'))))
+                EventInfo = AppCore.EventInfoDictionary[ID.Substring(0, ID.IndexOf('_'))];
             else
                 EventInfo = null;
             EventsResetNumber = _Reader.GetElement().ToInt();

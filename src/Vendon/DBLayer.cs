@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using zenlera.Vending.Vendon.API;
 using zenlera.Vending.Vendon.API.Machine;
-using zenlera.Vending.Tourenuebersicht;
 using System.Data.SqlClient;
 using Sagede.OfficeLine.Data;
 
@@ -19,6 +18,18 @@ namespace zenlera.Vending.Vendon
         {
             var device = Mandant.MainDevice.GenericConnection.CreateSqlStringCommand();
             device.CommandText = "SELECT TOP(1) Wert FROM netGrundlagen WHERE Addin='zenlera.Vending.Schnittstelle' AND Eigenschaft='APIKey' AND Mandant=@Mandant";
+            device.AppendInParameter("Mandant", typeof(Int16), Mandant.Id);
+            using (var reader = device.ExecuteReader())
+            {
+                if (reader.Read()) return reader.GetNullableString("Wert");
+            }
+            return null;
+        }
+
+        public string GetVendonBaseAddress()
+        {
+            var device = Mandant.MainDevice.GenericConnection.CreateSqlStringCommand();
+            device.CommandText = "SELECT TOP(1) Wert FROM netGrundlagen WHERE Addin='zenlera.Vending.Schnittstelle' AND Eigenschaft='BaseAddress' AND Mandant=@Mandant";
             device.AppendInParameter("Mandant", typeof(Int16), Mandant.Id);
             using (var reader = device.ExecuteReader())
             {
@@ -92,7 +103,7 @@ namespace zenlera.Vending.Vendon
             device.CommandText = "INSERT INTO netSMObjekte (Objektnummer, Mandant, Objektkennung, Bezeichnung, Standort, TelemetrieKennung, Seriennummer, Objektgruppe, Aktiv, Besonderheit) VALUES (@Objektnummer, @Mandant, @Objektkennung, @Bezeichnung, @Standort, @TelemetrieKennung, @Seriennummer, @Objektgruppe, @Aktiv, 'Vendon Import')";
             device.AppendInParameter("Objektnummer", typeof(string), _VmMachine.Machine.Id.ToString());
             device.AppendInParameter("Mandant", typeof(Int16), Mandant.Id);
-            device.AppendInParameter("Objektkennung", typeof(string), _VmMachine.Machine.Id.ToString());
+            device.AppendInParameter("Objektkennung", typeof(string), string.IsNullOrWhiteSpace(_VmMachine.Objektkennung) ? _VmMachine.Machine.Id.ToString() : _VmMachine.Objektkennung);
             device.AppendInParameter("Bezeichnung", typeof(string), _VmMachine.Machine.Name.LimitTo(50));
             device.AppendInParameter("Standort", typeof(string), _VmMachine.Machine.Description.LimitTo(50));
             device.AppendInParameter("TelemetrieKennung", typeof(string), _VmMachine.Machine.Id.ToString());

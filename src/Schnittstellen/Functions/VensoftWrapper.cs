@@ -38,7 +38,7 @@ namespace zenlera.Vending.Schnittstellen.Functions
             Grundlagen Grunlagen = new Grundlagen("zenlera.Vending.Schnittstelle.Vensoft");
             string Username = Grunlagen.GetString("Username");
             string Password = Grunlagen.GetString("Password");
-            long MandantId = Grunlagen.GetLong("MandantId");
+            long MandantId = Grunlagen.GetLong("MandantId", 0L);
             VensoftClient Client = new VensoftClient(Username, Password, MandantId, Grunlagen.GetBool("IsDebug") ?? false);
             Client.validateLogin();
             Client.AutoReconnect = false;
@@ -97,7 +97,7 @@ namespace zenlera.Vending.Schnittstellen.Functions
                 Grundlagen Grunlagen = new Grundlagen("zenlera.Vending.Schnittstelle.Vensoft");
                 string Username = Grunlagen.GetString("Username");
                 string Password = Grunlagen.GetString("Password");
-                long MandantId = Grunlagen.GetLong("MandantId");
+                long MandantId = Grunlagen.GetLong("MandantId", 0L);
                 Client = new VensoftClient(Username, Password, MandantId, Grunlagen.GetBool("IsDebug") ?? false);
             }
 
