@@ -53,7 +53,7 @@ namespace zenlera.Vending.DBLayers
 		public DataSet GetDataTableChecklisteAuftrag(int _BelID)
 		{
 			IGenericCommand _Command = AppCore.Mandant.CreateCommand();
-			_Command.CommandText = "SELECT * FROM vw_netSMChecklisteAuftragKopf WHERE BelID=@Belid AND Mandant=@Mandant";
+			_Command.CommandText = "SELECT * FROM vw_netSMChecklisteAuftragKopf WHERE BelID=@BelID AND Mandant=@Mandant";
 			_Command.AppendInParameter("BelID", typeof(Int32), _BelID);
 			_Command.AppendInParameter("Mandant", typeof(Int16), AppCore.Mandant.Id);
 
@@ -346,6 +346,22 @@ namespace zenlera.Vending.DBLayers
 				AppCore.Mandant.RollbackTransaction();
 				throw;
 			}
+		}
+
+		// Lieferadresse des Belegs für die TomTom-Übergabe
+		internal Dictionary<string, string> GetServiceauftragLieferadresse(int _BelID)
+		{
+			Dictionary<string, string> _Adresse = new Dictionary<string, string>() { { "Strasse", null }, { "PLZ", null }, { "Ort", null }, { "Land", null } };
+			IGenericCommand _Command = AppCore.Mandant.CreateCommand();
+			_Command.CommandText = "SELECT A1Strasse AS Strasse, A1PLZ AS PLZ, A1Ort AS Ort, A1Land AS Land FROM KHKVKBelege WHERE BelID=@BelID AND Mandant=@Mandant";
+			_Command.AppendInParameter("BelID", typeof(Int32), _BelID);
+			_Command.AppendInParameter("Mandant", typeof(Int16), AppCore.Mandant.Id);
+			using (IGenericReader reader = _Command.ExecuteReader(GenericReaderBehaviour.SingleRow))
+			{
+				if (reader.Read()) foreach (string _Key in _Adresse.Keys.ToList()) _Adresse[_Key] = reader.GetString(_Key);
+			}
+
+			return _Adresse;
 		}
 
 		// Mitarbeiter
@@ -648,7 +664,7 @@ namespace zenlera.Vending.DBLayers
 				ChecklistePosition _Position = _Checkliste.Positionen.ItemsAdded[i];
 				_Command.ClearParameters();
 				_Command.AppendInParameter("ChecklisteID", typeof(Int32), _Checkliste.ID);
-				_Command.AppendInParameter("Reihenfolge", typeof(Int32), i);
+				_Command.AppendInParameter("Reihenfolge", typeof(Int32), _Checkliste.Positionen.IndexOf(_Position));
 				_Command.AppendInParameterFromObject(_Position);
 				using (IGenericReader reader = _Command.ExecuteReader(GenericReaderBehaviour.SingleRow))
 				{
@@ -725,7 +741,7 @@ namespace zenlera.Vending.DBLayers
 		// Statusaktualisierung
 		public void ServiceauftragUpdateStatus(Serviceauftrag _Serviceauftrag)
 		{
-			if (_Serviceauftrag != null ? (_Serviceauftrag.ID ?? 0) == 0 : false) return;
+			if ((_Serviceauftrag?.ID ?? 0) == 0) return;
 			ServiceauftragUpdateStatus(_Serviceauftrag.ID.Value, _Serviceauftrag.StatusID, _Serviceauftrag.StatusIDOld);
 		}
 
