@@ -26,7 +26,7 @@ namespace zenlera.Vending.Servicemanagement.Views
             {
                 vmModel.Save();
 
-                this.Close();
+                this.DialogResult = true;
             }
             catch (System.Exception exc)
             {

@@ -49,7 +49,7 @@ namespace zenlera.Vending.Servicemanagement.Views
             {
                 vmAbschlussAuftragZaehler.Save();
 
-                this.Close();
+                this.DialogResult = true;
             }
             catch (System.Exception exc)
             {

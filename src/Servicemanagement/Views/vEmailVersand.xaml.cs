@@ -36,7 +36,7 @@ namespace zenlera.Vending.Servicemanagement.Views
         private void btnSend_Click(object sender, RoutedEventArgs e)
         {
             if (vmEmailVersand.SendEmail())
-                Close();
+                DialogResult = true;
         }
     }
 }
