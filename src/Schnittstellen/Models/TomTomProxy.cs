@@ -10,7 +10,8 @@ namespace zenlera.Vending.Schnittstellen.Models
 {
     /// <summary>
     /// Übergibt einen Serviceauftrag als Zielauftrag an ein TomTom-WEBFLEET-Konto (Aufruf im Stil von WEBFLEET.connect,
-    /// Antwort als JSON). Adresse und Zugangsdaten stehen in den netGrundlagen des AddIns "zenlera.Vending.Schnittstelle.TomTom".
+    /// Antwort als JSON). Adresse und Zugangsdaten stehen in den netGrundlagen des AddIns "zenlera.Vending.Schnittstelle.TomTom"
+    /// (BaseAddress, Account, Username, Password doppelt verschlüsselt, ApiKey).
     /// </summary>
     public class TomTomProxy
     {
@@ -24,11 +25,12 @@ namespace zenlera.Vending.Schnittstellen.Models
 
         public TomTomProxy()
         {
-            BaseAddress = AppCore.DBLayerG.GetNetGrundlagenWert(AddIn, "BaseAddress");
-            account = AppCore.DBLayerG.GetNetGrundlagenWert(AddIn, "Account");
-            username = AppCore.DBLayerG.GetNetGrundlagenWert(AddIn, "Username");
-            password = AppCore.DBLayerG.GetNetGrundlagenWert(AddIn, "Password")?.Decyrpt();
-            apiKey = AppCore.DBLayerG.GetNetGrundlagenWert(AddIn, "ApiKey");
+            Grundlagen _Grundlagen = new Grundlagen(AddIn);
+            BaseAddress = _Grundlagen.GetString("BaseAddress");
+            account = _Grundlagen.GetString("Account");
+            username = _Grundlagen.GetString("Username");
+            password = _Grundlagen.GetString("Password")?.Decyrpt();
+            apiKey = _Grundlagen.GetString("ApiKey");
         }
 
         /// <summary>
