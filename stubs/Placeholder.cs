@@ -1,1 +1,0 @@
-namespace Stubs { internal static class Placeholder { } }
