@@ -1,4 +1,4 @@
-// Stand-in for namespaces of the ERP host that the code imports but takes no type from: one marker type each,
+// Stand-in for the ERP host's namespaces that the code imports but takes no type from: one marker type each,
 // so that the using directives compile.
 
 namespace Sagede.Common.Framework.WPF { public static class StandInNamespaceMarker { } }
