@@ -23,7 +23,7 @@ namespace Sagede.OfficeLine.Wawi.BelegEngine.Interop90
 namespace Sagede.OfficeLine.Wawi.BelegEngine
 {
     /// <summary>A document. Save validates, gives a new Handle and records it in the database stand-in.</summary>
-    public class Beleg : IDisposable
+    public class Beleg : IDisposable, Interop90.AbfBeleg
     {
         public Beleg(Mandant _Mandant)
         {
@@ -82,6 +82,18 @@ namespace Sagede.OfficeLine.Wawi.BelegEngine
             if (string.IsNullOrEmpty(BelegnummerFormatiert)) BelegnummerFormatiert = Handle.ToString();
             foreach (var p in Positionen) if (p.Handle == 0) p.Handle = db.NextHandle();
             if (!db.SavedBelege.Contains(this)) db.SavedBelege.Add(this);
+            return true;
+        }
+
+        /// <summary>Loads a document saved before (StandInDatabase.SavedBelege) by its handle; false when there is none.</summary>
+        public bool Load(int handle)
+        {
+            var saved = Mandant.Database.SavedBelege.FirstOrDefault(x => x.Handle == handle);
+            if (saved == null) return false;
+            Handle = HandleNew = saved.Handle;
+            Kennzeichen = saved.Kennzeichen; A0Konto = saved.A0Konto; A1AdressNummer = saved.A1AdressNummer;
+            Belegdatum = saved.Belegdatum; Liefertermin = saved.Liefertermin; BelegnummerFormatiert = saved.BelegnummerFormatiert;
+            Positionen.Clear(); Positionen.AddRange(saved.Positionen);
             return true;
         }
 

@@ -229,7 +229,7 @@ namespace zenlera.Vending.Servicemanagement.Models {
 			AppCore.DBLayerSM.LoadServiceauftrag(this, _BelID);
 			if (_SageBelegLaden) {
 				Beleg = new Beleg(AppCore.Mandant);
-				Beleg.Load(_BelID);
+				if (!Beleg.Load(_BelID)) throw new Exception(string.Format("Beleg mit der BelID {0} wurde nicht gefunden", _BelID));
 			}
 		}
 
