@@ -16,7 +16,7 @@ using zenlera.Vending.Servicemanagement.ViewModels;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore.Mandant")]
+    [Collection("AppCore")]
     public class ServicemanagementTests
     {
         private readonly StandInDatabase db = new StandInDatabase();
@@ -81,7 +81,7 @@ namespace zenlera.Vending.Tests
             db.AddRows("INSERT INTO netSMVKBelegeCheckliste (", new { ID = 30, AngelegtAm = DateTime.Today });
             db.AddRows("INSERT INTO netSMVKBelegeChecklistePosition", new { ID = 40, AngelegtAm = DateTime.Today });
 
-            Sagede.OfficeLine.Wawi.BelegEngine.Beleg _Beleg = new Sagede.OfficeLine.Wawi.BelegEngine.Beleg((Sagede.OfficeLine.Engine.Mandant)AppCore.Mandant);
+            Sagede.OfficeLine.Wawi.BelegEngine.Beleg _Beleg = new Sagede.OfficeLine.Wawi.BelegEngine.Beleg(AppCore.Mandant) { Kennzeichen = "VSA", A0Konto = "D10000" };
             Serviceauftrag _Auftrag = new Serviceauftrag();
             _Auftrag.Create_OL(_Beleg);
             _Auftrag.Bearbeiter = _Auftrag.Mitarbeiter.AddNew("M1");
@@ -135,13 +135,13 @@ namespace zenlera.Vending.Tests
             db.AddRows("FROM KHKMitarbeiter m WHERE m.Nummer", new { Nummer = "M1", Matchcode = "Meier", Gruppe = "T", UserName = "meier", ExterneNummer = 3, Aktiv = (short)0, PlatzID = (string)null });
             Serviceauftrag _Auftrag = LadeAuftrag();
             Mitarbeiter _Getrennt = new Mitarbeiter();
-            AppCore.DBLayerSM.LoadMitarbeiter(_Getrennt, "M1");
+            _Getrennt.Init_OL(AppCore.Mandant, "M1");
             _Auftrag.Bearbeiter = _Getrennt;
             AppCore.DBLayerSM.SaveServiceauftrag(_Auftrag, false);
 
             db.AddRows("FROM KHKMitarbeiter m WHERE m.Nummer", new { Nummer = "M2", Matchcode = "Mai", Gruppe = "T", UserName = (string)null, ExterneNummer = 4, Aktiv = (short)-1, PlatzID = (string)null });
             Mitarbeiter _Fremd = new Mitarbeiter();
-            AppCore.DBLayerSM.LoadMitarbeiter(_Fremd, "M2");
+            _Fremd.Init_OL(AppCore.Mandant, "M2");
             _Auftrag.Bearbeiter = _Fremd;
             Exception _Fehler = Assert.Throws<Exception>(() => AppCore.DBLayerSM.SaveServiceauftrag(_Auftrag, false));
             Assert.Equal("Der Bearbeiter ist nicht in der Mitarbeiterliste enthalten", _Fehler.Message);
@@ -230,7 +230,7 @@ namespace zenlera.Vending.Tests
                 Assert.Equal("100", _Order["orderid"]);
                 Assert.Equal("Reparatur - Hof", _Order["ordertext"]);
                 Assert.Equal("Musterstadt", _Order["city"]);
-                Assert.False(db.Executed.Any(x => x.RolledBack));
+                Assert.DoesNotContain(db.Executed, x => x.RolledBack);
 
                 // the same order again: the service refuses it, the save is rolled back
                 Exception _Fehler = Assert.Throws<Exception>(() => AppCore.DBLayerSM.SaveServiceauftrag(_Auftrag, false));
