@@ -859,7 +859,7 @@ namespace zenlera.Vending.DBLayers
 		}
 
 		// Extrahiert die in {} stehenden Strings und liefert diese als Liste zurück
-		private List<string> getEmailTemplatePlaceholderList(string _Text)
+		internal static List<string> getEmailTemplatePlaceholderList(string _Text)
 		{
 			List<string> _Result = new List<string>();
 			if (!string.IsNullOrWhiteSpace(_Text))

@@ -49,7 +49,7 @@ ORDER BY g.Bezeichnung";
             return result;
         }
 
-        public void VertragKuendigen(vmVertragKuendigen _VmVertragKuendigen)
+        public bool VertragKuendigen(vmVertragKuendigen _VmVertragKuendigen)
         {
             try
             {
@@ -96,11 +96,13 @@ WHERE va.VertragID=@VertragID";
                 }
 
                 AppCore.Mandant.CommitTransaction();
+                return true;
             }
             catch (Exception ex)
             {
                 AppCore.Mandant.RollbackTransaction();
                 ExMessageBox.Show(ex, null, null);
+                return false;
             }
         }
 
@@ -113,11 +115,11 @@ WHERE va.VertragID=@VertragID";
             cmd.ExecuteNonQuery();
         }
 
-        public void WriteVertragHistorie(int _VertragID, VertragAenderungTyp _Typ, string _Aenderung, string _Memo, bool _ProvRelevant, int? _BelPosID = null)
+        public void WriteVertragHistorie(int _VertragID, VertragAenderungTyp _Typ, string _Aenderung, string _Memo, bool _ProvRelevant, int? _BelPosID)
         {
             WriteVertragHistorie(_VertragID, _Typ, new string[] { _Aenderung }, _Memo, _ProvRelevant, _BelPosID);
         }
-        public void WriteVertragHistorie(int _VertragID, VertragAenderungTyp _Typ, IEnumerable<string> _Aenderungen, string _Memo, bool _ProvRelevant, int? _BelPosID = null)
+        public void WriteVertragHistorie(int _VertragID, VertragAenderungTyp _Typ, IEnumerable<string> _Aenderungen, string _Memo = null, bool _ProvRelevant = false, int? _BelPosID = null)
         {
             IGenericCommand cmd = AppCore.Mandant.CreateCommand();
             cmd.CommandText = "INSERT INTO netVereinbarungenHistorie (Vertragsnummer, Benutzer, Typ, Text, Memo, ProvRel, BelPosID) VALUES (@VertragID, @Benutzer, @Typ, @Text, @Memo, @ProvRel, @BelPosID)";
@@ -129,6 +131,47 @@ WHERE va.VertragID=@VertragID";
             cmd.AppendInParameter("ProvRel", typeof(bool), _ProvRelevant);
             cmd.AppendInParameter("BelPosID", typeof(int), _BelPosID);
             cmd.ExecuteNonQuery();
+        }
+
+        public string FillVertragTemplate(int _VertragID, string _Template, bool _LeerenBlockEntfernen)
+        {
+            if (string.IsNullOrWhiteSpace(_Template)) return _Template;
+            List<string> phList = Service.getEmailTemplatePlaceholderList(_Template);
+            Dictionary<string, string> werte = new Dictionary<string, string>();
+            phList.ForEach(x => werte[x] = "");
+
+            if (phList.Count > 0)
+            {
+                IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+                cmd.CommandText = "SELECT " + string.Join(", ", phList) + @"
+FROM netVereinbarungen
+    JOIN KHKKontokorrent ON KHKKontokorrent.Kto=netVereinbarungen.Kto AND KHKKontokorrent.Mandant=netVereinbarungen.Mandant
+    JOIN KHKAdressen ON KHKAdressen.Adresse=KHKKontokorrent.Adresse AND KHKAdressen.Mandant=KHKKontokorrent.Mandant
+WHERE netVereinbarungen.Vertragsnummer=@VertragID";
+                cmd.AppendInParameter("VertragID", typeof(int), _VertragID);
+                using (IGenericReader rdr = cmd.ExecuteReader())
+                {
+                    if (rdr.Read())
+                    {
+                        for (int i = 0; i < rdr.FieldCount; i++)
+                        {
+                            object wert = rdr.GetValue(i);
+                            werte[phList[i]] = wert == null || wert is DBNull ? "" : wert is DateTime datum ? datum.ToShortDateString() : wert.ToString();
+                        }
+                    }
+                }
+            }
+
+            List<string> zeilen = new List<string>();
+            foreach (string zeile in _Template.Split('\n'))
+            {
+                List<string> zeilePH = Service.getEmailTemplatePlaceholderList(zeile);
+                if (_LeerenBlockEntfernen && zeilePH.Count > 0 && zeilePH.TrueForAll(x => werte[x] == "")) continue;
+                string text = zeile;
+                zeilePH.ForEach(x => text = text.Replace("{" + x + "}", werte[x]));
+                zeilen.Add(text);
+            }
+            return string.Join("\n", zeilen);
         }
     }
 }

@@ -34,6 +34,9 @@ namespace zenlera.Vending.Einkauf.Views
         {
             try
             {
+                txtAutomatennummer.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+                txtKundennummer.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+                txtAdresse.GetBindingExpression(TextBox.TextProperty).UpdateSource();
                 if (!Validation.GetHasError(txtAutomatennummer) && !Validation.GetHasError(txtKundennummer) &&
                     !Validation.GetHasError(txtAdresse))
                 {
@@ -64,7 +67,7 @@ namespace zenlera.Vending.Einkauf.Views
 
         private void txtAutomatennummer_LostFocus(object sender, RoutedEventArgs e)
         {
-
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
 
         private void txtAutomatennummer_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -139,22 +142,40 @@ namespace zenlera.Vending.Einkauf.Views
 
         private void txtKundennummer_LostFocus(object sender, RoutedEventArgs e)
         {
-
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
 
         private void txtKundennummer_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-
+            switch (e.Key)
+            {
+                case Key.Return:
+                    {
+                        e.Handled = true;
+                        ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
+                        ((TextBox)sender).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                        break;
+                    }
+            }
         }
 
         private void txtAdresse_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-
+            switch (e.Key)
+            {
+                case Key.Return:
+                    {
+                        e.Handled = true;
+                        ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
+                        ((TextBox)sender).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                        break;
+                    }
+            }
         }
 
         private void txtAdresse_LostFocus(object sender, RoutedEventArgs e)
         {
-
+            ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
     }
 }

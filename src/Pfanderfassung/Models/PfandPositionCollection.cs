@@ -128,7 +128,7 @@ namespace zenlera.Vending.Pfanderfassung.Models
                             if (_Menge >= 0)
                                 pp.MengeBasisHin += System.Math.Ceiling(_Menge / _UmrechnungsfaktorVK);
                             else
-                                pp.MengeBasisZurueck += -System.Math.Ceiling(_Menge / _UmrechnungsfaktorVK);
+                                pp.MengeBasisZurueck += System.Math.Ceiling(-_Menge / _UmrechnungsfaktorVK);
                             break;
                     }
                     break;
@@ -173,13 +173,13 @@ namespace zenlera.Vending.Pfanderfassung.Models
                             if (_Menge >= 0)
                                 pp.MengeBasisHin += System.Math.Ceiling(_Menge / _UmrechnungsfaktorVP);
                             else
-                                pp.MengeBasisZurueck += -System.Math.Ceiling(_Menge / _UmrechnungsfaktorVP);
+                                pp.MengeBasisZurueck += System.Math.Ceiling(-_Menge / _UmrechnungsfaktorVP);
                             break;
                         default: //Basismenge
                             if (_Menge >= 0)
                                 pp.MengeBasisHin += System.Math.Ceiling(_Menge / _UmrechnungsfaktorVP / _UmrechnungsfaktorVK);
                             else
-                                pp.MengeBasisZurueck += -System.Math.Ceiling(_Menge / _UmrechnungsfaktorVP / _UmrechnungsfaktorVK);
+                                pp.MengeBasisZurueck += System.Math.Ceiling(-_Menge / _UmrechnungsfaktorVP / _UmrechnungsfaktorVK);
                             break;
                     }
                     break;

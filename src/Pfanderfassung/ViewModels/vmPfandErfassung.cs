@@ -4,10 +4,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Sagede.OfficeLine.Wawi.BelegBasic;
 using Sagede.OfficeLine.Wawi.BelegEngine;
-using zenlera.Vending.Pfanderfassung.Comparer;
 using zenlera.Vending.Pfanderfassung.Models;
 using zenlera.Vending.Core;
-using zenlera.Vending.Core.Models;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
 
 namespace zenlera.Vending.Pfanderfassung.ViewModels

@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 
 using zenlera.Vending.Core;
 using zenlera.Vending.Vertragsverwaltung.Models;
+using Sagede.OfficeLine.Data;
 
 using Telerik.Windows.Controls;
 
@@ -54,13 +55,48 @@ namespace zenlera.Vending.Vertragsverwaltung.ViewModels
 
         #endregion Variablen
 
+        public vmVertragKuendigen(int _VertragID, IGenericReader _Reader)
+        {
+            VertragID = _VertragID;
+            KundeMatchcode = _Reader.GetString("Matchcode");
+            Vertragsbeginn = _Reader.GetNullableDateTime("VertragslaufzeitVon");
+            VerlaengerungUm = _Reader.GetNullableInt32("VerlaengernUm") ?? 0;
+            VerlaengerungUmErste = _Reader.GetNullableInt32("VerlaengernUmErste") ?? 0;
+            Kuendigungsfrist = _Reader.GetNullableInt32("Kuendigungsfrist") ?? 0;
+            AbgerechnetZum = _Reader.GetNullableDateTime("AbgerechnetZum");
+            ListKuendigungsgrund = new ObservableCollection<Kuendigungsgrund>(AppCore.DBLayerV.GetKuendigungsgrundList());
+            VertragsterminBerechnen(Vertragsbeginn, VerlaengerungUmErste, VerlaengerungUm, Kuendigungsfrist, DateTime.Today, out DateTime? fruehestesEnde, out DateTime? spaetesterKuendigungstermin);
+            FruehestesVertragsende = fruehestesEnde;
+            SpaetesterKuendigungstermin = spaetesterKuendigungstermin;
+        }
+
+        /// <summary>
+        /// Earliest contract end whose notice date is not before the reference day: the first term, then
+        /// whole renewal periods, always counted from the start. Notice date = end minus the notice months.
+        /// </summary>
+        public static void VertragsterminBerechnen(DateTime? _Beginn, int _Erste, int _Um, int _Frist, DateTime _Stichtag, out DateTime? _FruehestesEnde, out DateTime? _SpaetesterKuendigungstermin)
+        {
+            _FruehestesEnde = null;
+            _SpaetesterKuendigungstermin = null;
+            if (_Beginn == null || _Erste <= 0) return;
+            int k = 0;
+            DateTime ende = _Beginn.Value.AddMonths(_Erste);
+            while (ende.AddMonths(-_Frist) < _Stichtag && _Um > 0)
+            {
+                k++;
+                ende = _Beginn.Value.AddMonths(_Erste + k * _Um);
+            }
+            _FruehestesEnde = ende;
+            _SpaetesterKuendigungstermin = ende.AddMonths(-_Frist);
+        }
+
 
         #region Methoden
 
         /// <summary>
-        /// Returns true only after the save call has run. Each false return means either an
-        /// unfilled required field or a declined confirmation, and nothing has been written in that
-        /// case.
+        /// Returns true only after the save has been committed. Each false return means an unfilled
+        /// required field, a declined confirmation or a failed (rolled back) save, and nothing has been
+        /// written in that case.
         /// </summary>
         public bool Kuendigen()
         {
@@ -95,9 +131,7 @@ namespace zenlera.Vending.Vertragsverwaltung.ViewModels
 
             // The data layer receives this view model itself, so every value it stores comes from
             // the properties above as they are at this moment.
-            AppCore.DBLayerV.VertragKuendigen(this);
-
-            return true;
+            return AppCore.DBLayerV.VertragKuendigen(this);
         }
         
         #endregion Methoden
