@@ -129,7 +129,7 @@ namespace zenlera.Vending.Tests
         [Fact]
         public void Add_Auswahl_DoppelterArtikelLiefertVorhandenen_ClearSetztZurueck()
         {
-            db.AddRows("WHERE a.USER_Pfandartikel=-1", new { Artikelnummer = "KASTEN", Matchcode = "Kasten" });
+            db.AddRows("WHERE a.USER_Pfandartikel=-1", new { Artikelnummer = "KASTEN", Matchcode = "Kasten", Bezeichnung1 = "Kasten 20x0,5", Bezeichnung2 = (string)null, Basismengeneinheit = "Stk" });
             var item = AppCore.DBLayerG.GetPfandartikelAuswahlItems().Single();
             var pc = new PfandPositionCollection();
 
