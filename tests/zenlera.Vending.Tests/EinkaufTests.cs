@@ -9,7 +9,6 @@ using Engine = Sagede.OfficeLine.Engine;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore")]
     public class EinkaufTests
     {
         private readonly StandInDatabase db = new StandInDatabase();

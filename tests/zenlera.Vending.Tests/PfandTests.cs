@@ -10,7 +10,6 @@ using Engine = Sagede.OfficeLine.Engine;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore")]
     public class PfandTests
     {
         private readonly StandInDatabase db = new StandInDatabase();

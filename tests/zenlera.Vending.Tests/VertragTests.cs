@@ -12,7 +12,6 @@ using Engine = Sagede.OfficeLine.Engine;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore")]
     public class VertragTests
     {
         private readonly StandInDatabase db = new StandInDatabase();
