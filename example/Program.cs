@@ -62,14 +62,16 @@ namespace zenlera.Vending.Example
                         foreach (var p in Values(input["data"]) ?? new Dictionary<string, object>()) data[p.Key] = p.Value;
                         string returned = function.HostRun(mandant, (string)input["function"], data);
                         Console.WriteLine("Returned: " + returned);
-                        Console.WriteLine("Data: " + JsonConvert.SerializeObject(function.HostData));
+                        Console.WriteLine("Data:");
+                        foreach (string name in function.HostData.Names) Console.WriteLine($"  {name} = {Show(function.HostData[name])}");
                         break;
                     }
                 case "process":
                     {
                         var process = (BusinessProcessBase)Activator.CreateInstance(type);
                         var rows = process.HostRun(mandant, Values(input["parameters"]));
-                        Console.WriteLine("Rows: " + JsonConvert.SerializeObject(rows));
+                        Console.WriteLine("Rows:");
+                        foreach (var row in rows) Console.WriteLine("  " + string.Join(", ", row.Columns.Select(c => $"{c}={Show(row[c])}")));
                         break;
                     }
                 case "dcm":
@@ -102,6 +104,8 @@ namespace zenlera.Vending.Example
                     + (command.RolledBack ? "  (rolled back)" : ""));
             return 0;
         }
+
+        private static string Show(object value) => value is string || value == null ? (string)value ?? "NULL" : JsonConvert.SerializeObject(value);
 
         private static bool IsMandant(Type t) => t == typeof(Mandant) || t == typeof(Sagede.OfficeLine.Interop90.Mandant);
 

@@ -34,7 +34,7 @@ namespace Sagede.Core.Data
         }
 
         internal bool Contains(string name) => values.ContainsKey(name);
-        internal IEnumerable<string> Names => values.Keys;
+        public IEnumerable<string> Names => values.Keys;
     }
 
     public class Bag

@@ -180,6 +180,7 @@ namespace Sagede.OfficeLine.Shared.RealTimeData.BusinessProcesses
             get => values.TryGetValue(column, out var v) ? v : null;
             set => values[column] = value;
         }
+        public IEnumerable<string> Columns => values.Keys;
     }
 }
 
