@@ -1,7 +1,6 @@
 using zenlera.Vending.Automatenstamm;
 using zenlera.Vending.Automatenstamm.Models;
 using zenlera.Vending.Core;
-using zenlera.Vending.Fuellzettel.BL;
 using zenlera.Vending.Fuellzettel.Models;
 using zenlera.Vending.Fuellzettel.ViewModels;
 using zenlera.Vending.Models;
@@ -40,9 +39,9 @@ namespace zenlera.Vending.DBLayers
             }
         }
 
-        public List<Fuellartikel> GetFuellartikel(Automat _Automat)
+        public List<global::zenlera.Vending.Fuellzettel.Models.Fuellartikel> GetFuellartikel(Automatenstamm.Models.Automat _Automat)
         {
-            using (var reader = new SqlListReader<Fuellartikel>(AppCore.Mandant.MainDevice.GenericConnection))
+            using (var reader = new SqlListReader<global::zenlera.Vending.Fuellzettel.Models.Fuellartikel>(AppCore.Mandant.MainDevice.GenericConnection))
             {
                 if (_Automat.ErfassungFuellartikel == ErfassungFuellartikel.ProArtikel)
                 {
@@ -256,9 +255,9 @@ namespace zenlera.Vending.DBLayers
                                                 ORDER BY tf.FuellzettelID DESC
                                             ) tmp
                                         WHERE tp.MitarbeiterNummer IN (" + _Mitarbeiter + ") AND ttt.Tour IN (" + _Touren + ") AND ttt.Datum=@Datum AND ttt.Mandant=@Mandant" + @"
-                                        ORDER BY ttt.Datum, ttt.Tour, tp.Mitarbeiter, ttt.Reihenfolge";
+                                        ORDER BY ttt.Datum, ttt.Tour, tp.MitarbeiterNummer, ttt.Reihenfolge";
 
-                cmd.AppendInParameter("Datum", typeof(string), _Druckdatum);
+                cmd.AppendInParameter("Datum", typeof(DateTime), _Druckdatum);
                 cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
 
                 using (var reader = cmd.ExecuteReader(GenericReaderBehaviour.ExecuteMultiple))
@@ -341,7 +340,7 @@ namespace zenlera.Vending.DBLayers
                 "			FROM netObjektTourenplanungTagesTouren tt " +
                 "				JOIN netSMObjekte o ON o.Objektnummer=tt.Objektnummer AND o.Mandant=tt.Mandant " +
                 "				JOIN KHKLagerplaetze l ON l.PlatzID=o.PlatzIDEntnahme AND l.Mandant=o.Mandant " +
-                "  			WHERE tt.Tour IN (" + String.Join(",", _Touren.Select(x => x.ToSQL())) + ") AND tt.Mandant=m.Mandant" +
+                "  			WHERE tt.Tour IN (" + String.Join(",", _Touren.Select(x => x.ToSQL())) + ") AND tt.Datum=@Datum AND tt.Mandant=m.Mandant" +
                 "			GROUP BY l.Platzbezeichnung" +
                 "			ORDER BY l.Platzbezeichnung" +
                 "			FOR XML PATH ('')" +
@@ -353,6 +352,7 @@ namespace zenlera.Vending.DBLayers
 
             cmd.AppendInParameter("Befueller", typeof(string), _Befueller);
             cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.AppendInParameter("Datum", typeof(DateTime), _Datum.Date);
 
             var ds = FillDataSet(cmd, "Deckblatt", _SingleRow, true);
 
@@ -434,9 +434,7 @@ namespace zenlera.Vending.DBLayers
 
             if (_Artikelgruppe?.Length > 0)
             {
-                artikelgruppeWhere = "ag.Hauptartikelgruppe IN (" + String.Join(", ", _Artikelgruppe.Select(x => x.Item1.ToSQL())) + @")
-                                        AND ag.Vaterartikelgruppe IN (" + String.Join(", ", _Artikelgruppe.Select(x => x.Item2.ToSQL())) + @")
-                                        AND ag.Artikelgruppe IN (" + String.Join(", ", _Artikelgruppe.Select(x => x.Item3.ToSQL())) + ")";
+                artikelgruppeWhere = "(" + String.Join(" OR ", _Artikelgruppe.Select(x => "(ag.Hauptartikelgruppe=" + x.Item1.ToSQL() + " AND ag.Vaterartikelgruppe=" + x.Item2.ToSQL() + " AND ag.Artikelgruppe=" + x.Item3.ToSQL() + ")")) + ")";
             }
 
             var cmd = AppCore.Mandant.CreateCommand();
@@ -672,7 +670,7 @@ namespace zenlera.Vending.DBLayers
             {
                 var cmd = AppCore.Mandant.MainDevice.GenericConnection.CreateSqlStringCommand();
 
-                cmd.CommandText = @"SELECT Tour FROM netTour WHERE MitarbeiterNummer=@Mitarbeiter AND Aktiv=1 ORDER BY Tour";
+                cmd.CommandText = @"SELECT Tour, Bezeichnung, Rhythmus, Startzeitpunkt FROM netTour WHERE MitarbeiterNummer=@Mitarbeiter AND Aktiv=1 AND Mandant=@Mandant ORDER BY Tour";
 
                 foreach (var mitarbeiterFZ in mitarbeiter)
                 {
@@ -680,6 +678,7 @@ namespace zenlera.Vending.DBLayers
 
                     cmd.ClearParameters();
                     cmd.AppendInParameter("Mitarbeiter", typeof(string), mitarbeiterFZ.Nummer);
+                    cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
 
                     using (var reader = cmd.ExecuteReader())
                     {
@@ -692,6 +691,126 @@ namespace zenlera.Vending.DBLayers
             }
 
             return mitarbeiter;
+        }
+
+        public List<string> GetObjektnummernOhneFuellzettel(string _Befueller, DateTime _Datum)
+        {
+            var objektnummern = new List<string>();
+
+            var cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = @"SELECT ttt.Objektnummer
+                FROM netObjektTourenplanungTagesTouren ttt
+                    JOIN netTour tp ON tp.Tour=ttt.Tour AND tp.Mandant=ttt.Mandant
+                WHERE tp.MitarbeiterNummer=@MitarbeiterNummer AND ttt.Datum=@Datum AND ttt.FuellzettelID IS NULL AND ttt.Mandant=@Mandant
+                GROUP BY ttt.Objektnummer ORDER BY ttt.Objektnummer";
+
+            cmd.AppendInParameter("MitarbeiterNummer", typeof(string), _Befueller);
+            cmd.AppendInParameter("Datum", typeof(DateTime), _Datum.Date);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+
+            using (var reader = cmd.ExecuteReader())
+            {
+                while (reader.Read())
+                    objektnummern.Add(reader.GetString("Objektnummer"));
+            }
+
+            return objektnummern;
+        }
+
+        public List<string> GetObjektnummernFuellzettelErstellen(string _TourVon, string _TourBis, string _KundeVon, string _KundeBis, string _ObjektVon, string _ObjektBis, string _BefuellerVon, string _BefuellerBis)
+        {
+            var objektnummern = new List<string>();
+
+            var cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = @"SELECT o.Objektnummer
+                FROM netSMObjekte o
+                WHERE o.Aktiv=-1 AND o.Mandant=@Mandant"
+                + (!string.IsNullOrWhiteSpace(_KundeVon) ? " AND o.Kto >= @KundeVon" : null)
+                + (!string.IsNullOrWhiteSpace(_KundeBis) ? " AND o.Kto <= @KundeBis" : null)
+                + (!string.IsNullOrWhiteSpace(_ObjektVon) ? " AND o.Objektnummer >= @ObjektVon" : null)
+                + (!string.IsNullOrWhiteSpace(_ObjektBis) ? " AND o.Objektnummer <= @ObjektBis" : null)
+                + (!string.IsNullOrWhiteSpace(_BefuellerVon) ? " AND o.Befueller >= @BefuellerVon" : null)
+                + (!string.IsNullOrWhiteSpace(_BefuellerBis) ? " AND o.Befueller <= @BefuellerBis" : null)
+                + (!string.IsNullOrWhiteSpace(_TourVon) || !string.IsNullOrWhiteSpace(_TourBis)
+                    ? " AND EXISTS (SELECT 1 FROM netObjektTourenplanungTagesTouren tt WHERE tt.Objektnummer=o.Objektnummer AND tt.Mandant=o.Mandant"
+                        + (!string.IsNullOrWhiteSpace(_TourVon) ? " AND tt.Tour >= @TourVon" : null)
+                        + (!string.IsNullOrWhiteSpace(_TourBis) ? " AND tt.Tour <= @TourBis" : null) + ")"
+                    : null)
+                + " ORDER BY o.Objektnummer";
+
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.AppendInParameter("KundeVon", typeof(string), _KundeVon);
+            cmd.AppendInParameter("KundeBis", typeof(string), _KundeBis);
+            cmd.AppendInParameter("ObjektVon", typeof(string), _ObjektVon);
+            cmd.AppendInParameter("ObjektBis", typeof(string), _ObjektBis);
+            cmd.AppendInParameter("BefuellerVon", typeof(string), _BefuellerVon);
+            cmd.AppendInParameter("BefuellerBis", typeof(string), _BefuellerBis);
+            cmd.AppendInParameter("TourVon", typeof(string), _TourVon);
+            cmd.AppendInParameter("TourBis", typeof(string), _TourBis);
+
+            using (var reader = cmd.ExecuteReader())
+            {
+                while (reader.Read())
+                    objektnummern.Add(reader.GetString("Objektnummer"));
+            }
+
+            return objektnummern;
+        }
+
+        public int? InsertFuellzettel(FuellzettelKopf _Fuellzettel)
+        {
+            AppCore.Mandant.BeginTransaction();
+            try
+            {
+                var cmd = AppCore.Mandant.CreateCommand();
+                cmd.CommandText = @"INSERT INTO netObjektTourenplanungFuellzettel (Objektnummer, Mandant, Kennung, Kto, Adresse, Standort, Befueller, AngelegtVon, AngelegtAm, Herkunft)
+                    VALUES (@Objektnummer, @Mandant, @Kennung, @Kto, @Adresse, @Standort, @Befueller, @AngelegtVon, GETDATE(), @Herkunft);
+                    SELECT CAST(SCOPE_IDENTITY() AS int) AS ID";
+
+                cmd.AppendInParameter("Objektnummer", typeof(string), _Fuellzettel.Automat.Objektnummer);
+                cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+                cmd.AppendInParameter("Kennung", typeof(string), _Fuellzettel.Automat.Kennung);
+                cmd.AppendInParameter("Kto", typeof(string), _Fuellzettel.Automat.Kunde);
+                cmd.AppendInParameter("Adresse", typeof(int), _Fuellzettel.Automat.Adresse);
+                cmd.AppendInParameter("Standort", typeof(string), _Fuellzettel.Automat.Standort);
+                cmd.AppendInParameter("Befueller", typeof(string), _Fuellzettel.Automat.Befueller);
+                cmd.AppendInParameter("AngelegtVon", typeof(string), AppCore.Mandant.Benutzer.Name);
+                cmd.AppendInParameter("Herkunft", typeof(string), _Fuellzettel.Herkunft);
+
+                using (var reader = cmd.ExecuteReader())
+                {
+                    if (reader.Read())
+                        _Fuellzettel.ID = reader.GetNullableInt32("ID");
+                }
+
+                cmd = AppCore.Mandant.CreateCommand();
+                cmd.CommandText = @"INSERT INTO netObjektTourenplanungFuellzettelArtikel (FuellzettelID, Reihenfolge, ArtikelnummerElement, IstBehaelter, Bezeichnung, AnwahlBehaelter, Einzelpreis, Kapazitaet)
+                    VALUES (@FuellzettelID, @Reihenfolge, @ArtikelnummerElement, @IstBehaelter, @Bezeichnung, @AnwahlBehaelter, @Einzelpreis, @Kapazitaet)";
+
+                int reihenfolge = 1;
+                foreach (var artikel in _Fuellzettel.Fuellartikel ?? new List<global::zenlera.Vending.Fuellzettel.Models.Fuellartikel>())
+                {
+                    cmd.ClearParameters();
+                    cmd.AppendInParameter("FuellzettelID", typeof(int), _Fuellzettel.ID);
+                    cmd.AppendInParameter("Reihenfolge", typeof(int), reihenfolge++);
+                    cmd.AppendInParameter("ArtikelnummerElement", typeof(string), artikel.Artikelnummer);
+                    cmd.AppendInParameter("IstBehaelter", typeof(bool), artikel.IstBehaelter.GetValueOrDefault(false));
+                    cmd.AppendInParameter("Bezeichnung", typeof(string), artikel.Bezeichnung);
+                    cmd.AppendInParameter("AnwahlBehaelter", typeof(string), artikel.AnwahlBehaelter);
+                    cmd.AppendInParameter("Einzelpreis", typeof(decimal), artikel.Einzelpreis);
+                    cmd.AppendInParameter("Kapazitaet", typeof(decimal), artikel.Kapazitaet);
+                    cmd.ExecuteNonQuery();
+                }
+
+                AppCore.Mandant.CommitTransaction();
+            }
+            catch
+            {
+                AppCore.Mandant.RollbackTransaction();
+                throw;
+            }
+
+            return _Fuellzettel.ID;
         }
     }
 }

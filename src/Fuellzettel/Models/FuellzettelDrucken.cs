@@ -11,9 +11,9 @@ namespace zenlera.Vending.Fuellzettel.Models
 {
     public class Drucker
     {
-        public static readonly Drucker Standarddrucker = new Drucker("<Standarddrucker>");
+        public static readonly Drucker Standarddrucker = new Drucker("<Standarddrucker>", false);
 
-        public static readonly Drucker AusDruckerkonfig = new Drucker("<Aus Druckerkonfiguration ermitteln>");
+        public static readonly Drucker AusDruckerkonfig = new Drucker("<Aus Druckerkonfiguration ermitteln>", false);
 
         public static List<Drucker> GetDruckerListe()
         {
@@ -27,10 +27,14 @@ namespace zenlera.Vending.Fuellzettel.Models
 
         public List<Schacht> Schaechte { get; private set; }
         public string Name { get; private set; }
-        public Drucker(string _Name)
+        public Drucker(string _Name) : this(_Name, true) { }
+
+        // Pseudo-Einträge sind keine Drucker: ihre Schächte werden nicht abgefragt
+        private Drucker(string _Name, bool _MitSchaechten)
         {
             this.Name = _Name;
             this.Schaechte = new List<Schacht>();
+            if (!_MitSchaechten) return;
 
             PrinterSettings ps = new PrinterSettings() { PrinterName = _Name };
             foreach(PaperSource ps2 in ps.PaperSources)
@@ -87,6 +91,8 @@ namespace zenlera.Vending.Fuellzettel.Models
             {
                 this.SetProperty(ref drucker, value);
                 this.schacht = null;
+                NotifyPropertyChanged(nameof(Schacht));
+                NotifyPropertyChanged(nameof(Schaechte));
             } 
         }
 

@@ -1,7 +1,6 @@
 using zenlera.Vending.Core;
 using zenlera.Vending.Fuellzettel.Views;
 using zenlera.Vending.Models;
-using zenlera.Vending.Views;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -147,7 +146,7 @@ namespace zenlera.Vending.Fuellzettel.ViewModels
             int tmpMaxMsgItems = 30;
             if (DruckFuellzettel.IsEnabled && DruckFuellzettel.Beleg == vmFuellzetteldruck.FuellzettelAusAutomat)
             {
-                List<string> tmpNone = AppCore.DBLayerFZ.CheckObjektFuellzettelReportGefuellt(SelectedMitarbeiter, TourList, DatumVon, DatumBis);
+                List<string> tmpNone = AppCore.DBLayerFZ.CheckObjektFuellzettelReportGefuellt(SelectedMitarbeiter, SelectedTouren, DatumVon, DatumBis);
                 if (tmpNone != null && tmpNone.Count() > 0)
                 {
                     if (MessageBox.Show("Bei folgenden Automaten ist kein Füllzettelbeleg eingestellt und werden nicht gedruckt:" + Environment.NewLine +
@@ -182,7 +181,7 @@ namespace zenlera.Vending.Fuellzettel.ViewModels
             DruckRuecknahmezettel.IsEnabled = AppCore.GetPreference(this, "RuecknahmezettelEnabled").ToBool().GetValueOrDefault(true);
             DruckKontrollzettel.IsEnabled = AppCore.GetPreference(this, "KontrollzettelEnabled").ToBool().GetValueOrDefault(true);
             DruckFuellzettel.IsEnabled = AppCore.GetPreference(this, "FuellzettelEnabled").ToBool().GetValueOrDefault(true);
-            DruckFuellzettel.Beleg = AppCore.GetPreference(this, "FuellzettelBeleg");
+            DruckFuellzettel.Beleg = AppCore.GetPreference(this, "FuellzettelBeleg", DruckFuellzettel.Beleg);
 
             DruckTagesuebersicht.Drucker = DruckerListe.FirstOrDefault(x => x.Name == AppCore.GetPreference(this, "TagesuebersicherDrucker")) ?? Models.Drucker.Standarddrucker;
             DruckDeckblatt.Drucker = DruckerListe.FirstOrDefault(x => x.Name == AppCore.GetPreference(this, "DeckblattDrucker")) ?? Models.Drucker.Standarddrucker;

@@ -62,6 +62,7 @@ namespace zenlera.Vending.Fuellzettel.ViewModels
                 if (selKunde.Where(x => x.Key == tmpItem.Key).Count() > 0)
                     tmpItem.IsSelected = true;
             }
+            NotifyPropertyChanged(nameof(KundeList));
         }
 
         public void SaveSelectedArtikelgruppe()
