@@ -289,12 +289,18 @@ namespace zenlera.Vending.DBLayers
             if ((rowset == null || rowset.Rows.Count == 0) && !_AddIfEmpty)
             {
                 if (!_Quiet)
-                    MessageBox.Show("Es konnten keine Datensätze gefunden werden.", $"zenlera.Vending.Fuellzettel.Report::FillDataSet ({_Name})", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    ShowKeineDatensaetze(_Name);
             }
 
             _DataSet.AddGenericRowSetAsTable(rowset, _Name, _SingleRow, _Anzahl);
 
             return _DataSet;
+        }
+
+        // eigene Methode, damit FillDataSet ohne WPF (Mono) übersetzt werden kann
+        private static void ShowKeineDatensaetze(string _Name)
+        {
+            MessageBox.Show("Es konnten keine Datensätze gefunden werden.", $"zenlera.Vending.Fuellzettel.Report::FillDataSet ({_Name})", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         public DataSet GetDataSetFuellzettel(int _FuellzettelID, bool _SingleRow = false)
