@@ -36,6 +36,9 @@ namespace Sagede.OfficeLine.Wawi.LagerEngine
         public List<SerienNummer> SerienNummernCollection { get; } = new List<SerienNummer>();
         /// <summary>The job the booking was saved with.</summary>
         public LagerJob Job { get; private set; }
+        /// <summary>The places the booking was saved with (source, target; null = none).</summary>
+        public Lagerplatz Von { get; private set; }
+        public Lagerplatz Nach { get; private set; }
 
         /// <summary>Books from <paramref name="von"/> to <paramref name="nach"/>; at least one place must be given.</summary>
         public bool Save(ref Lagerplatz von, ref Lagerplatz nach, LagerJob job, bool a, bool b, bool c, bool d, bool e)
@@ -44,6 +47,9 @@ namespace Sagede.OfficeLine.Wawi.LagerEngine
             if (von == null && nach == null) Errors.Add("Kein Lagerplatz angegeben.");
             if (Errors.Count > 0) return false;
             Job = job;
+            if (job != null && job.Job == 0) job.Job = mandant.Database.NextHandle();
+            Von = von;
+            Nach = nach;
             BuchungsHandle = mandant.Database.NextHandle();
             mandant.Database.SavedBuchungen.Add(this);
             return true;
@@ -59,6 +65,7 @@ namespace Sagede.OfficeLine.Wawi.LagerEngine
     public class Lagerplatz
     {
         public Lagerplatz(Mandant m, DateTime date) { }
+        public int PlatzID { get; set; }
     }
 
     public class LagerJob
@@ -66,6 +73,8 @@ namespace Sagede.OfficeLine.Wawi.LagerEngine
         public LagerJob(Mandant m, DateTime date, short jahr) { }
         public string Benutzer { get; set; }
         public string Standardtext { get; set; }
+        /// <summary>The job's number, given when the first booking is saved with it.</summary>
+        public int Job { get; internal set; }
     }
 
     /// <summary>DCM context after a stock booking was saved (LagerplatzbuchungSpeichernEnde).</summary>

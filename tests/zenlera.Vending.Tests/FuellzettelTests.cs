@@ -181,33 +181,42 @@ namespace zenlera.Vending.Tests
             Assert.Empty(Cmds("UPDATE netObjektTourenplanungTagesTouren SET FuellzettelID"));
         }
 
-        private void ErfassungZeile(int _ErfassungID, int? _PlatzIDZugang, decimal _Menge, decimal? _MengeRueck)
+        private static Dictionary<string, object> ErfassungZeile(int _ErfassungID, int? _PlatzIDEntnahme, int? _PlatzIDZugang, decimal _Menge, decimal? _MengeRueck)
         {
-            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe JOIN netObjektTourenplanungFuellzettelErfassungAnwahl", new Dictionary<string, object>
+            return new Dictionary<string, object>
             {
-                ["FuellzettelID"] = 11, ["ErfassungID"] = _ErfassungID, ["Datum"] = Tag, ["Tour"] = "T1", ["Objektnummer"] = "A" + _ErfassungID, ["PlatzIDEntnahme"] = 5, ["PlatzIDZugang"] = _PlatzIDZugang,
-                ["IstKundenlager"] = (short)0, ["Reihenfolge"] = 1, ["Artikelnummer"] = "COLA", ["PlatzID"] = 1, ["UmrechnungsFaktorLME"] = 1m, ["USER_Pfandartikel"] = (short)0,
+                ["FuellzettelID"] = 11, ["ErfassungID"] = _ErfassungID, ["Datum"] = Tag, ["Tour"] = "T1", ["Objektnummer"] = "A" + _ErfassungID, ["PlatzIDEntnahme"] = _PlatzIDEntnahme, ["PlatzIDZugang"] = _PlatzIDZugang,
+                ["IstKundenlager"] = (short)0, ["Reihenfolge"] = 1, ["Artikelnummer"] = "COLA", ["PlatzID"] = null, ["UmrechnungsFaktorLME"] = 1m, ["USER_Pfandartikel"] = (short)0,
                 ["Bezeichnung1"] = null, ["Basismengeneinheit"] = null, ["Lagermengeneinheit"] = null, ["Verkaufsmengeneinheit"] = null, ["DezimalstellenBasis"] = null, ["DezimalstellenLager"] = null,
                 ["DezimalstellenVK"] = null, ["UmrechnungsfaktorVK"] = null, ["LagerJobID"] = null, ["AnwahlBehaelter"] = null, ["IstBehaelter"] = null, ["Einzelpreis"] = null, ["Kapazitaet"] = null,
                 ["Umrechnungsfaktor"] = 6m, ["Mengeneinheit"] = "Karton", ["NKS"] = (short)0, ["Mengenart"] = (short)0, ["Menge"] = _Menge, ["MengeRueck"] = _MengeRueck,
-            });
+            };
         }
 
         [Fact]
-        public void Lagerbuchung_BuchtOffeneErfassungenUndSchreibtDenLagerJob()
+        public void Lagerbuchung_BuchtOffeneErfassungenUndProtokolliertFehler()
         {
-            ErfassungZeile(1, 9, 2m, 1m);
+            db.AddRows("Eigenschaft=@Eigenschaft", new { Wert = "3" });
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe JOIN netObjektTourenplanungFuellzettelErfassungAnwahl", ErfassungZeile(1, null, null, 1m, null), ErfassungZeile(2, 5, 9, 2m, 1m));
             int vorher = db.SavedBuchungen.Count;
 
-            Assert.True(new FuellzettelLagerbuchung().DoLagerbuchungen(4711));
+            Assert.False(new FuellzettelLagerbuchung().DoLagerbuchungen(4711));
 
             Assert.Equal(4711, Cmds("DELETE FROM tKHKProtokoll").Single().Parameters["ProtokollTyp"]);
+            // Erfassung 1 hat weder Entnahme- noch Zugangsplatz: Fehler im Protokoll, Erfassung 2 wird trotzdem gebucht
+            var protokoll = Cmds("INSERT INTO tKHKProtokoll").Single();
+            Assert.Equal("A1", protokoll.Parameters["Text1"]);
+            Assert.Equal("1", protokoll.Parameters["Text2"]);
+            Assert.Equal("Kein Lagerplatz angegeben.", protokoll.Parameters["Text8"]);
             var buchungen = db.SavedBuchungen.Skip(vorher).ToList();
-            Assert.Equal(2, buchungen.Count);
             Assert.Equal(new[] { 12m, 6m }, buchungen.Select(b => b.MengeBasis));
+            Assert.Equal(new[] { 5, 9 }, buchungen.Select(b => b.Von.PlatzID));
+            Assert.Equal(new[] { 9, 3 }, buchungen.Select(b => b.Nach.PlatzID));
             Assert.All(buchungen, b => Assert.Equal("COLA", b.Artikelnummer));
-            Assert.Equal(1, Cmds("SET LagerJobID=@LagerJobID").Single().Parameters["ErfassungID"]);
-            Assert.Empty(Cmds("INSERT INTO tKHKProtokoll"));
+            Assert.Same(buchungen[0].Job, buchungen[1].Job);
+            var lagerJob = Cmds("SET LagerJobID=@LagerJobID").Single();
+            Assert.Equal(2, lagerJob.Parameters["ErfassungID"]);
+            Assert.Equal(buchungen[0].Job.Job, lagerJob.Parameters["LagerJobID"]);
         }
 
         [Fact]
