@@ -83,7 +83,7 @@ namespace zenlera.Vending.DBLayers
                 FROM netSMObjekte o
                 	JOIN KHKKontokorrent k ON k.kto=o.Kto AND k.Mandant=o.Mandant
                 	JOIN KHKAdressen a ON a.Adresse=ISNULL(o.Adresse, k.Adresse) AND a.Mandant=o.Mandant
-                	LEFT JOIN KHKArtikel art ON art.Artikelnummer=o.Artikelnummer AND a.Mandant=o.Mandant
+                	LEFT JOIN KHKArtikel art ON art.Artikelnummer=o.Artikelnummer AND art.Mandant=o.Mandant
                 WHERE o.Mandant=@Mandant
                     " + (_vmAutomatensuche.ZeigeNurAktiveObjekte ? " AND o.Aktiv=-1" : "") + @"
                     " + (_vmAutomatensuche.ZeigeNurAktiveKunden ? " AND k.Aktiv=-1" : "") + @"
@@ -589,7 +589,7 @@ namespace zenlera.Vending.DBLayers
             {
                 reader.Command.CommandText = @"SELECT fb.Objektnummer, a.Artikelnummer, a.Bezeichnung1, a.Bezeichnung2, a.Matchcode, a.Basismengeneinheit, a.DezimalstellenBasis,
 		                                        a.Verkaufsmengeneinheit, a.DezimalstellenVK, a.UmrechnungsfaktorVK, fb.Basis, fb.Behaelter, fb.Kapazitaet, fb.VorschlagMenge,
-		                                        fb.BehaelterTyp, 0 AS HatRezeptur FROM netSMObjekteFuellartikelBehaelter fb WITH (ReadUncommitted)
+		                                        fb.BehaelterTyp, 0 AS HatRezeptur, NULL AS Preis1, NULL AS Preis2 FROM netSMObjekteFuellartikelBehaelter fb WITH (ReadUncommitted)
 		                                        INNER JOIN KHKArtikel a ON a.Artikelnummer = fb.Element AND a.Mandant = fb.Mandant WHERE fb.Objektnummer=@Objektnummer AND fb.Mandant=@Mandant ORDER BY a.Artikelnummer";
                 reader.Command.AppendInParameter("Objektnummer", typeof(string), _Automat.Objektnummer);
                 reader.Command.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
@@ -873,6 +873,181 @@ namespace zenlera.Vending.DBLayers
             return null;
         }
         #endregion
+
+        #endregion
+
+        #region ... Tools / Rhythmusoptimierung ...
+
+        /// <summary>Holt Objektnummer, Artikelnummer und Preisliste der Füllartikel aller Automaten eines Kunden oder eines Automaten</summary>
+        public List<Tuple<string, string, int?>> GetFuellartikelPreisbasis(string _Kto, string _Objektnummer)
+        {
+            List<Tuple<string, string, int?>> retval = new List<Tuple<string, string, int?>>();
+
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = @"SELECT f.Objektnummer, f.Artikelnummer, o.PreislisteID
+                                FROM netSMObjekteFuellartikel f
+                                    JOIN netSMObjekte o ON o.Objektnummer=f.Objektnummer AND o.Mandant=f.Mandant
+                                WHERE f.Mandant=@Mandant" + (string.IsNullOrWhiteSpace(_Objektnummer) ? " AND o.Kto=@Kto" : " AND o.Objektnummer=@Objektnummer");
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            if (string.IsNullOrWhiteSpace(_Objektnummer))
+                cmd.AppendInParameter("Kto", typeof(string), _Kto);
+            else
+                cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            using (IGenericReader reader = cmd.ExecuteReader())
+            {
+                while (reader.Read())
+                    retval.Add(Tuple.Create(reader.GetString("Objektnummer"), reader.GetString("Artikelnummer"), reader.GetNullableInt32("PreislisteID")));
+            }
+
+            return retval;
+        }
+
+        /// <summary>Setzt Preis 1 eines Füllartikels und markiert den Automaten als geändert</summary>
+        public void SetFuellartikelPreis1(string _Objektnummer, string _Artikelnummer, decimal _Preis1)
+        {
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = "UPDATE netSMObjekteFuellartikel SET Preis1=@Preis1 WHERE Objektnummer=@Objektnummer AND Artikelnummer=@Artikelnummer AND Mandant=@Mandant";
+            cmd.AppendInParameter("Preis1", typeof(decimal), _Preis1);
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("Artikelnummer", typeof(string), _Artikelnummer);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.ExecuteNonQuery();
+
+            cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = "UPDATE netSMObjekte SET FuellartikelDirty=1 WHERE Objektnummer=@Objektnummer AND Mandant=@Mandant";
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>Summe der laut Füllzettel gefüllten Basismenge eines Artikels in einem Automaten im Zeitraum [_Von, _Bis)</summary>
+        public decimal? GetArtikelVerbrauch(string _Objektnummer, string _Artikelnummer, DateTime _Von, DateTime _Bis)
+        {
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = @"SELECT SUM(fea.MengeBasis) AS Verbrauch
+                                FROM netObjektTourenplanungFuellzettelErfassungAnwahl fea
+                                    JOIN netObjektTourenplanungFuellzettel f ON f.FuellzettelID=fea.FuellzettelID
+                                WHERE f.Objektnummer=@Objektnummer AND f.Mandant=@Mandant AND fea.ArtikelnummerElement=@Artikelnummer AND fea.Datum >= @Von AND fea.Datum < @Bis";
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.AppendInParameter("Artikelnummer", typeof(string), _Artikelnummer);
+            cmd.AppendInParameter("Von", typeof(DateTime), _Von);
+            cmd.AppendInParameter("Bis", typeof(DateTime), _Bis);
+            using (IGenericReader reader = cmd.ExecuteReader(GenericReaderBehaviour.SingleRow))
+            {
+                if (reader.Read())
+                    return reader.GetNullableDecimal("Verbrauch");
+            }
+
+            return null;
+        }
+
+        /// <summary>Erhöht die Zählerversion eines Automatenzählers; false, wenn der Automat den Zähler nicht hat</summary>
+        public bool ZaehlerVersionErhoehen(string _Objektnummer, int _ZaehlerID)
+        {
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = "SELECT COUNT(*) AS Anzahl FROM netSMObjekteZaehler WHERE Objektnummer=@Objektnummer AND ZaehlerID=@ZaehlerID AND Mandant=@Mandant";
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("ZaehlerID", typeof(int), _ZaehlerID);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            using (IGenericReader reader = cmd.ExecuteReader(GenericReaderBehaviour.SingleRow))
+            {
+                if (!reader.Read() || reader.GetInt32("Anzahl") == 0)
+                    return false;
+            }
+
+            cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = "UPDATE netSMObjekteZaehler SET ZaehlerVersion=ZaehlerVersion+1 WHERE Objektnummer=@Objektnummer AND ZaehlerID=@ZaehlerID AND Mandant=@Mandant";
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("ZaehlerID", typeof(int), _ZaehlerID);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.ExecuteNonQuery();
+            return true;
+        }
+
+        /// <summary>Legt einen Automaten an; mit Vorlage werden Stammdaten, Füllartikel und Anwahlen des Vorlageautomaten übernommen</summary>
+        public void AutomatAnlegen(string _Objektnummer, string _Seriennummer, string _Artikelnummer, string _VorlageObjektnummer, bool _VorlageKundeKopieren)
+        {
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            if (string.IsNullOrWhiteSpace(_VorlageObjektnummer))
+                cmd.CommandText = @"INSERT INTO netSMObjekte (Mandant, Objektnummer, Objektkennung, Artikelnummer, Seriennummer, Aktiv)
+                                    VALUES (@Mandant, @Objektnummer, @Objektnummer, @Artikelnummer, @Seriennummer, -1)";
+            else
+                cmd.CommandText = @"INSERT INTO netSMObjekte (Mandant, Objektnummer, Objektkennung, Artikelnummer, Seriennummer, Aktiv, Bezeichnung, Objektgruppe, FuellrhythmusAlleWochen, FuellrhythmusJeTage,
+                                        Verkaufstage, Befueller, ErfassungFuellartikel, FuellartikelSortierung, TelemetrieTyp" + (_VorlageKundeKopieren ? ", Kto, Adresse" : "") + @")
+                                    SELECT @Mandant, @Objektnummer, @Objektnummer, @Artikelnummer, @Seriennummer, -1, v.Bezeichnung, v.Objektgruppe, v.FuellrhythmusAlleWochen, v.FuellrhythmusJeTage,
+                                        v.Verkaufstage, v.Befueller, v.ErfassungFuellartikel, v.FuellartikelSortierung, v.TelemetrieTyp" + (_VorlageKundeKopieren ? ", v.Kto, v.Adresse" : "") + @"
+                                    FROM netSMObjekte v WHERE v.Objektnummer=@VorlageObjektnummer AND v.Mandant=@Mandant";
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("Artikelnummer", typeof(string), _Artikelnummer);
+            cmd.AppendInParameter("Seriennummer", typeof(string), _Seriennummer);
+            cmd.AppendInParameter("VorlageObjektnummer", typeof(string), _VorlageObjektnummer);
+            cmd.ExecuteNonQuery();
+
+            if (string.IsNullOrWhiteSpace(_VorlageObjektnummer)) return;
+
+            cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = @"INSERT INTO netSMObjekteFuellartikel (Objektnummer, Artikelnummer, Mandant, Basis, VorschlagMenge, Preis1, Preis2, Rueckverguetung1, Rueckverguetung2,
+                                    Zuschuss1, Zuschuss2, ProvisionProzent, ProvisionEuro, Pfandbetrag1, Pfandbetrag2)
+                                SELECT @Objektnummer, Artikelnummer, Mandant, Basis, VorschlagMenge, Preis1, Preis2, Rueckverguetung1, Rueckverguetung2,
+                                    Zuschuss1, Zuschuss2, ProvisionProzent, ProvisionEuro, Pfandbetrag1, Pfandbetrag2
+                                FROM netSMObjekteFuellartikel WHERE Objektnummer=@VorlageObjektnummer AND Mandant=@Mandant";
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("VorlageObjektnummer", typeof(string), _VorlageObjektnummer);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.ExecuteNonQuery();
+
+            cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = @"INSERT INTO netSMObjekteFuellartikelAnwahl (Objektnummer, Artikelnummer, Mandant, Anwahl, Bemerkung, BehaelterTyp, Kapazitaet, ReferenzTelemetrie)
+                                SELECT @Objektnummer, Artikelnummer, Mandant, Anwahl, Bemerkung, BehaelterTyp, Kapazitaet, ReferenzTelemetrie
+                                FROM netSMObjekteFuellartikelAnwahl WHERE Objektnummer=@VorlageObjektnummer AND Mandant=@Mandant";
+            cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
+            cmd.AppendInParameter("VorlageObjektnummer", typeof(string), _VorlageObjektnummer);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>Holt die Objektnummern der aktiven Automaten in den angegebenen Bereichen (leere Grenzen filtern nicht)</summary>
+        public List<string> GetObjektnummernRhythmusoptimierung(string _ObjektVon, string _ObjektBis, string _Objektgruppe, string _KundeVon, string _KundeBis, string _TourVon, string _TourBis, string _MitarbeiterVon, string _MitarbeiterBis, string _ArtikelVon, string _ArtikelBis)
+        {
+            List<string> retval = new List<string>();
+
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            string sql = "SELECT o.Objektnummer FROM netSMObjekte o WHERE o.Mandant=@Mandant AND o.Aktiv=-1";
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            Action<string, string, string> filter = (_Wert, _Name, _Bedingung) =>
+            {
+                if (string.IsNullOrWhiteSpace(_Wert)) return;
+                sql += " AND " + _Bedingung;
+                cmd.AppendInParameter(_Name, typeof(string), _Wert);
+            };
+            filter(_ObjektVon, "ObjektVon", "o.Objektnummer >= @ObjektVon");
+            filter(_ObjektBis, "ObjektBis", "o.Objektnummer <= @ObjektBis");
+            filter(_Objektgruppe, "Objektgruppe", "o.Objektgruppe=@Objektgruppe");
+            filter(_KundeVon, "KundeVon", "o.Kto >= @KundeVon");
+            filter(_KundeBis, "KundeBis", "o.Kto <= @KundeBis");
+            if (!string.IsNullOrWhiteSpace(_TourVon) || !string.IsNullOrWhiteSpace(_TourBis))
+            {
+                sql += " AND EXISTS (SELECT 1 FROM netObjektTourenplanungPositionen pos WHERE pos.Objektnummer=o.Objektnummer AND pos.Mandant=o.Mandant";
+                filter(_TourVon, "TourVon", "pos.Tour >= @TourVon");
+                filter(_TourBis, "TourBis", "pos.Tour <= @TourBis");
+                sql += ")";
+            }
+            filter(_MitarbeiterVon, "MitarbeiterVon", "o.Befueller >= @MitarbeiterVon");
+            filter(_MitarbeiterBis, "MitarbeiterBis", "o.Befueller <= @MitarbeiterBis");
+            filter(_ArtikelVon, "ArtikelVon", "o.Artikelnummer >= @ArtikelVon");
+            filter(_ArtikelBis, "ArtikelBis", "o.Artikelnummer <= @ArtikelBis");
+            cmd.CommandText = sql + " ORDER BY o.Objektkennung";
+
+            using (IGenericReader reader = cmd.ExecuteReader())
+            {
+                while (reader.Read())
+                    retval.Add(reader.GetString("Objektnummer"));
+            }
+
+            return retval;
+        }
 
         #endregion
     }

@@ -16,6 +16,7 @@ namespace zenlera.Vending.Automatenstamm.Models
     }
     [ClassInterface(ClassInterfaceType.None)]
     [ComVisible(true)]
+    [JsonObject(MemberSerialization.OptIn)]
     public class AutomatSeriennummern : List<AutomatSeriennummer>, zenlera.Vending.Automatenstamm.Interfaces.IAutomatSeriennummern {
 
         [JsonProperty("vo")]
@@ -28,6 +29,9 @@ namespace zenlera.Vending.Automatenstamm.Models
         public new void Add(AutomatSeriennummer item) { base.Add(item); }
         public new void Clear() { base.Clear(); }
         public new void Remove(AutomatSeriennummer item) { base.Remove(item); }
+
+        [JsonProperty("items", ObjectCreationHandling = ObjectCreationHandling.Replace)]
+        private List<AutomatSeriennummer> Items { get { return new List<AutomatSeriennummer>(this); } set { base.Clear(); if (value != null) base.AddRange(value); } }
 
         public string ToJSON()
         {

@@ -102,8 +102,8 @@ namespace zenlera.Vending.Automatenstamm.Models
             this.HatRezeptur = _Reader.GetBoolean("HatRezeptur");
             this.VorschlagMengeAlt = _Reader.GetDecimal("VorschlagMenge");
             this.VorschlagMengeNeu = this.VorschlagMengeAlt;
-            this.Preis1 = _Reader.GetDecimal("Preis1");
-            this.Preis2 = _Reader.GetDecimal("Preis2");
+            this.Preis1 = _Reader.GetNullableDecimal("Preis1");
+            this.Preis2 = _Reader.GetNullableDecimal("Preis2");
             this.Anwahl = AppCore.DBLayerAT.GetFuellartikelAnwahl(this.Objektnummer, this.Artikelnummer);
             Tools tools = new Tools();
             this.VerbrauchProMonat = tools.GetAutomatArtikelVerbrauch(this.Objektnummer, this.Artikelnummer, ArtikelVerbrauchZeitraum.DurchschnittProMonat).GetValueOrDefault(0);

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using zenlera.Vending.Core;
 
 namespace zenlera.Vending.Automatenstamm.ViewModels
 {
@@ -81,7 +82,8 @@ namespace zenlera.Vending.Automatenstamm.ViewModels
             get => preis1;
             set
             {
-                this.SetProperty(ref preis1, value, nameof(Preis1));
+                if (this.SetProperty(ref preis1, value, nameof(Preis1)) && parent != null)
+                    refreshPreise();
             }
         }
 
@@ -154,7 +156,7 @@ namespace zenlera.Vending.Automatenstamm.ViewModels
 
         private void setArtikel(IGenericReader _Reader)
         {
-            this.SetProperty(ref artikelnummer, _Reader.GetString("Artikelnummer"), nameof(setArtikel));
+            this.SetProperty(ref artikelnummer, _Reader.GetString("Artikelnummer"), nameof(Artikelnummer));
             Matchcode = _Reader.GetString("Matchcode");
 
             // Behälter aus Artikelstamm setzen

@@ -13,6 +13,7 @@ namespace zenlera.Vending.Automatenstamm.ViewModels
         public vmZaehlerstaendeBearbeiten(string _Objektnummer)
         {
             this.Objektnummer = _Objektnummer;
+            Zaehlerstaende = new ObservableCollection<vmZaehlerstand>(AppCore.DBLayerAT.GetZaehlerstaende(_Objektnummer));
         }
 
         public void Save()

@@ -115,7 +115,7 @@ namespace zenlera.Vending.Automatenstamm.ViewModels
                 if (Zaehlerstand == null)
                     return null;
 
-                return Differenz - AnzahlTest;
+                return Differenz - (AnzahlTest ?? 0);
             }
         }
         public string SummeString

@@ -3,7 +3,7 @@ using zenlera.Vending.Datensatzsuche.Models;
 
 namespace zenlera.Vending.Datensatzsuche.ViewModels
 {
-    public class vmArtikelsuche
+    public class vmArtikelsuche : zenlera.Vending.Core.vmBase
     {
         public enum FilterArten
         {
@@ -14,8 +14,10 @@ namespace zenlera.Vending.Datensatzsuche.ViewModels
             Artikelgruppe
         }
 
-        public string FilterText { get; set; } = null;
-        public FilterArten FilterArt { get; set; } = FilterArten.Alles;
+        private string filterText = null;
+        public string FilterText { get => filterText; set => SetProperty(ref filterText, value, nameof(FilterText)); }
+        private FilterArten filterArt = FilterArten.Alles;
+        public FilterArten FilterArt { get => filterArt; set => SetProperty(ref filterArt, value, nameof(FilterArt)); }
         public Artikel SelectedArtikel { get; set; } = null;
         public string CustomWhereClause { get; set; }
         public bool NurAktiveArtikel { get; set; } = true;

@@ -3,7 +3,7 @@ using zenlera.Vending.Datensatzsuche.Models;
 
 namespace zenlera.Vending.Datensatzsuche.ViewModels
 {
-    public class vmAutomatensuche
+    public class vmAutomatensuche : zenlera.Vending.Core.vmBase
     {
         public enum FilterArten
         {
@@ -16,8 +16,10 @@ namespace zenlera.Vending.Datensatzsuche.ViewModels
             Automatennummer
         }
 
-        public string FilterText { get; set; }
-        public FilterArten FilterArt { get; set; } = FilterArten.Automatenkennung;
+        private string filterText = null;
+        public string FilterText { get => filterText; set => SetProperty(ref filterText, value, nameof(FilterText)); }
+        private FilterArten filterArt = FilterArten.Automatenkennung;
+        public FilterArten FilterArt { get => filterArt; set => SetProperty(ref filterArt, value, nameof(FilterArt)); }
         public string Kundennummer { get; set; }
         public string WhereClause { get; set; }
         public bool Max500 { get; set; } = true;

@@ -3,7 +3,7 @@ using zenlera.Vending.Datensatzsuche.Models;
 
 namespace zenlera.Vending.Datensatzsuche.ViewModels
 {
-    public class vmKundensuche
+    public class vmKundensuche : zenlera.Vending.Core.vmBase
     {
         public enum FilterArten
         {
@@ -11,8 +11,10 @@ namespace zenlera.Vending.Datensatzsuche.ViewModels
             Matchcode,
         }
 
-        public string FilterText { get; set; }
-        public FilterArten FilterArt { get; set; } = FilterArten.Kundennummer;
+        private string filterText = null;
+        public string FilterText { get => filterText; set => SetProperty(ref filterText, value, nameof(FilterText)); }
+        private FilterArten filterArt = FilterArten.Kundennummer;
+        public FilterArten FilterArt { get => filterArt; set => SetProperty(ref filterArt, value, nameof(FilterArt)); }
         public string WhereClause { get; set; }
         public bool Max500 { get; set; } = true;
         public bool ZeigeNurAktiveKunden { get; set; } = true;
