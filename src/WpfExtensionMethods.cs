@@ -12,5 +12,11 @@ namespace zenlera.Vending
         {
             ExMessageBox.Show(_Exception, _Caption);
         }
+
+        public static void FocusAndSelect(this System.Windows.Controls.TextBox _TextBox)
+        {
+            _TextBox.Focus();
+            _TextBox.SelectAll();
+        }
     }
 }
