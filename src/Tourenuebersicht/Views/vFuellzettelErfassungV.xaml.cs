@@ -185,7 +185,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
                 return;
             }
 
-            OLStart _olStart = new OLStart();
+            Automatenstamm.OLStart _olStart = new Automatenstamm.OLStart();
             _olStart.ShowZaehlerstandserfassung(AppCore.DBLayer.Mandant, VmFuellzettelErfassungV.ToureintragFuellzettelErfassung.Objektnummer);
             
         }
