@@ -87,10 +87,18 @@ namespace zenlera.Vending.Example
                         var method = type.GetMethods().First(m => m.Name == (string)input["method"]
                             && m.GetParameters().Count(p => !IsMandant(p.ParameterType)) == argsIn.Count);
                         int next = 0;
-                        var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : argsIn[next++].ToObject(p.ParameterType)).ToArray();
+                        var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Arg(p.ParameterType, argsIn[next++], mandant)).ToArray();
                         object instance = method.IsStatic ? null : Activator.CreateInstance(type);
                         object returned = method.Invoke(instance, values);
                         Console.WriteLine("Returned: " + (returned is string s ? s : JsonConvert.SerializeObject(returned)));
+                        // "then": further calls on the same instance, e.g. Save after Create_OL, or property getters (get_Betreff)
+                        foreach (JObject call in (input["then"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
+                        {
+                            var callArgs = (call["args"] as JArray)?.ToList() ?? new List<JToken>();
+                            var m = type.GetMethods().First(x => x.Name == (string)call["method"] && x.GetParameters().Length == callArgs.Count);
+                            object r = m.Invoke(instance, m.GetParameters().Select((p, i) => Arg(p.ParameterType, callArgs[i], mandant)).ToArray());
+                            Console.WriteLine($"{call["method"]}: " + (r is string rs ? rs : JsonConvert.SerializeObject(r)));
+                        }
                         break;
                     }
                 default:
@@ -106,6 +114,12 @@ namespace zenlera.Vending.Example
         }
 
         private static string Show(object value) => value is string || value == null ? (string)value ?? "NULL" : JsonConvert.SerializeObject(value);
+
+        // An argument: a JSON object for a host type (e.g. the COM document AbfBeleg) becomes the stand-in object built from it.
+        private static object Arg(Type t, JToken value, Mandant mandant) =>
+            value is JObject jo && !t.IsValueType && t != typeof(string)
+                ? Build(t.IsInterface ? t.Assembly.GetTypes().First(x => t.IsAssignableFrom(x) && x.IsClass) : t, jo, mandant)
+                : value.ToObject(t);
 
         private static bool IsMandant(Type t) => t == typeof(Mandant) || t == typeof(Sagede.OfficeLine.Interop90.Mandant);
 
