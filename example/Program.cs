@@ -118,8 +118,15 @@ namespace zenlera.Vending.Example
         // An argument: a JSON object for a host type (e.g. the COM document AbfBeleg) becomes the stand-in object built from it.
         private static object Arg(Type t, JToken value, Mandant mandant) =>
             value is JObject jo && !t.IsValueType && t != typeof(string)
-                ? Build(t.IsInterface ? t.Assembly.GetTypes().First(x => t.IsAssignableFrom(x) && x.IsClass) : t, jo, mandant)
+                ? Build(t.IsInterface ? LoadableTypes(t.Assembly).First(x => x.Namespace?.StartsWith("Sagede") == true && x.IsClass && t.IsAssignableFrom(x)) : t, jo, mandant)
                 : value.ToObject(t);
+
+        // The stand-in assembly also holds WPF types, which Mono cannot load (hence also the host namespace filter above).
+        private static IEnumerable<Type> LoadableTypes(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); }
+        }
 
         private static bool IsMandant(Type t) => t == typeof(Mandant) || t == typeof(Sagede.OfficeLine.Interop90.Mandant);
 
