@@ -39,6 +39,7 @@ namespace zenlera.Vending.Example
                 db.AddRows(fragment.Name, fragment.Value.Select(r => (object)r.ToObject<Dictionary<string, object>>()).ToArray());
             var mandant = new Mandant((short)(input.Value<int?>("mandant") ?? 1), db);
             zenlera.Vending.Core.AppCore.Mandant = mandant;
+            if (input["vensoft"] is JObject vensoft) StartVensoft(vensoft);
 
             Type type = FindType((string)input["class"]);
             switch ((string)input["entry"])
@@ -126,6 +127,15 @@ namespace zenlera.Vending.Example
         {
             try { return a.GetTypes(); }
             catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); }
+        }
+
+        // The Vensoft service the entry talks to: its stand-in server on 127.0.0.1 at the port of the input
+        // (the setting zenlera.Vending.Schnittstelle.Vensoft/BaseAddress in the rows points there); stops with the program.
+        private static void StartVensoft(JObject v)
+        {
+            var server = new StandIns.Vensoft.VensoftStandIn((string)v["user"], (string)v["password"]);
+            foreach (var t in (v["machineTypes"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>()) server.MachineTypes[t.Name] = (long)t.Value;
+            server.Start((int)v["port"]);
         }
 
         private static bool IsMandant(Type t) => t == typeof(Mandant) || t == typeof(Sagede.OfficeLine.Interop90.Mandant);

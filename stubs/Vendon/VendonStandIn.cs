@@ -5,7 +5,7 @@ using System;
 using System.IO;
 using Newtonsoft.Json.Linq;
 
-namespace Stubs.Services
+namespace StandIns.Vendon
 {
     public class VendonStandIn : HttpStandIn
     {

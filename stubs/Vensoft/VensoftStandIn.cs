@@ -7,7 +7,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace Stubs.Services
+namespace StandIns.Vensoft
 {
     public class VensoftStandIn : HttpStandIn
     {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Engine;
-using Stubs.Services;
+using StandIns.Vendon;
 using zenlera.Vending.Vendon;
 using zenlera.Vending.Vendon.API;
 using Xunit;

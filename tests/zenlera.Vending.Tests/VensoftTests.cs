@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Engine;
-using Stubs.Services;
+using StandIns.Vensoft;
 using zenlera.Vending.Vensoft.API;
 using Xunit;
 

@@ -9,7 +9,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
-namespace Stubs.Services
+namespace StandIns
 {
     public class StandInRequest
     {
