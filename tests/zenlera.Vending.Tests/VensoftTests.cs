@@ -106,19 +106,29 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
-        public void UnknownMachineTypeAndDuplicateAnwahlStopTheMachine()
+        public void SavedMachineOfUnknownTypeGivesTheDcmListAnError()
         {
             using (var server = new VensoftStandIn("vs", "pw"))
             {
                 var (db, m) = Datenbank(server.Start(), null, "1", "2");
-                var automat = Core.AppCore.DBLayerAT.GetAutomat("1000", _MitFuellartikel: true);
-                var wrapper = new Schnittstellen.Functions.VensoftWrapper();
-                Assert.Contains("AUT-1", Assert.Throws<VensoftException>(() => wrapper.CreateUpdateMachine(automat)).Message);
+                var context = new DcmContextEngine(m, "AutomatAfterSave");
+                context.ParameterBag.StringValues["Objektnummer"] = "1000";
+                Assert.False(new DCMListener().Entry(context));
+                Assert.StartsWith("Der Artikel \"AUT-1\" des Automaten \"K-1\"", context.ParameterBag.StringValues["Error"]);
+            }
+        }
 
+        [Fact]
+        public void DuplicateAnwahlStopsTheMachine()
+        {
+            using (var server = new VensoftStandIn("vs", "pw"))
+            {
+                var (db, m) = Datenbank(server.Start(), null, "1", "2");
+                var wrapper = new Schnittstellen.Functions.VensoftWrapper();
                 server.MachineTypes["AUT-1"] = 555;
                 db.AddRows("FROM netSMObjekteFuellartikelAnwahl", new { Anwahl = "11", BehaelterTyp = 0, Kapazitaet = 10m, ReferenzTelemetrie = "11", Bemerkung = "" },
                     new { Anwahl = "11", BehaelterTyp = 0, Kapazitaet = 10m, ReferenzTelemetrie = "11", Bemerkung = "" });
-                automat = Core.AppCore.DBLayerAT.GetAutomat("1000", _MitFuellartikel: true);
+                var automat = Core.AppCore.DBLayerAT.GetAutomat("1000", _MitFuellartikel: true);
                 Assert.Equal("Anwahl \"11\" ist bereits in dem Füllartikel \"A1\" (COLA) vorhanden.", Assert.Throws<Exception>(() => wrapper.CreateUpdateMachine(automat)).Message);
             }
         }
