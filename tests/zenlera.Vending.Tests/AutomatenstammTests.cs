@@ -105,6 +105,12 @@ namespace zenlera.Vending.Tests
             Assert.Equal(7, update.Parameters["ZaehlerID"]);
         }
 
+        private class DcmAufrufe : Sagede.OfficeLine.Shared.Customizing.IDcmCallback
+        {
+            public readonly System.Collections.Generic.List<Sagede.OfficeLine.Shared.Customizing.IDcmContext> Kontexte = new System.Collections.Generic.List<Sagede.OfficeLine.Shared.Customizing.IDcmContext>();
+            public bool Entry(Sagede.OfficeLine.Shared.Customizing.IDcmContext _Context) { Kontexte.Add(_Context); return true; }
+        }
+
         private static BelegPosition Position(Mandant _Mandant)
         {
             var pos = new BelegPosition(new Beleg(_Mandant));
@@ -120,6 +126,8 @@ namespace zenlera.Vending.Tests
             serien.Add(new AutomatSeriennummer { Objektnummer = "A11", Seriennummer = " " });
             // wie im DCM: aus dem JSON des Benutzerfelds
             var gelesen = JsonConvert.DeserializeObject<AutomatSeriennummern>(serien.ToJSON());
+            var dcm = new DcmAufrufe();
+            mandant.DcmCallbacks.Add(dcm);
 
             Assert.True(new Tools().AutomatenAnlegen(gelesen, Position(mandant)));
 
@@ -131,6 +139,9 @@ namespace zenlera.Vending.Tests
             Assert.Equal("A1", insert.Parameters["VorlageObjektnummer"]);
             Assert.Equal("A1", Cmd("INSERT INTO netSMObjekteFuellartikel (").Parameters["VorlageObjektnummer"]);
             Assert.Equal("A10", Cmd("INSERT INTO netSMObjekteFuellartikelAnwahl").Parameters["Objektnummer"]);
+            var kontext = Assert.IsType<zenlera.Vending.RealTimeData.DcmContext.Automatenstamm.DcmContextAutomatBelegAfterSave>(Assert.Single(dcm.Kontexte));
+            Assert.Equal("AutomatBelegAfterSave", kontext.Listname);
+            Assert.Equal("S10", kontext.Seriennummer);
         }
 
         [Fact]
