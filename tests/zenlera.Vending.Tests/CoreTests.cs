@@ -108,6 +108,7 @@ namespace zenlera.Vending.Tests
             Assert.Equal(new[] { "", "T1", "T2" }, list.ConvertAll(t => t.ID));
             Assert.Null(list[2].Rhythmus);
 
+            db.AddRows("FROM netTour WHERE Tour='T2'", new { Tour = "T2", Bezeichnung = "Süd", Rhythmus = (int?)null, Startzeitpunkt = (DateTime?)null });
             var one = new SqlObjectReader<Models.Tour>(AppCore.Mandant.MainDevice.GenericConnection);
             one.Command.CommandText = "SELECT Tour, Bezeichnung, Rhythmus, Startzeitpunkt FROM netTour WHERE Tour='T2'";
             Assert.Equal("Süd", one.GetObject().Bezeichnung);
