@@ -123,7 +123,7 @@ namespace zenlera.Vending
         private bool AutomatAfterUpdate(Mandant _Mandant, string _Objektnummer)
         {
             AppCore.Mandant = _Mandant;
-            var automat = AppCore.DBLayerAT.GetAutomat(_Objektnummer, loadStHistory: true); // loadStHistory = true, wenn vensoft wegen automatischem enable/disable beschreiben soll.
+            var automat = AppCore.DBLayerAT.GetAutomat(_Objektnummer, _MitFuellartikel: true);
             if (automat == null) throw new Exception("Automat konnte nicht geladen werden (Objektnummer: " + _Objektnummer + ")");
             if (automat.TelemetrieTyp == "Vensoft")
             {
@@ -143,8 +143,8 @@ namespace zenlera.Vending
             {
                 if (pos.Positionstyp == Positionstyp.Überschrift) continue;
 
-                if (pos.UserProperties["USER_Aufstellung"]?.ToBool() == true) AppCore.DBLayerAT.AutomatAufstellung(beleg, pos);
-                if (pos.UserProperties["USER_Abholung"]?.ToBool() == true) AppCore.DBLayerAT.AutomatAbholung(beleg, pos);
+                if (pos.UserProperties["USER_Aufstellung"]?.Value.ToBool() == true) AppCore.DBLayerAT.AutomatAufstellung(beleg, pos);
+                if (pos.UserProperties["USER_Abholung"]?.Value.ToBool() == true) AppCore.DBLayerAT.AutomatAbholung(beleg, pos);
             }
         }
 
@@ -200,7 +200,7 @@ namespace zenlera.Vending
                 {
                     if (pos.Positionstyp == Positionstyp.Überschrift) continue;
 
-                    var ObjAnlage = pos.UserProperties["USER_Objektanlage"]?.ToString();
+                    var ObjAnlage = pos.UserProperties["USER_Objektanlage"]?.Value?.ToString();
                     if (pos.Menge == 0 || string.IsNullOrWhiteSpace(ObjAnlage)) continue;
 
                     var Serials = JsonConvert.DeserializeObject<AutomatSeriennummern>(ObjAnlage);

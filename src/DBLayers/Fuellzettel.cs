@@ -528,7 +528,12 @@ namespace zenlera.Vending.DBLayers
             cmd.ExecuteNonQuery();
         }
 
-        public Dictionary<int, FuellzettelErfassung> GetErfassungenOhneLagerbuchung()
+        public Dictionary<int, FuellzettelErfassung> GetOffeneFuellzettelErfassungLagerbuchung(int[] _ErfassungIDs)
+        {
+            return _ErfassungIDs.Length == 0 ? new Dictionary<int, FuellzettelErfassung>() : GetErfassungenOhneLagerbuchung(_ErfassungIDs);
+        }
+
+        public Dictionary<int, FuellzettelErfassung> GetErfassungenOhneLagerbuchung(int[] _ErfassungIDs = null)
         {
             var erfassungen = new Dictionary<int, FuellzettelErfassung>();
 
@@ -544,7 +549,7 @@ namespace zenlera.Vending.DBLayers
                 	JOIN netObjektTourenplanungFuellzettel f ON f.FuellzettelID=fe.FuellzettelID
                 	JOIN KHKArtikel a ON a.Artikelnummer=fea.ArtikelnummerElement AND a.Mandant=f.Mandant
                 	JOIN netSMObjekte o ON o.Objektnummer=f.Objektnummer AND o.Mandant=f.Mandant
-                WHERE fe.LagerJobID IS NULL AND fe.GesperrtAm IS NULL AND a.Lagerfuehrung=-1 AND f.Mandant=@Mandant
+                WHERE fe.LagerJobID IS NULL AND fe.GesperrtAm IS NULL AND a.Lagerfuehrung=-1 AND f.Mandant=@Mandant" + (_ErfassungIDs == null ? "" : " AND fe.ErfassungID IN (" + string.Join(", ", _ErfassungIDs) + ")") + @"
                 ORDER BY fe.Datum, fe.ErfassungID, fea.Reihenfolge";
 
             cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);

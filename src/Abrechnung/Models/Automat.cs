@@ -29,7 +29,7 @@ namespace zenlera.Vending.Abrechnung.Models
 	                                        OUTER APPLY (
 		                                        SELECT TOP(1) Stand AS LetzterStand, Datum AS DatumLetzterStand
 		                                        FROM netSMObjekteZaehlerStaende
-		                                        WHERE Objektnummer=zs.Objektnummer AND Mandant=zs.Mandant AND ZaehlerVersion=zs.ZaehlerVersion AND Stand < zs.Stand
+		                                        WHERE Objektnummer=zs.Objektnummer AND Mandant=zs.Mandant AND ZaehlerID=zs.ZaehlerID AND ZaehlerVersion=zs.ZaehlerVersion AND Stand < zs.Stand
 		                                        ORDER BY ZaehlerVersion DESC, Stand DESC
 	                                        ) tmp
                                         WHERE zs.Objektnummer=@Objektnummer AND zs.Mandant=@Mandant " + (_Datum.HasValue ? "AND zs.Datum < DATEADD(DAY, 1, @Datum)" : "") + @"

@@ -68,8 +68,9 @@ namespace zenlera.Vending.RealTimeData.AppLibraryExecute.Vertragsverwaltung
 
                             if (dtVonDatum.IsNullOrNotSet() || (nVerlaengernUmErste ?? 0) <= 0 || (nVerlaengernUm ?? 0) <= 0) return null;
 
+                            int k = 0;
                             DateTime dtAktuellesEnde = dtVonDatum.Value.AddMonths(nVerlaengernUmErste.Value);
-                            while (dtAktuellesEnde <= DateTime.Now.Date) dtAktuellesEnde = dtAktuellesEnde.AddMonths(nVerlaengernUm.Value);
+                            while (dtAktuellesEnde <= DateTime.Now.Date) dtAktuellesEnde = dtVonDatum.Value.AddMonths(nVerlaengernUmErste.Value + ++k * nVerlaengernUm.Value);
 
                             Data["AktuellesVertragsende"] = dtAktuellesEnde;
                         }

@@ -84,7 +84,7 @@ namespace zenlera.Vending.RealTimeData.Macros.Automatenstamm
                             string sObjkennung = parameters.TryGetItem("Objektkennung")?.Value;
                             if (string.IsNullOrWhiteSpace(sObjkennung)) throw new ArgumentNullException("Objektkennung");
 
-                            ocmd.CommandText = "SELECT Objektnummer FROM netSMObjekte WHERE Objektnummer!=@Objektnummer AND Mandant=@Mandant AND Objektkennung=@Objektkennung";
+                            ocmd.CommandText = "SELECT Objektnummer FROM netSMObjekte WHERE (@Objektnummer IS NULL OR Objektnummer<>@Objektnummer) AND Mandant=@Mandant AND Objektkennung=@Objektkennung";
                             ocmd.AppendInParameter("Objektnummer", typeof(string), sObjnr);
                             ocmd.AppendInParameter("Mandant", typeof(short), Mandant.Id);
                             ocmd.AppendInParameter("Objektkennung", typeof(string), sObjkennung);

@@ -69,7 +69,7 @@ namespace zenlera.Vending.RealTimeData.Macros.Automatenstamm
 
                             switch (intervallTyp)
                             {
-                                case "y": nextValue = nextValue.Value.AddYears(intervall.Value); break;
+                                case "y": nextValue = nextValue.Value.AddYears(intervall.Value * intervallLaenge.Value); break;
                                 case "m": nextValue = nextValue.Value.AddMonths(intervall.Value * intervallLaenge.Value); break;
                                 case "d": nextValue = nextValue.Value.AddDays(intervall.Value * intervallLaenge.Value); break;
                                 default: throw new ArgumentOutOfRangeException("IntervallTyp");

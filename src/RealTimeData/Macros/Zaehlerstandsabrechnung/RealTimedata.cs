@@ -526,28 +526,10 @@ namespace zenlera.Vending.RealTimeData.Macros.Fuellzettel
                 if (idArr?.Length == 0)
                     throw new Exception("Keine gültigen ErfassungIDs übergeben oder ungültig");
 
-                zenlera.Vending.Core.AppCore.DBLayerFZ.GetOffeneFuellzettelErfassungLagerbuchung(idArr);
-
-                #region Block aus Lagerbuchung.SaveBTN_Click
-                LagerJob job = new LagerJob(zenlera.Vending.Core.AppCore.Mandant, DateTime.Now, (short)DateTime.Now.Year);
-                job.Benutzer = zenlera.Vending.Core.AppCore.Mandant.Benutzer.Name;
-                job.Standardtext = "";
-                LagerplatzBuchung buchung = new LagerplatzBuchung(zenlera.Vending.Core.AppCore.Mandant, DateTime.Now, (short)DateTime.Now.Year);
-                buchung.Bewegungsart = "EA";
-                buchung.Artikelnummer = "";
-
-                buchung.AuspraegungsHandle = 0;
-                buchung.MengeBasis = 0;
-                buchung.MengeLager = 0;
-                buchung.CheckSchwebendeBuchung = true;
-                Lagerplatz lagerpl = new Lagerplatz(zenlera.Vending.Core.AppCore.Mandant, DateTime.Now);
-                Lagerplatz platz_null = null;
-                if (buchung.Save(ref lagerpl, ref platz_null, job, false, false, true, true, true))
-                {
-                }
-                else
-                    throw new Exception(buchung.Errors.GetDescriptionSummary());
-                #endregion
+                var erfassungen = zenlera.Vending.Core.AppCore.DBLayerFZ.GetOffeneFuellzettelErfassungLagerbuchung(idArr);
+                int platzIDRuecknahme = zenlera.Vending.Core.AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "LagerFuellartikelRuecknahme").ToInt().GetValueOrDefault(0);
+                foreach (var erfassung in erfassungen.Values)
+                    zenlera.Vending.Fuellzettel.Functions.FuellzettelLagerbuchung.DoLagerbuchung(erfassung, platzIDRuecknahme, true, true);
 
                 cancel = false;
                 cancelMessage = string.Empty;
