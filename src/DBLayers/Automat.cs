@@ -554,6 +554,51 @@ namespace zenlera.Vending.DBLayers
             return retval;
         }
 
+        public List<Abrechnung.Models.Automat> GetAbrechnungAutomaten(Abrechnung.Zaehlerstandsabrechnung _Abrechnung)
+        {
+            List<Abrechnung.Models.Automat> retval = new List<Abrechnung.Models.Automat>();
+
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = @"SELECT o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Kto, o.Adresse, o.Standort, o.Befueller, k.Matchcode AS KundeMatchcode,
+                                            k.Preiskennzeichen AS PreiskennzeichenZaehlerAbrechnung, o.Kto AS Rechnungsempfaenger
+                                        FROM netSMObjekte o
+                                            JOIN KHKKontokorrent k ON k.Kto=o.Kto AND k.Mandant=o.Mandant
+                                        WHERE o.Mandant=@Mandant"
+                                            + (!string.IsNullOrWhiteSpace(_Abrechnung.KundeVon) ? " AND o.Kto >= @KundeVon" : null)
+                                            + (!string.IsNullOrWhiteSpace(_Abrechnung.KundeBis) ? " AND o.Kto <= @KundeBis" : null)
+                                            + (_Abrechnung.AdresseVon.HasValue ? " AND o.Adresse >= @AdresseVon" : null)
+                                            + (_Abrechnung.AdresseBis.HasValue ? " AND o.Adresse <= @AdresseBis" : null)
+                                            + (!string.IsNullOrWhiteSpace(_Abrechnung.ObjektnummerVon) ? " AND o.Objektnummer >= @ObjektnummerVon" : null)
+                                            + (!string.IsNullOrWhiteSpace(_Abrechnung.ObjektnummerBis) ? " AND o.Objektnummer <= @ObjektnummerBis" : null)
+                                            + " ORDER BY o.Kto, o.Adresse, o.Objektnummer";
+            cmd.AppendInParameter("KundeVon", typeof(string), _Abrechnung.KundeVon);
+            cmd.AppendInParameter("KundeBis", typeof(string), _Abrechnung.KundeBis);
+            cmd.AppendInParameter("AdresseVon", typeof(int), _Abrechnung.AdresseVon);
+            cmd.AppendInParameter("AdresseBis", typeof(int), _Abrechnung.AdresseBis);
+            cmd.AppendInParameter("ObjektnummerVon", typeof(string), _Abrechnung.ObjektnummerVon);
+            cmd.AppendInParameter("ObjektnummerBis", typeof(string), _Abrechnung.ObjektnummerBis);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            using (IGenericReader reader = cmd.ExecuteReader())
+            {
+                while (reader.Read())
+                    retval.Add(new Abrechnung.Models.Automat(reader, _Abrechnung.Datum));
+            }
+
+            return retval;
+        }
+
+        public void SetZaehlerstandBelPosIDs(Abrechnung.Models.Zaehlerstand _Zaehlerstand)
+        {
+            IGenericCommand cmd = AppCore.Mandant.CreateCommand();
+            cmd.CommandText = "UPDATE netSMObjekteZaehlerStaende SET BelPosIDZuschuss=@BelPosIDZuschuss, BelPosIDRueckverguetung=@BelPosIDRueckverguetung, BelPosIDSonstiges=@BelPosIDSonstiges WHERE ID=@ID AND Mandant=@Mandant";
+            cmd.AppendInParameter("BelPosIDZuschuss", typeof(int), _Zaehlerstand.BelPosIDZuschuss);
+            cmd.AppendInParameter("BelPosIDRueckverguetung", typeof(int), _Zaehlerstand.BelPosIDRueckverguetung);
+            cmd.AppendInParameter("BelPosIDSonstiges", typeof(int), _Zaehlerstand.BelPosIDSonstiges);
+            cmd.AppendInParameter("ID", typeof(int), _Zaehlerstand.ID);
+            cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.ExecuteNonQuery();
+        }
+
         public List<Automatenstamm.Models.Fuellartikel> GetFuellartikel(Automatenstamm.Models.Automat _Automat)
         {
             using (SqlListReader<Automatenstamm.Models.Fuellartikel> reader = new SqlListReader<Automatenstamm.Models.Fuellartikel>(((GenericDevice)AppCore.Mandant.MainDevice).GenericConnection, _Automat))
