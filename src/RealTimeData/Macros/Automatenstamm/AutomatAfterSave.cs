@@ -16,6 +16,7 @@ namespace zenlera.Vending.RealTimeData.Macros.Automatenstamm
             {
                 string sObjnr = parameters.TryGetItem("Objektnummer")?.Value;
                 if (string.IsNullOrWhiteSpace(sObjnr)) throw new ArgumentNullException("Objektnummer");
+                Mandant.ExecuteDCM2("AutomatAfterSave", new DcmContext.Automatenstamm.DcmContextAutomat(sObjnr));
 
                 cancel = false;
                 cancelMessage = string.Empty;
