@@ -1,0 +1,204 @@
+/*
+ * Macros, app-library functions and the business process of src/RealTimeData, run through the host drivers over the data
+ * stand-in. Not run here because they cannot load under Mono (each creates a MessageException, a type with WPF-typed
+ * properties): AutomatAfterUpdate, AutomatBeforeDelete, AutomatZaehlerBeforeDelete, AutomatWKVBeforeSave,
+ * AutomatWKVAfterUpdate, AutomatFuellartikelAfterUpdate, AutomatFuellartikelBeforeSave. EKBelegPositionFunctions,
+ * VKBelegFunctions and the dialog branches of VertragFunctions open WPF windows.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Sagede.Core.Data;
+using Sagede.OfficeLine.Data;
+using Sagede.OfficeLine.Engine;
+using Sagede.Shared.RealTimeData.Common;
+using Xunit;
+using zenlera.Vending.Core;
+using zenlera.Vending.RealTimeData.Macros.Zaehlerstandsabrechnung;
+
+namespace zenlera.Vending.Tests
+{
+    [Collection("AppCore")]
+    public class RealTimeDataTests
+    {
+        private readonly StandInDatabase db = new StandInDatabase();
+        private readonly Mandant m;
+
+        public RealTimeDataTests()
+        {
+            m = new Mandant(1, db);
+            AppCore.Mandant = null;
+        }
+
+        private static NamedParameters Params(params (string, string)[] values)
+        {
+            var p = new NamedParameters();
+            foreach (var v in values) p.Add(v.Item1, v.Item2);
+            return p;
+        }
+
+        private NamedParameters Run(Sagede.OfficeLine.Shared.RealTimeData.MacroProcess.MacroProcessBase macro, NamedParameters p, out bool cancel, out string message)
+        {
+            macro.HostInit(m);
+            return macro.HostRun(p, out cancel, out message);
+        }
+
+        [Fact]
+        public void Tools_GetErstesLetztesDatum_GibtErstenUndLetztenTagDesMonats()
+        {
+            var p = Params(("_Action", "GetErstesLetztesDatum"), ("_Datum", "15.02.2024"), ("_DatumVon", null), ("_DatumBis", null));
+            Run(new RealTimeData.Macros.Allgemein.Tools(), p, out bool cancel, out _);
+            Assert.False(cancel);
+            Assert.Equal(new DateTime(2024, 2, 1), p.TryGetItem("_DatumVon").GetDateTime());
+            Assert.Equal(new DateTime(2024, 2, 29), p.TryGetItem("_DatumBis").GetDateTime());
+        }
+
+        [Fact]
+        public void Tools_UnbekannteAktion_BrichtMitNotImplementedAb()
+        {
+            Run(new RealTimeData.Macros.Allgemein.Tools(), Params(("_Action", "X")), out bool cancel, out string message);
+            Assert.True(cancel);
+            Assert.StartsWith("System.NotImplementedException", message);
+        }
+
+        [Fact]
+        public void AnwahlAfterUpdate_BehaelterTyp_SetztKapazitaet()
+        {
+            db.AddRows("FROM netSMObjekteBehaelterTypen WHERE ID=@ID", new { Groesse = 12m });
+            var p = Params(("_Field", "BehaelterTyp"), ("BehaelterTyp", "5"), ("_Kapazitaet", null));
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatFuellartikelAnwahlAfterUpdate(), p, out bool cancel, out _);
+            Assert.False(cancel);
+            Assert.Equal(12m, p.TryGetItem("_Kapazitaet").GetDecimal());
+            Assert.Equal(5, db.Executed.Single().Parameters["ID"]);
+        }
+
+        [Fact]
+        public void AutomatFunctions_AlleAnwahlenLoeschen_LoeschtAnwahlenDesAutomaten()
+        {
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatFunctions(), Params(("_Function", "AlleAnwahlenLoeschen"), ("Objektnummer", "A1")), out bool cancel, out _);
+            Assert.False(cancel);
+            var cmd = db.Executed.Single();
+            Assert.StartsWith("DELETE FROM netSMObjekteFuellartikelAnwahl", cmd.Text);
+            Assert.Equal("A1", cmd.Parameters["Objektnummer"]);
+            Assert.Equal((short)1, cmd.Parameters["Mandant"]);
+        }
+
+        [Fact]
+        public void KundeFunctions_OhneKonto_BrichtAb()
+        {
+            Run(new RealTimeData.Macros.Automatenstamm.KundeFunctions(), Params(("_Function", "FuellartikelPreisAktualisieren"), ("Kto", "")), out bool cancel, out string message);
+            Assert.True(cancel);
+            Assert.Contains("Kto", message);
+        }
+
+        [Fact]
+        public void VertragAfterUpdate_BesteuerungOE_SetztAbrechnungsgruppeOE()
+        {
+            db.AddRows("FROM KHKKontokorrent", new { Adresse = 12, Besteuerung = (short)4 });
+            var p = Params(("_Field", "Kunde"), ("Kto", "D1"), ("_Adresse", null), ("_Abrechnungsgruppe", null));
+            Run(new RealTimeData.Macros.Vertragsverwaltung.VertragAfterUpdate(), p, out bool cancel, out _);
+            Assert.False(cancel);
+            Assert.Equal("12", p.TryGetItem("_Adresse").Value);
+            Assert.Equal("OE", p.TryGetItem("_Abrechnungsgruppe").Value);
+        }
+
+        [Fact]
+        public void VertragOnCurrent_SetztOEDesBenutzers()
+        {
+            db.AddRows("FROM KHKMitarbeiter", new { USER_OE = 3 });
+            var p = Params(("_OE", null));
+            Run(new RealTimeData.Macros.Vertragsverwaltung.VertragOnCurrent(), p, out bool cancel, out _);
+            Assert.False(cancel);
+            Assert.Equal("3", p.TryGetItem("_OE").Value);
+            Assert.Equal("Tester", db.Executed.Single().Parameters["UserName"]);
+        }
+
+        [Fact]
+        public void SetFuellzettelStatusGesperrt_Sperren_SperrtAlleIDs()
+        {
+            Run(new RealTimeData.Macros.Fuellzettel.SetFuellzettelStatusGesperrt(), Params(("ErfassungID", "1;2;x;"), ("_Aktion", "sperren")), out bool cancel, out _);
+            Assert.False(cancel);
+            var cmd = db.Executed.Single();
+            Assert.Contains("GesperrtVon=@Benutzer", cmd.Text);
+            Assert.EndsWith("WHERE ErfassungID IN (1, 2, 0, 0)", cmd.Text);
+        }
+
+        [Fact]
+        public void SetFuellzettelStatusGesperrt_UnbekannteAktion_BrichtAb()
+        {
+            Run(new RealTimeData.Macros.Fuellzettel.SetFuellzettelStatusGesperrt(), Params(("ErfassungID", "1"), ("_Aktion", "X")), out bool cancel, out _);
+            Assert.True(cancel);
+            Assert.Empty(db.Executed);
+        }
+
+        [Fact]
+        public void Zaehlerstandabrechnung_UebergibtBereicheUndSetztConnID()
+        {
+            var p = Params(("KundeVon", "D1"), ("KundeBis", "D2"), ("AdresseVon", null), ("AdresseBis", null), ("AutomatVon", "A1"), ("AutomatBis", null),
+                ("Belegdatum", "31.01.2024"), ("Datum", null), ("StapeldruckDruckprozess", null), ("BelegZusammenfassen", "0"), ("ProtokollTyp", "7"),
+                ("Stapeldruck", "0"), ("ConnID", null));
+            Run(new Zaehlerstandabrechnung(), p, out bool cancel, out string message);
+            Assert.False(cancel, message);
+            var select = db.Executed.Single(c => c.Text.Contains("FROM netSMObjekte o"));
+            Assert.Contains("o.Kto >= @KundeVon", select.Text);
+            Assert.Contains("o.Objektnummer >= @ObjektnummerVon", select.Text);
+            Assert.DoesNotContain("@ObjektnummerBis", select.Text);
+            Assert.Equal("A1", select.Parameters["ObjektnummerVon"]);
+            Assert.Equal(m.MultiUserServiceMain.ConnectionId, p.TryGetItem("ConnID").GetInt32());
+        }
+
+        [Fact]
+        public void Zaehlerstandabrechnung_FehlenderParameter_BrichtMitMeldungAb()
+        {
+            Run(new Zaehlerstandabrechnung(), Params(("KundeVon", "D1")), out bool cancel, out string message);
+            Assert.True(cancel);
+            Assert.DoesNotContain("   at ", message);
+        }
+
+        [Fact]
+        public void GenericEnumerableCreator_ErzeugtZeilenMitBeschriftung()
+        {
+            var rows = new RealTimeData.BusinessProcesses.Allgemein.GenericEnumerableCreator().HostRun(m,
+                new Dictionary<string, object> { ["StartValue"] = "1", ["Count"] = "3", ["Caption"] = "{0} Monate", ["CaptionFirstValue"] = "{0} Monat" });
+            Assert.Equal(new object[] { "1 Monat", "2 Monate", "3 Monate" }, rows.Select(r => r["Value"]).ToArray());
+            Assert.Equal(new object[] { 1, 2, 3 }, rows.Select(r => r["Key"]).ToArray());
+        }
+
+        [Fact]
+        public void GenericEnumerableCreator_OhneBeschriftung_WertIstZahl()
+        {
+            var rows = new RealTimeData.BusinessProcesses.Allgemein.GenericEnumerableCreator().HostRun(m,
+                new Dictionary<string, object> { ["StartValue"] = "4", ["Count"] = "1", ["Caption"] = "", ["CaptionFirstValue"] = " " });
+            Assert.Equal(4, rows.Single()["Value"]);
+        }
+
+        [Fact]
+        public void VertragFunctions_AktuellesVertragsende_BleibtAmMonatsende()
+        {
+            var f = new RealTimeData.AppLibraryExecute.Vertragsverwaltung.VertragFunctions();
+            var data = new DataContainer();
+            data["Vertragsnummer"] = 1;
+            data["VertragslaufzeitVon"] = new DateTime(2023, 1, 31);
+            data["VerlaengernUmErste"] = 1;
+            data["VerlaengernUm"] = 1;
+            Assert.Equal("", f.HostRun(m, "AktuellesVertragsendeBerechnen", data));
+            DateTime ende = (DateTime)f.HostData["AktuellesVertragsende"];
+            Assert.True(ende > DateTime.Now.Date && ende <= DateTime.Now.Date.AddMonths(1));
+            Assert.Equal(DateTime.DaysInMonth(ende.Year, ende.Month), ende.Day);
+        }
+
+        [Fact]
+        public void VertragDcmCaller_OhneFunktionsname_GibtNullZurueck()
+        {
+            Assert.Null(new RealTimeData.AppLibraryExecute.Vertragsverwaltung.VertragDcmCaller().HostRun(m, " ", new DataContainer()));
+        }
+
+        [Fact]
+        public void AppLibraryAutomatFunctions_OhneObjektnummer_GibtFehlermeldung()
+        {
+            var f = new RealTimeData.AppLibraryExecute.Automatenstamm.AutomatFunctions();
+            Assert.NotEqual("", f.HostRun(m, "X", new DataContainer()));
+            Assert.Same(m, AppCore.Mandant);
+        }
+    }
+}
