@@ -39,7 +39,7 @@ namespace zenlera.Vending.Kundentourenplanung
                 foreach (var zeile in zeilen)
                 {
                     LagerplatzBuchung buchung = new LagerplatzBuchung(AppCore.Mandant, DateTime.Now, _Jahr);
-                    buchung.Bewegungsart = "UM";
+                    buchung.Bewegungsart = "UL";
                     buchung.Artikelnummer = zeile.Item1;
                     buchung.AuspraegungsHandle = 0;
                     buchung.MengeBasis = zeile.Item2;
