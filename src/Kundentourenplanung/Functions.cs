@@ -61,7 +61,7 @@ namespace zenlera.Vending.Kundentourenplanung
         public string RechnungenErstellen(string _Vertreter, DateTime _DatumVon, DateTime _DatumBis, string _Rechnungskreis, string _Belegkennzeichen,
             short _Belegjahr, DateTime _Belegdatum, VBIntegerList _colBelIDs)
         {
-            List<int> belIDs = _colBelIDs == null || _colBelIDs.Count == 0 ? DBLayer.GetTourbelege(_Vertreter, _DatumVon, _DatumBis) : _colBelIDs.Cast<int>().ToList();
+            List<int> belIDs = _colBelIDs == null || _colBelIDs.Count == 0 ? DBLayer.GetTourbelege(_Vertreter, _DatumVon, _DatumBis) : _colBelIDs.ToList();
             int anzahl = 0;
             try
             {

@@ -12,7 +12,7 @@ using Sagede.OfficeLine.Wawi.Tools;
 
 namespace Sagede.OfficeLine.Wawi.Tools
 {
-    public enum Positionstyp { Artikel, Text, Überschrift }
+    public enum Positionstyp { Artikel, Text, Überschrift, Zwischensumme }
 }
 
 namespace Sagede.OfficeLine.Wawi.BelegEngine.Interop90
@@ -44,6 +44,10 @@ namespace Sagede.OfficeLine.Wawi.BelegEngine
         public int Erfassungsart { get; set; }
         public string VKTour { get; set; }
         public string VKVertreter { get; set; }
+        /// <summary>-1 = gross prices, 0 = net prices.</summary>
+        public short Preiskennzeichen { get; set; }
+        public string Nummernkreis { get; set; }
+        public short Belegjahr { get; set; }
         public Bag Bag { get; } = new Bag();
         public List<BelegPosition> Positionen { get; } = new List<BelegPosition>();
         public List<BelegPosition> PositionenDeleted { get; } = new List<BelegPosition>();
@@ -149,6 +153,7 @@ namespace Sagede.OfficeLine.Wawi.BelegEngine
         public short MengeHandelNks { get; set; } = 2;
         public short VKMengeVerpackungNks { get; set; } = 2;
         public decimal Einzelpreis { get; set; }
+        public short Steuerklasse { get; set; }
         public Bag Bag { get; } = new Bag();
         public List<PositionLagerplatz> Lagerplatz { get; } = new List<PositionLagerplatz>();
         public UserPropertyCollection UserProperties { get; } = new UserPropertyCollection();

@@ -11,6 +11,9 @@ namespace Sagede.OfficeLine.Interop90
 {
     /// <summary>The company object as the COM front end hands it over.</summary>
     public interface Mandant { }
+
+    /// <summary>A COM list of integers handed in by the front end.</summary>
+    public class VBIntegerList : List<int> { }
 }
 
 namespace Sagede.OfficeLine.Engine

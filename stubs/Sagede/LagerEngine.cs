@@ -59,6 +59,7 @@ namespace Sagede.OfficeLine.Wawi.LagerEngine
     public class Lagerplatz
     {
         public Lagerplatz(Mandant m, DateTime date) { }
+        public int PlatzID { get; set; }
     }
 
     public class LagerJob
