@@ -46,7 +46,7 @@ namespace zenlera.Vending.Tests
         [Fact]
         public void Tools_GetErstesLetztesDatum_GibtErstenUndLetztenTagDesMonats()
         {
-            var p = Params(("_Action", "GetErstesLetztesDatum"), ("_Datum", "15.02.2024"), ("_DatumVon", null), ("_DatumBis", null));
+            var p = Params(("_Action", "GetErstesLetztesDatum"), ("_Datum", "2024-02-15"), ("_DatumVon", null), ("_DatumBis", null));
             Run(new RealTimeData.Macros.Allgemein.Tools(), p, out bool cancel, out _);
             Assert.False(cancel);
             Assert.Equal(new DateTime(2024, 2, 1), p.TryGetItem("_DatumVon").GetDateTime());
@@ -135,7 +135,7 @@ namespace zenlera.Vending.Tests
         public void Zaehlerstandabrechnung_UebergibtBereicheUndSetztConnID()
         {
             var p = Params(("KundeVon", "D1"), ("KundeBis", "D2"), ("AdresseVon", null), ("AdresseBis", null), ("AutomatVon", "A1"), ("AutomatBis", null),
-                ("Belegdatum", "31.01.2024"), ("Datum", null), ("StapeldruckDruckprozess", null), ("BelegZusammenfassen", "0"), ("ProtokollTyp", "7"),
+                ("Belegdatum", "2024-01-31"), ("Datum", null), ("StapeldruckDruckprozess", null), ("BelegZusammenfassen", "0"), ("ProtokollTyp", "7"),
                 ("Stapeldruck", "0"), ("ConnID", null));
             Run(new Zaehlerstandabrechnung(), p, out bool cancel, out string message);
             Assert.False(cancel, message);
