@@ -22,12 +22,12 @@ namespace zenlera.Vending.Tests
         public AbrechnungTests()
         {
             AppCore.Mandant = new Mandant(1, db);
-            db.AddRows("FROM netGrundlagen WHERE AddIn=@AddIn",
-                new { Eigenschaft = "Belegkennzeichen", Wert = "VFR" },
-                new { Eigenschaft = "ArtikelZuschuss", Wert = "Z" },
-                new { Eigenschaft = "ArtikelRueckverguetung", Wert = "R" },
-                new { Eigenschaft = "ArtikelSonstiges", Wert = "S" });
+            Grundlagen(db);
         }
+
+        internal static void Grundlagen(StandInDatabase db) => db.AddRows("FROM netGrundlagen WHERE AddIn=@AddIn",
+            new { Eigenschaft = "Belegkennzeichen", Wert = "VFR" }, new { Eigenschaft = "ArtikelZuschuss", Wert = "Z" },
+            new { Eigenschaft = "ArtikelRueckverguetung", Wert = "R" }, new { Eigenschaft = "ArtikelSonstiges", Wert = "S" });
 
         internal static object Automat(string objektnummer, string kto, int adresse, short preiskennzeichen = 0) => new
         {

@@ -137,6 +137,7 @@ namespace zenlera.Vending.Tests
             var p = Params(("KundeVon", "D1"), ("KundeBis", "D2"), ("AdresseVon", null), ("AdresseBis", null), ("AutomatVon", "A1"), ("AutomatBis", null),
                 ("Belegdatum", "2024-01-31"), ("Datum", null), ("StapeldruckDruckprozess", null), ("BelegZusammenfassen", "0"), ("ProtokollTyp", "7"),
                 ("Stapeldruck", "0"), ("ConnID", null));
+            AbrechnungTests.Grundlagen(db);
             Run(new Zaehlerstandabrechnung(), p, out bool cancel, out string message);
             Assert.False(cancel, message);
             var select = db.Executed.Single(c => c.Text.Contains("FROM netSMObjekte o"));
