@@ -132,6 +132,25 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void AuswertungErfassungLagerbuchung_LaedtNurDieGewaehltenErfassungen()
+        {
+            Run(new RealTimeData.Macros.Fuellzettel.AuswertungErfassungLagerbuchung(), Params(("ErfassungID", "3;4")), out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Contains("AND fe.ErfassungID IN (3, 4)", db.Executed.Single(c => c.Text.Contains("FROM netObjektTourenplanungFuellzettelErfassung fe")).Text);
+            Assert.Empty(db.SavedBuchungen);
+        }
+
+        [Fact]
+        public void AutomatFuellartikelOnCurrent_OhneVerbrauch_LeertWert()
+        {
+            var p = Params(("Artikelnummer", "ART"), ("_Objektnummer", "A1"), ("_Verbrauch", "5"), ("_Property", ""));
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatFuellartikelOnCurrent(), p, out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Null(p.TryGetItem("_Verbrauch").Value);
+            Assert.Same(m, AppCore.Mandant);
+        }
+
+        [Fact]
         public void Zaehlerstandabrechnung_UebergibtBereicheUndSetztConnID()
         {
             var p = Params(("KundeVon", "D1"), ("KundeBis", "D2"), ("AdresseVon", null), ("AdresseBis", null), ("AutomatVon", "A1"), ("AutomatBis", null),
