@@ -118,9 +118,12 @@ namespace zenlera.Vending.Example
         // A context or a value held by it: created with the Mandant where it takes one, then filled from the input.
         private static object Build(Type type, JObject values, Mandant mandant)
         {
-            var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => IsMandant(p.ParameterType)));
-            object o = ctor.Invoke(ctor.GetParameters().Select(p => (object)mandant).ToArray());
-            foreach (var v in values?.Properties() ?? Enumerable.Empty<JProperty>())
+            // else the constructor whose other parameters are all named in the input (a context taking its list name, bag, document ...)
+            var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => IsMandant(p.ParameterType)))
+                ?? type.GetConstructors().First(c => c.GetParameters().All(p => IsMandant(p.ParameterType) || values?.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null));
+            var args = ctor.GetParameters().Where(p => !IsMandant(p.ParameterType)).Select(p => p.Name).ToList();
+            object o = ctor.Invoke(ctor.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Argument(p.ParameterType, values.GetValue(p.Name, StringComparison.OrdinalIgnoreCase), mandant)).ToArray());
+            foreach (var v in values?.Properties().Where(v => !args.Contains(v.Name, StringComparer.OrdinalIgnoreCase)) ?? Enumerable.Empty<JProperty>())
             {
                 var prop = type.GetProperty(v.Name);
                 object value = v.Value is JObject jo && prop.PropertyType.GetConstructors().Any(c => c.GetParameters().All(p => IsMandant(p.ParameterType)))
@@ -131,5 +134,8 @@ namespace zenlera.Vending.Example
             if (mandantProp?.CanWrite == true && values?["Mandant"] == null) mandantProp.SetValue(o, mandant);
             return o;
         }
+
+        private static object Argument(Type type, JToken value, Mandant mandant) =>
+            value is JObject jo && type.GetConstructors().Any(c => c.GetParameters().Any(p => IsMandant(p.ParameterType))) ? Build(type, jo, mandant) : value.ToObject(type);
     }
 }
