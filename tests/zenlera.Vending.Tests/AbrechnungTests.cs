@@ -14,7 +14,6 @@ using zenlera.Vending.Core;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore")]
     public class AbrechnungTests
     {
         private readonly StandInDatabase db = new StandInDatabase();

@@ -17,7 +17,6 @@ using zenlera.Vending.Core;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore")]
     public class DcmListenerTests
     {
         private readonly StandInDatabase db = new StandInDatabase();

@@ -12,7 +12,6 @@ using zenlera.Vending.Kundentourenplanung.Models;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore")]
     public class KundentourenplanungTests
     {
         private readonly StandInDatabase db = new StandInDatabase();

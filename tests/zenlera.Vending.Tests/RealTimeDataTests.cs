@@ -18,7 +18,6 @@ using zenlera.Vending.RealTimeData.Macros.Zaehlerstandsabrechnung;
 
 namespace zenlera.Vending.Tests
 {
-    [Collection("AppCore")]
     public class RealTimeDataTests
     {
         private readonly StandInDatabase db = new StandInDatabase();
