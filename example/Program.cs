@@ -139,7 +139,7 @@ namespace zenlera.Vending.Example
         // A context or a value held by it: created with the Mandant where it takes one, then filled from the input.
         private static object Build(Type type, JObject values, Mandant mandant)
         {
-            // else the constructor whose other parameters are all named in the input (a context taking its list name, bag, document ...)
+            // the constructor taking only the Mandant, else one whose other parameters are all named in the input
             var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => IsMandant(p.ParameterType)))
                 ?? type.GetConstructors().First(c => c.GetParameters().All(p => IsMandant(p.ParameterType) || values?.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null));
             var args = ctor.GetParameters().Where(p => !IsMandant(p.ParameterType)).Select(p => p.Name).ToList();
