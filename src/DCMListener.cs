@@ -143,8 +143,8 @@ namespace zenlera.Vending
             {
                 if (pos.Positionstyp == Positionstyp.Überschrift) continue;
 
-                if (pos.UserProperties["USER_Aufstellung"]?.ToBool() == true) AppCore.DBLayerAT.AutomatAufstellung(beleg, pos);
-                if (pos.UserProperties["USER_Abholung"]?.ToBool() == true) AppCore.DBLayerAT.AutomatAbholung(beleg, pos);
+                if (pos.UserProperties["USER_Aufstellung"]?.Value.ToBool() == true) AppCore.DBLayerAT.AutomatAufstellung(beleg, pos);
+                if (pos.UserProperties["USER_Abholung"]?.Value.ToBool() == true) AppCore.DBLayerAT.AutomatAbholung(beleg, pos);
             }
         }
 
@@ -200,7 +200,7 @@ namespace zenlera.Vending
                 {
                     if (pos.Positionstyp == Positionstyp.Überschrift) continue;
 
-                    var ObjAnlage = pos.UserProperties["USER_Objektanlage"]?.ToString();
+                    var ObjAnlage = pos.UserProperties["USER_Objektanlage"]?.Value?.ToString();
                     if (pos.Menge == 0 || string.IsNullOrWhiteSpace(ObjAnlage)) continue;
 
                     var Serials = JsonConvert.DeserializeObject<AutomatSeriennummern>(ObjAnlage);
