@@ -8,13 +8,11 @@ using Sagede.OfficeLine.Data;
 using zenlera.Vending.Core;
 using zenlera.Vending.Fuellzettel.Models;
 using zenlera.Vending.Fuellzettel.Functions;
-using AppCore;
 
 namespace zenlera.Vending.Tourenuebersicht
 {
-    public class DBLayer
+    public partial class DBLayer
     {
-        public Mandant Mandant;
 
         /* Fuellzettel-Erfassung */
         #region Fuellzettel-Erfassung-Anwahlen

@@ -374,7 +374,7 @@ WHERE pos.idVorlage=@idVorlage AND pos.Mandant=@Mandant AND t.Aktiv=1 ORDER BY D
                                                     "JOIN netMitarbeiterModulZuordnung mz ON mz.MitarbeiterNummer=m.Nummer AND mz.Mandant=m.Mandant " +
                                                 "WHERE m.Mandant=@Mandant AND m.Aktiv=-1 AND mz.ModulID=@ModulID ORDER BY m.Matchcode";
                 reader.Command.AppendInParameter("Mandant", typeof(short), Mandant.Id);
-                reader.Command.AppendInParameter("ModulID", typeof(string), ModuleGUID.zenlera_Vending_Tour.Guid.ToString());
+                reader.Command.AppendInParameter("ModulID", typeof(string), ModuleGUID.zenlera.Vending.Tour.Guid.ToString());
                 result = reader.GetList();
             }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
+using zenlera.Vending.Core;
 using Microsoft.Win32;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Data.Brokers;

@@ -3,6 +3,7 @@ using Sagede.OfficeLine.Engine;
 using Sagede.OfficeLine.Shared;
 using System;
 using System.Collections.Generic;
+using zenlera.Vending.Core;
 
 namespace zenlera.Vending.Tourenuebersicht
 {

@@ -13,8 +13,6 @@ namespace zenlera.Vending.Tourenuebersicht
 {
     public partial class DBLayer
     {
-        public Mandant Mandant;
-
         public int GetPeriode(DateTime _Datum)
         {
             return Mandant.PeriodenManager.Perioden.Date2Periode(_Datum).Value;

@@ -1,6 +1,6 @@
-namespace zenlera.Vending.Tourenuebersicht.Properties
+namespace zenlera.Vending.Properties
 {
-    internal sealed class Settings
+    internal sealed partial class Settings
     {
 
         public Settings()
