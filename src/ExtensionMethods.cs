@@ -554,5 +554,65 @@ namespace zenlera.Vending
         {
             return _Str != null && _Str.Length > _Length ? _Str.Substring(0, _Length) : _Str;
         }
+
+        /// <summary>
+        /// Trimmt den Text; null bleibt null.
+        /// </summary>
+        public static string SafeTrim(this string _Str)
+        {
+            return _Str?.Trim();
+        }
+
+        /// <summary>
+        /// Formatiert den Wert mit der aktuellen Kultur; null gibt null.
+        /// </summary>
+        public static string ToStringOrDefault(this decimal? _Value, string _Format)
+        {
+            return _Value?.ToString(_Format, System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// Liest einen mit _Format ("C", "F0", "F2" …) in der aktuellen Kultur erzeugten Text zurück; leer oder nicht lesbar gibt null.
+        /// </summary>
+        public static decimal? ToDecimal(this string _Str, string _Format)
+        {
+            if (string.IsNullOrWhiteSpace(_Str)) return null;
+            decimal result;
+            System.Globalization.NumberFormatInfo nfi = System.Globalization.NumberFormatInfo.CurrentInfo;
+            string text = _Format != null && _Format.StartsWith("C", StringComparison.OrdinalIgnoreCase) ? _Str.Replace(nfi.CurrencySymbol, "") : _Str;
+            if (decimal.TryParse(text.Trim(), System.Globalization.NumberStyles.Any, nfi, out result)) return result;
+            return null;
+        }
+
+        /// <summary>
+        /// Liest ein Datum in der aktuellen Kultur oder in der Form "ddd, dd.MM.yyyy" / "dd.MM.yyyy"; leer oder nicht lesbar gibt null.
+        /// </summary>
+        public static DateTime? ToDateTime(this string _Str)
+        {
+            if (string.IsNullOrWhiteSpace(_Str)) return null;
+            DateTime result;
+            if (DateTime.TryParse(_Str.Trim(), System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out result)) return result;
+            if (DateTime.TryParseExact(_Str.Trim(), new[] { "ddd, dd.MM.yyyy", "dd.MM.yyyy" }, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out result)) return result;
+            return null;
+        }
+
+        /// <summary>
+        /// Leert die Liste, fügt _FirstItem (wenn nicht null) und dann alle _Items an.
+        /// </summary>
+        public static void ClearAddRange<T>(this ObservableCollection<T> _Collection, IEnumerable<T> _Items, T _FirstItem = default(T))
+        {
+            _Collection.Clear();
+            if (_FirstItem != null) _Collection.Add(_FirstItem);
+            if (_Items == null) return;
+            foreach (T item in _Items) _Collection.Add(item);
+        }
+
+        /// <summary>
+        /// Wert der öffentlichen Eigenschaft _PropertyName als Text; null für ein null-Objekt oder eine fehlende Eigenschaft.
+        /// </summary>
+        public static string GetStringProperty(this object _Object, string _PropertyName)
+        {
+            return _Object?.GetType().GetProperty(_PropertyName)?.GetValue(_Object)?.ToString();
+        }
     }
 }

@@ -66,7 +66,7 @@ namespace zenlera.Vending.Tourenuebersicht
             cmd.CommandText =
                 @"
 SELECT" + (_vmObjektPicker.Max500 ? " TOP(500)" : "") + @"
-	o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Mitarbeiter AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
+	o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Befueller AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
 	art.Artikelnummer, art.Matchcode AS ArtikelMatchcode, k.Kto AS KundeId, k.Matchcode AS KundeMatchcode, k.USER_Farbe AS KundeFarbe, tmpErsteTour.ErsteTour, og.Kuerzel AS KategorieKuerzel,
 	a.Adresse AS AdresseId, a.Matchcode AS AdresseMatchcode, a.Name1 AS AdresseName1, a.Name2 AS AdresseName2, a.LieferStrasse AS Lieferstrasse, a.LieferPLZ AS LieferPLZ, a.LieferOrt AS Lieferort, a.LieferLand AS Lieferland,
 	a.USER_Lat AS AdresseLatitude, a.USER_Lng AS AdresseLongitude, t.MitarbeiterNummer AS Mitarbeiter, o.FuellrhythmusAlleWochen, o.FuellrhythmusJeTage
@@ -171,7 +171,7 @@ WHERE o.Objektnummer=@Objektnummer AND o.Mandant=@Mandant";
             // - Objekte, die einerseits in aktiven Touren dieses Mitarbeiters liegen, oder die vom Mitarbeiter befüllt werden (auch wenn sie in keiner Tour liegen)
             cmd.CommandText = @"
 SELECT " + (_vmObjektPicker.Max500 ? " TOP(500)" : "") + @"
-    o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Mitarbeiter AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
+    o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Befueller AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
     art.Artikelnummer, art.Matchcode AS ArtikelMatchcode, k.Kto AS KundeId, k.Matchcode AS KundeMatchcode, k.USER_Farbe AS KundeFarbe, tmpErsteTour.ErsteTour, og.Kuerzel AS KategorieKuerzel,
     a.Adresse AS AdresseId, a.Matchcode AS AdresseMatchcode, a.Name1 AS AdresseName1, a.Name2 AS AdresseName2, a.LieferStrasse AS Lieferstrasse, a.LieferPLZ AS LieferPLZ, a.LieferOrt AS Lieferort, a.LieferLand AS Lieferland,
     a.USER_Lat AS AdresseLatitude, a.USER_Lng AS AdresseLongitude, t.MitarbeiterNummer AS Mitarbeiter, o.FuellrhythmusAlleWochen, o.FuellrhythmusJeTage
@@ -347,8 +347,8 @@ FROM netObjektTourenplanungVorlagenPositionen pos
     JOIN netTour t ON t.Tour=pos.Tour AND t.Mandant=pos.Mandant
     JOIN netSMObjekte o ON o.Objektnummer=pos.Objektnummer AND o.Mandant=pos.Mandant
 	    LEFT JOIN netSMObjekteGruppen og ON og.Objektgruppe=o.Objektgruppe
-    JOIN KHKAdressen a ON a.Adresse=o.Adresse AND a.Mandant=o.Mandant
     JOIN KHKKontokorrent k ON k.Kto=o.Kto AND k.Mandant=o.Mandant
+    JOIN KHKAdressen a ON a.Adresse=ISNULL(o.Adresse, k.Adresse) AND a.Mandant=o.Mandant
 WHERE pos.idVorlage=@idVorlage AND pos.Mandant=@Mandant AND t.Aktiv=1 ORDER BY DatumOffset, Reihenfolge";
 
 

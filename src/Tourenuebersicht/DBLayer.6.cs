@@ -109,7 +109,7 @@ namespace zenlera.Vending.Tourenuebersicht
                             UPDATE netObjektGeldzaehlungBelege SET
                                 Objektnummer=@Objektnummer, Befueller=@Befueller, SummeMuenzen=@SummeMuenzen, SummeScheine=@SummeScheine, SummeJetons=@SummeJetons, SummeGesamt=@SummeGesamt,
                                 Jeton01=@Jeton01, Jeton02=@Jeton02, Jeton01Wert=@Jeton01Wert, Jeton02Wert=@Jeton02Wert, SummeBargeldlos=@SummeBargeldlos, SummeRechnung=@SummeRechnung, SummeZuschuss=@SummeZuschuss, 
-                                SummeRueckverguetung=@SummeRueckverguetung, ZaehlerstandID=@ZaehlerstandID, Kontrollzettelnummer=@Kontrollzettelnummer, WKz=@WKz, SummeGesamtEW=@SummeGesamtEW
+                                SummeRueckverguetung=@SummeRueckverguetung, ZaehlerstandID=@ZaehlerstandID, Kontrollzettelnummer=@Kontrollzettelnummer, WKz=@WKz, WKzKursFw=@WKzKursFw, SummeGesamtEW=@SummeGesamtEW
                             WHERE ID=@ID AND Mandant=@Mandant";
 
                         cmd.AppendInParameter("SummeMuenzen", typeof(decimal), _GeldzaehlungErfassung.SummeMuenzen);

@@ -176,7 +176,7 @@ namespace zenlera.Vending.Tourenuebersicht
             using (SqlListReader<Geldzaehlung.Beleg> slr = new SqlListReader<Geldzaehlung.Beleg>((Mandant.MainDevice as GenericDevice).GenericConnection))
             {
                 slr.Command.CommandText = "SELECT " +
-                    "\tf.FuellzettelID AS ID, o.Objektnummer, o.Objektkennung, o.AufteilungBargeldDynamisch, o.AnteilSC0, o.AnteilSC1, o.AnteilSC2, k.Kto, k.Adresse AS KtoAdresse, f.Adresse, f.Befueller, NULL AS Zaehlerstand, " +
+                    "\tf.FuellzettelID AS ID, o.Objektnummer, o.Objektkennung, o.AufteilungBargeldDynamisch, o.AnteilSC0, o.AnteilSC1, o.AnteilSC2, k.Kto, k.Adresse AS KtoAdresse, a.Adresse, f.Befueller, NULL AS Zaehlerstand, " +
                     "\tfe.Datum AS Erfassung, NULL AS SummeMuenzen, NULL AS SummeJetons, NULL AS SummeScheine, " + abrechnungssumme + " AS SummeGesamt, f.FuellzettelID, NULL AS Belegnummer, 'Füllzettel' AS Datenquelle, " +
                     "    fe.Wechselgeld, fe.WechselgeldAusBargeld, fe.Testgeld, fe.TestgeldAusBargeld, fe.Pfandgeld, fe.PfandgeldAusBargeld " +
                     "FROM netObjektTourenplanungFuellzettelErfassung fe " +

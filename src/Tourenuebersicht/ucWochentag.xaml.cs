@@ -187,43 +187,6 @@ namespace zenlera.Vending.Tourenuebersicht
       }
     }
 
-    private void mniGeocode_Executed(object sender, ExecutedRoutedEventArgs e)
-    {
-      try
-      {
-        ListBox view = sender as ListBox;
-        if (view == null)
-          return;
-
-        vmWochentag wochentag = view.DataContext as vmWochentag;
-        if (wochentag == null)
-          return;
-
-        List<vmToureintrag> selectedToureintraege = new List<vmToureintrag>();
-        List<int> required_indices = new List<int>();
-
-        foreach (vmToureintrag t in view.SelectedItems)
-        {
-          selectedToureintraege.Add(t);
-          required_indices.Add(wochentag.Toureintraege.IndexOf(t));
-        }
-
-        if (selectedToureintraege.Count == 0)
-          return;
-
-        foreach (vmToureintrag vmToureintrag in selectedToureintraege)
-        {
-          Geocoder geocoder = new Geocoder();
-          geocoder.GetCoordinates(vmToureintrag.ObjektLieferstrasse + "," + vmToureintrag.ObjektLieferort);
-        }
-
-      }
-      catch (Exception ex)
-      {
-        ExMessageBox.Show(ex);
-      }
-    }
-
     private void btnWochentagDatum_Click(object sender, RoutedEventArgs e)
     {
       try
@@ -515,7 +478,7 @@ namespace zenlera.Vending.Tourenuebersicht
           parent.mniSave_Executed(null, null);
 
         var v = new zenlera.Vending.Fuellzettel.Views.vFuellzetteldruck();
-        v.ShowDialog(wochentag.Datum, wochentag.Datum, new String[] { AppCore.VMTourenuebersicht.Mitarbeiter }, new String[] { AppCore.VMTourenuebersicht.Tour });
+        v.ShowDialog(wochentag.Datum, wochentag.Datum, new String[] { AppCore.VMTourenuebersicht.Mitarbeiter }, String.IsNullOrWhiteSpace(AppCore.VMTourenuebersicht.Tour) || AppCore.VMTourenuebersicht.Tour == "--- Alle ---" ? null : new String[] { AppCore.VMTourenuebersicht.Tour });
       }
       catch (Exception ex)
       {

@@ -431,7 +431,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
                 btnWocheSave_Click(null, null);
             try
             {
-                int _woche = AppCore.VMTourenuebersicht.StartDatum.Year * 100 + AppCore.VMTourenuebersicht.StartDatum.GetWeekOfYearISO8601();
+                int _woche = OLStart.JahrWoche(AppCore.VMTourenuebersicht.StartDatum);
                 vWochendruck _wochendruck = new vWochendruck();
                 _wochendruck.ShowDialog(this, _woche, AppCore.VMTourenuebersicht.Mitarbeiter);
             }
@@ -476,7 +476,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
             if (!string.IsNullOrEmpty(AppCore.VMTourenuebersicht.Mitarbeiter))
                 btnWocheSave_Click(null, null);
             vFuellzetteldruck _winFuellzetteldruck = new vFuellzetteldruck(this);
-            _winFuellzetteldruck.ShowDialog(AppCore.VMTourenuebersicht.StartDatum, AppCore.VMTourenuebersicht.StartDatum.AddDays(7), new string[] { AppCore.VMTourenuebersicht.Mitarbeiter }, string.IsNullOrWhiteSpace(AppCore.VMTourenuebersicht.Tour) ? null : new string[] { AppCore.VMTourenuebersicht.Tour });
+            _winFuellzetteldruck.ShowDialog(AppCore.VMTourenuebersicht.StartDatum, AppCore.VMTourenuebersicht.StartDatum.AddDays(7), new string[] { AppCore.VMTourenuebersicht.Mitarbeiter }, string.IsNullOrWhiteSpace(AppCore.VMTourenuebersicht.Tour) || AppCore.VMTourenuebersicht.Tour == "--- Alle ---" ? null : new string[] { AppCore.VMTourenuebersicht.Tour });
         }
         #endregion
     }
