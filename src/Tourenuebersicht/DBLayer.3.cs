@@ -13,7 +13,7 @@ namespace zenlera.Vending.Tourenuebersicht
 {
     public partial class DBLayer
     {
-        public List<vmObjekt> GetObjekte(Dispatcher _Dispatcher, vmObjektPicker _vmObjektPicker)
+        public List<vmObjekt> GetObjekte(Dispatcher _Dispatcher, vmObjektPicker _vmObjektPicker = null)
         {
             List<vmObjekt> result = new List<vmObjekt>();
 

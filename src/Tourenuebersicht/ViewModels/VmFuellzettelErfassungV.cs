@@ -57,7 +57,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 		/// This setting is read once per instance. When ToInt yields null, the storage place
 		/// defaults to 0.
 		/// </summary>
-		public Int32 PlatzIDRuecknahme { get; private set; } = AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "LagerFuellartikelRuecknahme").ToInt().GetValueOrDefault(0);
+		public Int32 PlatzIDRuecknahme { get; private set; } = Core.AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "LagerFuellartikelRuecknahme").ToInt().GetValueOrDefault(0);
 
 		#endregion Properties
 
@@ -72,7 +72,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
         {
 			// The setting must convert to an integer, because a null result makes .Value throw
 			// InvalidOperationException.
-			FuellartikelErfassungME = (Sagede.OfficeLine.Engine.ArtikelMengenart?) AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "FuellartikelErfassungME").ToInt().Value;
+			FuellartikelErfassungME = (Sagede.OfficeLine.Engine.ArtikelMengenart?) Core.AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "FuellartikelErfassungME").ToInt().Value;
 		}
         #endregion Konstruktoren
 

@@ -36,11 +36,11 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 
 		public vmFuellzettelErfassungAddArtikel()
 		{
-			InFuellzettelEintragen = AppCore.GetPreference(this, nameof(InFuellzettelEintragen)).ToBool() ?? false;
-			InAutomatEintragen = AppCore.GetPreference(this, nameof(InAutomatEintragen)).ToBool() ?? false;
+			InFuellzettelEintragen = Core.AppCore.GetPreference(this, nameof(InFuellzettelEintragen)).ToBool() ?? false;
+			InAutomatEintragen = Core.AppCore.GetPreference(this, nameof(InAutomatEintragen)).ToBool() ?? false;
 
 			//AnwahlPflicht dynamisch aus der DB holen
-			AnwahlPflicht = AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "AnwahlPflicht").ToBool() ?? false;
+			AnwahlPflicht = Core.AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "AnwahlPflicht").ToBool() ?? false;
 		}
 
 		#endregion
@@ -49,8 +49,8 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 
 		public void SaveProperties()
 		{
-			AppCore.SetPreference(this, nameof(InFuellzettelEintragen), InFuellzettelEintragen ? 1 : 0);
-			AppCore.SetPreference(this, nameof(InAutomatEintragen), InAutomatEintragen ? 1 : 0);
+			Core.AppCore.SetPreference(this, nameof(InFuellzettelEintragen), InFuellzettelEintragen ? 1 : 0);
+			Core.AppCore.SetPreference(this, nameof(InAutomatEintragen), InAutomatEintragen ? 1 : 0);
 		}
 		#endregion
 	}

@@ -257,8 +257,8 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 		#region Constructors
 		public vmGeldzaehlungErfassung()
 		{
-			Jeton01StandardWert = AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "Jeton01Wert").ToDecimal() ?? 0;
-			Jeton02StandardWert = AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "Jeton02Wert").ToDecimal() ?? 0;
+			Jeton01StandardWert = Core.AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "Jeton01Wert").ToDecimal() ?? 0;
+			Jeton02StandardWert = Core.AppCore.DBLayerG.GetNetGrundlagenWert("zenlera.Vending.Fuellzettel", "Jeton02Wert").ToDecimal() ?? 0;
 
 			ListBefueller = AppCore.DBLayer.GetMitarbeiter();
 			ListWaehrung = AppCore.DBLayer.GetWaehrung();
@@ -286,7 +286,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 			SetObjekt(_Geldzaehlung.Objektnummer);
 
 			SelectedObjektZaehler = Objekt.Zaehler?.FirstOrDefault(x => x.ZaehlerID == _Geldzaehlung.ZaehlerID.GetValueOrDefault());
-			if(_Geldzaehlung.Erfassung.HasValue) datum = _Geldzaehlung.Erfassung.Value;
+			if(_Geldzaehlung.Erfassung.HasValue) Datum = _Geldzaehlung.Erfassung.Value;
 			Zaehlerstand = _Geldzaehlung.Zaehlerstand;
 			SummeMuenzen = _Geldzaehlung.SummeMuenzen;
 			SummeScheine = _Geldzaehlung.SummeScheine;

@@ -64,7 +64,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
                 }
                 catch (Exception ex)
                 {
-                    Views.ExMessageBox.Show(ex, "Füllzettel laden");
+                    ExMessageBox.Show(ex, "Füllzettel laden");
                 }
             }
             else
@@ -157,7 +157,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
 
                 vFuellzettelErfassung vFuellzettelErfassung = new vFuellzettelErfassung();
 
-                if (vFuellzettelErfassung.ShowDialog(this, this.dtpDatum.SelectedDate.Value, fuellzettel).GetValueOrDefault(false))
+                if (vFuellzettelErfassung.ShowDialog(this, this.dtpDatum.SelectedDate.Value, fuellzettel, _IsInventur).GetValueOrDefault(false))
                 {
                     fuellzettel.Erfassungen = AppCore.DBLayer.GetErfassungen(fuellzettel.FuellzettelID);
                     this.ReloadDataGrid(fuellzettel);
@@ -434,11 +434,13 @@ namespace zenlera.Vending.Tourenuebersicht.Views
 
         private void chkAlleErfassungen_Checked(object sender, RoutedEventArgs e)
         {
+            if (this.DataContext is vmFuellzettel vmChecked) vmChecked.AlleErfassungenAnzeigen = chkAlleErfassungen.IsChecked == true;
             this.ReloadDataGrid(this.DataContext as vmFuellzettel);
         }
 
         private void chkAlleErfassungen_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (this.DataContext is vmFuellzettel vmUnchecked) vmUnchecked.AlleErfassungenAnzeigen = chkAlleErfassungen.IsChecked == true;
             this.ReloadDataGrid(this.DataContext as vmFuellzettel);
         }
 

@@ -185,7 +185,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
                 return;
             }
 
-            OLStart _olStart = new OLStart();
+            Automatenstamm.OLStart _olStart = new Automatenstamm.OLStart();
             _olStart.ShowZaehlerstandserfassung(AppCore.DBLayer.Mandant, VmFuellzettelErfassungV.ToureintragFuellzettelErfassung.Objektnummer);
             
         }
@@ -278,6 +278,8 @@ namespace zenlera.Vending.Tourenuebersicht.Views
                 VmFuellzettelErfassungV.AnwahlenFaecher.Remove(anwAufbuchung);
                 AppCore.DBLayer.DeleteFuellzettelArtikel(VmFuellzettelErfassungV.ToureintragFuellzettelErfassung?.FuellzettelID ?? 0, anwAufbuchung.Reihenfolge, anwAufbuchung.ArtikelnummerElement);
             }
+            else
+                return;
 
             if (AppCore.DBLayer.ExistsObjektArtikelnummer(VmFuellzettelErfassungV.ToureintragFuellzettelErfassung.Objektnummer, anwAufbuchung.ArtikelnummerElement))
             {

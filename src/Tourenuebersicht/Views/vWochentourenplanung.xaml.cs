@@ -2,7 +2,6 @@ using GongSolutions.Wpf.DragDrop.Utilities;
 using zenlera.Tourenplanung;
 using zenlera.Vending.Fuellzettel.Views;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
-using zenlera.Vending.Vensoft.DataModel;
 using zenlera.Vending;
 using Sagede.OfficeLine.Data;
 using System;
@@ -12,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using combit.Reporting;
-using zenlera.Vending.Helper;
 
 namespace zenlera.Vending.Tourenuebersicht.Views
 {

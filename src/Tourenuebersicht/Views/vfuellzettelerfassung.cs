@@ -38,9 +38,10 @@ namespace zenlera.Vending.Tourenuebersicht.Views
       this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
     }
 
-    public bool? ShowDialog(System.Windows.Window _Owner, DateTime _Datum, vmFuellzettel _Fuellzettel)
+    public bool? ShowDialog(System.Windows.Window _Owner, DateTime _Datum, vmFuellzettel _Fuellzettel, bool _IsInventur = false)
     {
       this.Owner = _Owner;
+      this.IsInventur = _IsInventur;
 
       if (_Fuellzettel == null) return false;
       else this.Fuellzettel = _Fuellzettel;
@@ -62,8 +63,8 @@ namespace zenlera.Vending.Tourenuebersicht.Views
 
       this.DataContext = Erfassung;
       this.Title = IsInventur ?
-        string.Format($"Inventur - {_Datum:ddd, dd.MM.yyyy} - Füllzettel \"{_Fuellzettel.FuellzettelID}\"") :
-        string.Format($"Erfassung für Automat \"{_Fuellzettel.Objektkennung}\" am {_Datum:ddd, dd.MM.yyyy} - Füllzettel \"{_Fuellzettel.FuellzettelID}\"");
+        $"Inventur - {_Datum:ddd, dd.MM.yyyy} - Füllzettel \"{_Fuellzettel.FuellzettelID}\"" :
+        $"Erfassung für Automat \"{_Fuellzettel.Objektkennung}\" am {_Datum:ddd, dd.MM.yyyy} - Füllzettel \"{_Fuellzettel.FuellzettelID}\"";
 
       txtEntnommen.SetControlBehaviour(new ControlBehaviour("C", true, null));
       txtAnzahlJeton01.SetControlBehaviour(new ControlBehaviour("F0", true, null));
@@ -181,13 +182,13 @@ namespace zenlera.Vending.Tourenuebersicht.Views
         var mengeRueck = txtMengeRueck?.Text.ToDecimal(behMRueck.Format);
 
         Erfassung.ErfassungAnwahl.Add(anwahlKey, new vmErfassungAnwahl(
-          reihenfolge: anwahlKey.Reihenfolge,
-          artikelnummerElement: anwahlKey.ArtikelnummerElement,
-          anwahlBehaelter: anwahlKey.AnwahlBehaelter,
-          istBehaelter: anwahlKey.IstBehaelter,
-          mengeHin: mengeHin,
-          mengeRueck: mengeRueck,
-          umrechnungsfaktorVK: anwahlKey.UmrechnungsfaktorVK));
+          _Reihenfolge: anwahlKey.Reihenfolge,
+          _ArtikelnummerElement: anwahlKey.ArtikelnummerElement,
+          _AnwahlBehaelter: anwahlKey.AnwahlBehaelter,
+          _IstBehaelter: anwahlKey.IstBehaelter,
+          _MengeHin: mengeHin,
+          _MengeRueck: mengeRueck,
+          _UmrechnungsfaktorVK: anwahlKey.UmrechnungsfaktorVK));
 
         i++;
       }
