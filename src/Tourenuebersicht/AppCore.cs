@@ -16,7 +16,9 @@ namespace zenlera.Vending.Tourenuebersicht
 
     public static bool IsKapazitaetsPruefung { get; set; } = false;
 
-    public static vWochentourenplanung VWochentourenplanung = null;
+    // held as object, so that AppCore (and with it AppCore.DBLayer) also loads where WPF is missing
+    private static object vWochentourenplanungFenster = null;
+    public static vWochentourenplanung VWochentourenplanung { get { return (vWochentourenplanung)vWochentourenplanungFenster; } set { vWochentourenplanungFenster = value; } }
 
     public static vmTourenuebersicht VMTourenuebersicht = null;
 

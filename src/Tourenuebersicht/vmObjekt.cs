@@ -107,7 +107,8 @@ namespace zenlera.Vending.Tourenuebersicht
         public short? FuellrhythmusAlleWochen { get; private set; }
         public short? FuellrhythmusJeTage { get; private set; }
 
-        private Brush kundeFarbe = null;
+        // als object gehalten, damit die Klasse auch ohne WPF geladen werden kann
+        private object kundeFarbe = null;
         /// <summary>
         /// Brush aus KundeFarbeText, weiß wenn leer oder nicht lesbar
         /// </summary>
@@ -129,7 +130,7 @@ namespace zenlera.Vending.Tourenuebersicht
                     brush.Freeze();
                     kundeFarbe = brush;
                 }
-                return kundeFarbe;
+                return (Brush)kundeFarbe;
             }
         }
 

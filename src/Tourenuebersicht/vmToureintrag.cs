@@ -1,7 +1,8 @@
 /*
  * One planned stop: one machine on one day of a tour. Built from a row of the day tours or of a
  * week template, from a dropped machine, or as a copy of another stop for a new day. It travels
- * through the clipboard, so the customer colour is kept as text and the brush is rebuilt from it.
+ * through the clipboard, so the customer colour is kept as text and the brush is rebuilt from it
+ * on first use.
  */
 using System;
 using System.ComponentModel;
@@ -73,7 +74,6 @@ namespace zenlera.Vending.Tourenuebersicht
             this.KundeId = _Objekt.KundeId;
             this.KundeMatchcode = _Objekt.KundeMatchcode;
             this.KundeFarbeText = _Objekt.KundeFarbeText;
-            this.kundeFarbe = _Objekt.KundeFarbe;
             this.AdresseId = _Objekt.AdresseId;
             this.AdresseMatchcode = _Objekt.AdresseMatchcode;
             this.AdresseName1 = _Objekt.AdresseName1;
@@ -170,8 +170,11 @@ namespace zenlera.Vending.Tourenuebersicht
         /// </summary>
         public string KundeFarbeText { get; private set; }
 
+        /// <summary>
+        /// Brush zu KundeFarbeText; als object gehalten, damit die Klasse auch ohne WPF geladen werden kann
+        /// </summary>
         [NonSerialized]
-        private Brush kundeFarbe = null;
+        private object kundeFarbe = null;
         public Brush KundeFarbe
         {
             get
@@ -190,7 +193,7 @@ namespace zenlera.Vending.Tourenuebersicht
                     brush.Freeze();
                     kundeFarbe = brush;
                 }
-                return kundeFarbe;
+                return (Brush)kundeFarbe;
             }
             set
             {
