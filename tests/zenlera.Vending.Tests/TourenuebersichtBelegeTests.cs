@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using System.Windows.Threading;
+using Xunit;
+using zenlera.Vending.Tourenuebersicht;
+using zenlera.Vending.Tourenuebersicht.Functions;
+using zenlera.Vending.Tourenuebersicht.ViewModels;
+using TAppCore = zenlera.Vending.Tourenuebersicht.AppCore;
+
+namespace zenlera.Vending.Tests
+{
+    /// <summary>
+    /// Fill-slip capture, money counting and the billing documents of the tour module (issue 11).
+    /// </summary>
+    public class TourenuebersichtBelegeTests
+    {
+        [Fact]
+        public void V_Erfassung_liest_die_Eintraege_je_Tour_und_Datum()
+        {
+            var db = TourenuebersichtTests.Start();
+            var tag = new DateTime(2026, 3, 2);
+            db.AddRows("FROM netObjektTourenplanungTagesTouren tt", new
+            {
+                Reihenfolge = 1, Tour = "T1", Datum = tag, TourName = "Nord", MitarbeiterID = "M1", MitarbeiterName = "Meier", ErfassungID = (int?)null, FuellzettelID = 5,
+                KundeMatchcode = "Kunde", Objektnummer = "O1", Standort = "Flur", EntnommenBargeld = 12.5m, EntnommenJeton1 = 3m, EntnommenJeton2 = (decimal?)null, EinlageWechselgeld = (decimal?)null,
+                EinlageWechselgeldAusBargeld = true, EinlageTestgeld = (decimal?)null, EinlageTestgeldAusBargeld = false, EinlagePfandgeld = (decimal?)null, EinlagePfandgeldAusBargeld = false,
+                BargeldKontrolle = (decimal?)null, Jeton1Kontrolle = (decimal?)null, Jeton2Kontrolle = (decimal?)null, Jeton01Wert = 1m, Jeton02Wert = 2m, AbgeschlossenAm = (DateTime?)null,
+                AbgeschlossenVon = (string)null, GesperrtAm = (DateTime?)null, GesperrtVon = (string)null, LagerJobID = (int?)null, AdresseMatchcode = "Adr", PlatzIDEntnahme = 1, PlatzIDZugang = 2,
+                IstKundenlager = false, GedrucktAm = (DateTime?)null, BelID = (int?)null
+            });
+
+            var alle = TAppCore.DBLayer.GetFuellzettelToureintrag(tag, vmTour.Empty.IdTour);
+            var cmdAlle = db.Executed.Last(x => x.IsQuery);
+            TAppCore.DBLayer.GetFuellzettelToureintrag(tag, "T1");
+
+            var e = Assert.Single(alle);
+            Assert.Equal(("T1", 5, 3, false), (e.TourID, e.FuellzettelID.Value, e.EntnommenJeton1.Value, e.HatLagerbuchung));
+            Assert.Equal(("T1", "O1", 5, 1, 2), (e.Erfassung.Tour, e.Erfassung.Objektnummer, e.Erfassung.FuellzettelID, e.Erfassung.PlatzIDEntnahme.Value, e.Erfassung.PlatzIDZugang.Value));
+            Assert.DoesNotContain("tt.Tour=@Tour", cmdAlle.Text);
+            Assert.Contains("tt.Tour=@Tour", db.Executed.Last(x => x.IsQuery).Text);
+        }
+
+        [Fact]
+        public void Fuellzettelsuche_fragt_mit_Platzhaltern_ab()
+        {
+            var db = TourenuebersichtTests.Start();
+            var vm = new vmFuellzettelSuche { FilterText = "12*4", FilterArt = vmFuellzettelSuche.FilterArten.Automatenkennung };
+
+            TAppCore.DBLayer.GetFuellzettel(Dispatcher.CurrentDispatcher, vm);
+
+            var cmd = db.Executed.Last(x => x.IsQuery);
+            Assert.Equal("12%4%", cmd.Parameters["Filtertext"]);
+            Assert.Contains("f.Kennung LIKE @Filtertext", cmd.Text);
+        }
+
+        [Fact]
+        public void Abrechnungsbeleg_aus_offenen_Erfassungen()
+        {
+            var db = TourenuebersichtTests.Start();
+            var m = zenlera.Vending.Core.AppCore.Mandant;
+            var datum = new DateTime(2026, 3, 10);
+            int periode = m.PeriodenManager.Perioden.Date2Periode(datum).Value;
+            db.AddRows("netGrundlagen", new { Wert = "VR" });
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe",
+                new { FuellzettelID = 5, Datum = datum, Kto = "D100", Adresse = 11, Objektnummer = "O1", Standort = "Flur", Kennung = "K1", Bezeichnung = "Snack" },
+                new { FuellzettelID = 6, Datum = datum, Kto = "D100", Adresse = 11, Objektnummer = "O2", Standort = "Halle", Kennung = "K2", Bezeichnung = "Kaffee" });
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassungAnwahl fea",
+                new { ArtikelnummerElement = "A1", Datum = datum, Menge = 4m, MengeBasis = 4m, Einzelpreis = 1.5m },
+                new { ArtikelnummerElement = "A2", Datum = datum.AddDays(-7), Menge = 2m, MengeBasis = 2m, Einzelpreis = 1m });
+
+            bool ok = new FBelegeErstellen().AbrechnungsbelegErstellen(datum.AddDays(25), periode, 3, null, null, false, false, false);
+
+            Assert.True(ok);
+            var beleg = Assert.Single(db.SavedBelege);
+            Assert.Equal(("VR", "D100"), (beleg.Kennzeichen, beleg.A0Konto));
+            Assert.Equal(4, beleg.Positionen.Count);
+            Assert.Equal(new[] { "A1", "A1" }, beleg.Positionen.Where(p => p.Artikelnummer != null && p.Artikelnummer != "").Select(p => p.Artikelnummer));
+            var billed = db.Executed.Where(x => x.Text.StartsWith("UPDATE netObjektTourenplanungFuellzettelErfassung SET BelID")).ToList();
+            Assert.Equal(new object[] { 5, 6 }, billed.Select(x => x.Parameters["FuellzettelID"]));
+            Assert.All(billed, x => Assert.Equal(beleg.Handle, x.Parameters["BelID"]));
+            Assert.Equal(3, db.Executed.Single(x => x.Text.StartsWith("INSERT INTO KHKDruckbelegeKennzeichen")).Parameters["DruckProzess"]);
+        }
+
+        [Fact]
+        public void Gruppierung_nach_Objekt_gibt_je_Automat_einen_Beleg()
+        {
+            var db = TourenuebersichtTests.Start();
+            var m = zenlera.Vending.Core.AppCore.Mandant;
+            var datum = new DateTime(2026, 3, 10);
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe",
+                new { FuellzettelID = 5, Datum = datum, Kto = "D100", Adresse = 11, Objektnummer = "O1", Standort = "Flur", Kennung = "K1", Bezeichnung = "Snack" },
+                new { FuellzettelID = 6, Datum = datum, Kto = "D100", Adresse = 11, Objektnummer = "O2", Standort = "Halle", Kennung = "K2", Bezeichnung = "Kaffee" });
+
+            new FBelegeErstellen().AbrechnungsbelegErstellen(datum, m.PeriodenManager.Perioden.Date2Periode(datum).Value, 3, "D100", "D100", true, true, false);
+
+            Assert.Equal(2, db.SavedBelege.Count);
+            Assert.Equal("D100", db.Executed.Last(x => x.Text.Contains("FROM netObjektTourenplanungFuellzettelErfassung fe")).Parameters["KtoVon"]);
+        }
+
+        [Fact]
+        public void Bargeldbeleg_teilt_die_Kontrollzaehlung_nach_Steuerklassen()
+        {
+            var db = TourenuebersichtTests.Start();
+            var datum = new DateTime(2026, 3, 10);
+            // every netGrundlagen entry reads "1": Kontrollzaehlung, article "1", change money taken from the cash
+            db.AddRows("netGrundlagen", new { Wert = "1" });
+            db.AddRows("'Füllzettel' AS Datenquelle", new
+            {
+                ID = 5, Objektnummer = "O1", Objektkennung = "K1", AufteilungBargeldDynamisch = false, AnteilSC0 = 0m, AnteilSC1 = 0.7m, AnteilSC2 = 0.3m, Kto = "D100", KtoAdresse = 10, Adresse = 11,
+                Befueller = "M1", Zaehlerstand = (decimal?)null, Erfassung = datum, SummeMuenzen = (decimal?)null, SummeJetons = (decimal?)null, SummeScheine = (int?)null, SummeGesamt = 100m,
+                FuellzettelID = 5, Belegnummer = (string)null, Datenquelle = "Füllzettel", Wechselgeld = 10m, WechselgeldAusBargeld = true, Testgeld = (decimal?)null, TestgeldAusBargeld = false,
+                Pfandgeld = (decimal?)null, PfandgeldAusBargeld = false
+            });
+
+            bool ok = new FBelegeErstellen().BargeldbelegeErstellen(datum, 3, false, false, datum.AddDays(-7), datum, 0, false);
+
+            Assert.True(ok);
+            var beleg = Assert.Single(db.SavedBelege);
+            Assert.Equal(new[] { 70m, 30m, 7m, 3m }, beleg.Positionen.Select(p => p.Einzelpreis));
+            Assert.Contains(db.Executed, x => x.Text.StartsWith("UPDATE netSMObjekte") && x.Text.Contains("AnteilSC0"));
+            var erfassung = db.Executed.Single(x => x.Text.StartsWith("UPDATE netObjektTourenplanungFuellzettelErfassung SET BelID"));
+            Assert.Equal(beleg.Handle, erfassung.Parameters["BelID"]);
+            Assert.Equal(beleg.Positionen[0].Handle, erfassung.Parameters["BelPosIDASC1"]);
+            Assert.DoesNotContain(db.Executed, x => x.Text.StartsWith("UPDATE netObjektGeldzaehlungBelege"));
+        }
+    }
+}
