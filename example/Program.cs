@@ -87,6 +87,8 @@ namespace zenlera.Vending.Example
                         int next = 0;
                         var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : argsIn[next++].ToObject(p.ParameterType)).ToArray();
                         object instance = method.IsStatic ? null : Activator.CreateInstance(type);
+                        // "init": the method the host calls with the Mandant before the entry point (Init, InitOL)
+                        if (input["init"] != null) type.GetMethod((string)input["init"]).Invoke(instance, new object[] { mandant });
                         object returned = method.Invoke(instance, values);
                         Console.WriteLine("Returned: " + (returned is string s ? s : JsonConvert.SerializeObject(returned)));
                         break;
