@@ -62,14 +62,16 @@ namespace zenlera.Vending.Example
                         foreach (var p in Values(input["data"]) ?? new Dictionary<string, object>()) data[p.Key] = p.Value;
                         string returned = function.HostRun(mandant, (string)input["function"], data);
                         Console.WriteLine("Returned: " + returned);
-                        Console.WriteLine("Data: " + JsonConvert.SerializeObject(function.HostData));
+                        Console.WriteLine("Data:");
+                        foreach (string name in function.HostData.Names) Console.WriteLine($"  {name} = {Show(function.HostData[name])}");
                         break;
                     }
                 case "process":
                     {
                         var process = (BusinessProcessBase)Activator.CreateInstance(type);
                         var rows = process.HostRun(mandant, Values(input["parameters"]));
-                        Console.WriteLine("Rows: " + JsonConvert.SerializeObject(rows));
+                        Console.WriteLine("Rows:");
+                        foreach (var row in rows) Console.WriteLine("  " + string.Join(", ", row.Columns.Select(c => $"{c}={Show(row[c])}")));
                         break;
                     }
                 case "dcm":
@@ -85,12 +87,20 @@ namespace zenlera.Vending.Example
                         var method = type.GetMethods().First(m => m.Name == (string)input["method"]
                             && m.GetParameters().Count(p => !IsMandant(p.ParameterType)) == argsIn.Count);
                         int next = 0;
-                        var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : argsIn[next++].ToObject(p.ParameterType)).ToArray();
+                        var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Arg(p.ParameterType, argsIn[next++], mandant)).ToArray();
                         object instance = method.IsStatic ? null : Activator.CreateInstance(type);
                         // "init": the method the host calls with the Mandant before the entry point (Init, InitOL)
                         if (input["init"] != null) type.GetMethod((string)input["init"]).Invoke(instance, new object[] { mandant });
                         object returned = method.Invoke(instance, values);
                         Console.WriteLine("Returned: " + (returned is string s ? s : JsonConvert.SerializeObject(returned)));
+                        // "then": further calls on the same instance, e.g. Save after Create_OL, or property getters (get_Betreff)
+                        foreach (JObject call in (input["then"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
+                        {
+                            var callArgs = (call["args"] as JArray)?.ToList() ?? new List<JToken>();
+                            var m = type.GetMethods().First(x => x.Name == (string)call["method"] && x.GetParameters().Length == callArgs.Count);
+                            object r = m.Invoke(instance, m.GetParameters().Select((p, i) => Arg(p.ParameterType, callArgs[i], mandant)).ToArray());
+                            Console.WriteLine($"{call["method"]}: " + (r is string rs ? rs : JsonConvert.SerializeObject(r)));
+                        }
                         break;
                     }
                 default:
@@ -103,6 +113,21 @@ namespace zenlera.Vending.Example
                     + (command.Parameters.Count > 0 ? "  [" + string.Join(", ", command.Parameters.Select(p => $"{p.Key}={p.Value ?? "NULL"}")) + "]" : "")
                     + (command.RolledBack ? "  (rolled back)" : ""));
             return 0;
+        }
+
+        private static string Show(object value) => value is string || value == null ? (string)value ?? "NULL" : JsonConvert.SerializeObject(value);
+
+        // An argument: a JSON object for a host type (e.g. the COM document AbfBeleg) becomes the stand-in object built from it.
+        private static object Arg(Type t, JToken value, Mandant mandant) =>
+            value is JObject jo && !t.IsValueType && t != typeof(string)
+                ? Build(t.IsInterface ? LoadableTypes(t.Assembly).First(x => x.Namespace?.StartsWith("Sagede") == true && x.IsClass && t.IsAssignableFrom(x)) : t, jo, mandant)
+                : value.ToObject(t);
+
+        // The stand-in assembly also holds WPF types, which Mono cannot load (hence also the host namespace filter above).
+        private static IEnumerable<Type> LoadableTypes(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); }
         }
 
         private static bool IsMandant(Type t) => t == typeof(Mandant) || t == typeof(Sagede.OfficeLine.Interop90.Mandant);
