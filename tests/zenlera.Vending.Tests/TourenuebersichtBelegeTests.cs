@@ -87,6 +87,7 @@ namespace zenlera.Vending.Tests
             var db = TourenuebersichtTests.Start();
             var m = zenlera.Vending.Core.AppCore.Mandant;
             var datum = new DateTime(2026, 3, 10);
+            db.AddRows("netGrundlagen", new { Wert = "VR" });
             db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe",
                 new { FuellzettelID = 5, Datum = datum, Kto = "D100", Adresse = 11, Objektnummer = "O1", Standort = "Flur", Kennung = "K1", Bezeichnung = "Snack" },
                 new { FuellzettelID = 6, Datum = datum, Kto = "D100", Adresse = 11, Objektnummer = "O2", Standort = "Halle", Kennung = "K2", Bezeichnung = "Kaffee" });
