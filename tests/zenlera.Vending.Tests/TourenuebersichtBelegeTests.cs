@@ -124,5 +124,35 @@ namespace zenlera.Vending.Tests
             Assert.Equal(beleg.Positionen[0].Handle, erfassung.Parameters["BelPosIDASC1"]);
             Assert.DoesNotContain(db.Executed, x => x.Text.StartsWith("UPDATE netObjektGeldzaehlungBelege"));
         }
+
+        [Fact]
+        public void Geldzaehlung_mit_Zaehlerstand_gespeichert()
+        {
+            var db = TourenuebersichtTests.Start();
+            db.AddRows("WHERE o.Objektnummer=@Objektnummer AND o.Mandant=@Mandant", new
+            {
+                Objektnummer = "O1", Objektkennung = "K1", Bezeichnung = "Automat", Standort = "Flur", Besuchsdauer = (int?)null, Jeton01Wert = 0.5m, Jeton02Wert = (decimal?)null, ZaehlerVersion = 1,
+                Befueller = "M7", BefuellerMatchcode = "Meier", Ranking = (int?)null, Artikelnummer = (string)null, ArtikelMatchcode = (string)null, KundeId = "D1", KundeMatchcode = "Kunde",
+                KundeFarbe = (string)null, ErsteTour = "T1", KategorieKuerzel = (string)null, AdresseId = 1, AdresseMatchcode = "A", AdresseName1 = "N", AdresseName2 = (string)null, Lieferstrasse = "S",
+                LieferPLZ = "1", Lieferort = "O", Lieferland = "D", AdresseLatitude = (double?)null, AdresseLongitude = (double?)null, Mitarbeiter = "M7", FuellrhythmusAlleWochen = (short?)null, FuellrhythmusJeTage = (short?)null
+            });
+            db.AddRows("JOIN netSMObjekteZaehler oz ON oz.Objektnummer=o.Objektnummer", new { ZaehlerID = 3, Bezeichnung1 = "Haupt", NKS = (short)0, ZaehlerVersion = 2, LZSStand = 100m, LZSDatum = new DateTime(2026, 1, 1), LZSZaehlerVersion = 2 });
+            db.AddRows("SELECT CAST(SCOPE_IDENTITY() AS int) AS ID", new { ID = 42 });
+            var vm = new vmGeldzaehlungErfassung();
+            vm.SetObjekt("O1");
+            vm.ZaehlerID = vm.SelectedObjektZaehler.ZaehlerID.Value;
+            vm.Zaehlerstand = 150m;
+            vm.SummeMuenzen = 20m;
+            vm.SummeScheine = 30;
+
+            TAppCore.DBLayer.SaveGeldZaehlungErfassung(vm);
+
+            Assert.Equal("M7", vm.Befueller);
+            var stand = db.Executed.Single(x => x.Text.Contains("INSERT INTO netSMObjekteZaehlerStaende"));
+            Assert.Equal((3, 150m, 2), ((int)stand.Parameters["ZaehlerID"], (decimal)stand.Parameters["Stand"], (int)stand.Parameters["ZaehlerVersion"]));
+            var beleg = db.Executed.Single(x => x.Text.Contains("INSERT INTO netObjektGeldzaehlungBelege"));
+            Assert.Equal((42, 50m, "M7"), ((int)beleg.Parameters["ZaehlerstandID"], (decimal)beleg.Parameters["SummeGesamt"], (string)beleg.Parameters["Befueller"]));
+            Assert.False(db.Executed.Last().RolledBack);
+        }
     }
 }
