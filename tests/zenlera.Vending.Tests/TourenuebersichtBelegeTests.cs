@@ -154,5 +154,33 @@ namespace zenlera.Vending.Tests
             Assert.Equal((42, 50m, "M7"), ((int)beleg.Parameters["ZaehlerstandID"], (decimal)beleg.Parameters["SummeGesamt"], (string)beleg.Parameters["Befueller"]));
             Assert.False(db.Executed.Last().RolledBack);
         }
+
+        [Fact]
+        public void Erfassung_eines_Fuellzettels_gespeichert_und_gelesen()
+        {
+            var db = TourenuebersichtTests.Start();
+            var tag = new DateTime(2026, 3, 2);
+            db.AddRows("SELECT CAST(SCOPE_IDENTITY() AS int) AS ErfassungID", new { ErfassungID = 77 });
+            var erfassung = new vmErfassung(5, tag.AddHours(8), "M1") { GeldEntnommen = 12.5m };
+            var key = new vmFuellzettel.AnwahlBehaelterKey(1, "A1", "11", false, 6m);
+            erfassung.ErfassungAnwahl = new System.Collections.Generic.Dictionary<vmFuellzettel.AnwahlBehaelterKey, vmErfassungAnwahl> { { key, new vmErfassungAnwahl(1, "A1", "11", false, 2m, null, 6m) } };
+
+            TAppCore.DBLayer.SaveFuellzettelErfassung(erfassung);
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung WHERE FuellzettelID=@FuellzettelID", new
+            {
+                ErfassungID = 77, FuellzettelID = 5, Datum = tag, IstInventur = false, Befueller = "M1", Bemerkung = (string)null, Wechselgeld = (decimal?)null, WechselgeldAusBargeld = false,
+                Testgeld = (decimal?)null, TestgeldAusBargeld = false, Pfandgeld = (decimal?)null, PfandgeldAusBargeld = false, GeldEntnommen = 12.5m, AnzahlJeton01 = (decimal?)null, AnzahlJeton02 = (decimal?)null,
+                SummeEntnahme = 12.5m, GeldGezaehlt = (decimal?)null, KontrolleJeton01 = (decimal?)null, KontrolleJeton02 = (decimal?)null, SummeKontrolle = (decimal?)null, AngelegtVon = "Tester",
+                AngelegtAm = tag, GeaendertVon = (string)null, GeaendertAm = (DateTime?)null, Jeton01Wert = (decimal?)null, Jeton02Wert = (decimal?)null, IstErfassung = true, AbgeschlossenAm = (DateTime?)null, AbgeschlossenVon = (string)null
+            });
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassungAnwahl fea", new { Reihenfolge = 1, ArtikelnummerElement = "A1", AnwahlBehaelter = "11", IstBehaelter = false, Menge = 2m, MengeBasis = 12m, MengeRueck = (decimal?)null, MengeBasisRueck = (decimal?)null, UmrechnungsfaktorVK = 6m, tmpSortKey = (int?)null });
+            var gelesen = TAppCore.DBLayer.GetErfassung(5, tag);
+
+            Assert.Equal(77, erfassung.ErfassungID);
+            var anwahl = db.Executed.Single(x => x.Text.StartsWith("INSERT INTO netObjektTourenplanungFuellzettelErfassungAnwahl"));
+            Assert.Equal((77, 2m, 12m, tag), ((int)anwahl.Parameters["ErfassungID"], (decimal)anwahl.Parameters["Menge"], (decimal)anwahl.Parameters["MengeBasis"], (DateTime)anwahl.Parameters["Datum"]));
+            Assert.Equal((77, 12.5m), (gelesen.ErfassungID.Value, gelesen.GeldEntnommen.Value));
+            Assert.Equal(12m, Assert.Single(gelesen.ErfassungAnwahl.Values).MengeBasisHin);
+        }
     }
 }
