@@ -90,6 +90,8 @@ namespace zenlera.Vending.Example
                         int next = 0;
                         var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Arg(p.ParameterType, argsIn[next++], mandant)).ToArray();
                         object instance = method.IsStatic ? null : Activator.CreateInstance(type);
+                        // "init": the method the host calls with the Mandant before the entry point (Init, InitOL)
+                        if (input["init"] != null) type.GetMethod((string)input["init"]).Invoke(instance, new object[] { mandant });
                         object returned = method.Invoke(instance, values);
                         Console.WriteLine("Returned: " + (returned is string s ? s : JsonConvert.SerializeObject(returned)));
                         // "then": further calls on the same instance, e.g. Save after Create_OL, or property getters (get_Betreff)

@@ -11,9 +11,8 @@ using zenlera.Vending.Fuellzettel.Functions;
 
 namespace zenlera.Vending.Tourenuebersicht
 {
-    public class DBLayer
+    public partial class DBLayer
     {
-        public Mandant Mandant;
 
         /* Fuellzettel-Erfassung */
         #region Fuellzettel-Erfassung-Anwahlen

@@ -13,7 +13,7 @@ namespace zenlera.Vending.Tourenuebersicht
 {
     public partial class DBLayer
     {
-        public List<vmObjekt> GetObjekte(Dispatcher _Dispatcher, vmObjektPicker _vmObjektPicker)
+        public List<vmObjekt> GetObjekte(Dispatcher _Dispatcher, vmObjektPicker _vmObjektPicker = null)
         {
             List<vmObjekt> result = new List<vmObjekt>();
 
@@ -66,7 +66,7 @@ namespace zenlera.Vending.Tourenuebersicht
             cmd.CommandText =
                 @"
 SELECT" + (_vmObjektPicker.Max500 ? " TOP(500)" : "") + @"
-	o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Mitarbeiter AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
+	o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Befueller AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
 	art.Artikelnummer, art.Matchcode AS ArtikelMatchcode, k.Kto AS KundeId, k.Matchcode AS KundeMatchcode, k.USER_Farbe AS KundeFarbe, tmpErsteTour.ErsteTour, og.Kuerzel AS KategorieKuerzel,
 	a.Adresse AS AdresseId, a.Matchcode AS AdresseMatchcode, a.Name1 AS AdresseName1, a.Name2 AS AdresseName2, a.LieferStrasse AS Lieferstrasse, a.LieferPLZ AS LieferPLZ, a.LieferOrt AS Lieferort, a.LieferLand AS Lieferland,
 	a.USER_Lat AS AdresseLatitude, a.USER_Lng AS AdresseLongitude, t.MitarbeiterNummer AS Mitarbeiter, o.FuellrhythmusAlleWochen, o.FuellrhythmusJeTage
@@ -171,7 +171,7 @@ WHERE o.Objektnummer=@Objektnummer AND o.Mandant=@Mandant";
             // - Objekte, die einerseits in aktiven Touren dieses Mitarbeiters liegen, oder die vom Mitarbeiter befüllt werden (auch wenn sie in keiner Tour liegen)
             cmd.CommandText = @"
 SELECT " + (_vmObjektPicker.Max500 ? " TOP(500)" : "") + @"
-    o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Mitarbeiter AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
+    o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, o.Besuchsdauer, o.Jeton01Wert, o.Jeton02Wert, o.ZaehlerVersion, o.Befueller AS Befueller, m.Matchcode AS BefuellerMatchcode, o.Ranking,
     art.Artikelnummer, art.Matchcode AS ArtikelMatchcode, k.Kto AS KundeId, k.Matchcode AS KundeMatchcode, k.USER_Farbe AS KundeFarbe, tmpErsteTour.ErsteTour, og.Kuerzel AS KategorieKuerzel,
     a.Adresse AS AdresseId, a.Matchcode AS AdresseMatchcode, a.Name1 AS AdresseName1, a.Name2 AS AdresseName2, a.LieferStrasse AS Lieferstrasse, a.LieferPLZ AS LieferPLZ, a.LieferOrt AS Lieferort, a.LieferLand AS Lieferland,
     a.USER_Lat AS AdresseLatitude, a.USER_Lng AS AdresseLongitude, t.MitarbeiterNummer AS Mitarbeiter, o.FuellrhythmusAlleWochen, o.FuellrhythmusJeTage
@@ -347,8 +347,8 @@ FROM netObjektTourenplanungVorlagenPositionen pos
     JOIN netTour t ON t.Tour=pos.Tour AND t.Mandant=pos.Mandant
     JOIN netSMObjekte o ON o.Objektnummer=pos.Objektnummer AND o.Mandant=pos.Mandant
 	    LEFT JOIN netSMObjekteGruppen og ON og.Objektgruppe=o.Objektgruppe
-    JOIN KHKAdressen a ON a.Adresse=o.Adresse AND a.Mandant=o.Mandant
     JOIN KHKKontokorrent k ON k.Kto=o.Kto AND k.Mandant=o.Mandant
+    JOIN KHKAdressen a ON a.Adresse=ISNULL(o.Adresse, k.Adresse) AND a.Mandant=o.Mandant
 WHERE pos.idVorlage=@idVorlage AND pos.Mandant=@Mandant AND t.Aktiv=1 ORDER BY DatumOffset, Reihenfolge";
 
 
@@ -374,7 +374,7 @@ WHERE pos.idVorlage=@idVorlage AND pos.Mandant=@Mandant AND t.Aktiv=1 ORDER BY D
                                                     "JOIN netMitarbeiterModulZuordnung mz ON mz.MitarbeiterNummer=m.Nummer AND mz.Mandant=m.Mandant " +
                                                 "WHERE m.Mandant=@Mandant AND m.Aktiv=-1 AND mz.ModulID=@ModulID ORDER BY m.Matchcode";
                 reader.Command.AppendInParameter("Mandant", typeof(short), Mandant.Id);
-                reader.Command.AppendInParameter("ModulID", typeof(string), ModuleGUID.zenlera_Vending_Tour.Guid.ToString());
+                reader.Command.AppendInParameter("ModulID", typeof(string), ModuleGUID.zenlera.Vending.Tour.Guid.ToString());
                 result = reader.GetList();
             }
 

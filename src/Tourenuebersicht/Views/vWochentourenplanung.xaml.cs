@@ -2,7 +2,6 @@ using GongSolutions.Wpf.DragDrop.Utilities;
 using zenlera.Tourenplanung;
 using zenlera.Vending.Fuellzettel.Views;
 using zenlera.Vending.Tourenuebersicht.ViewModels;
-using zenlera.Vending.Vensoft.DataModel;
 using zenlera.Vending;
 using Sagede.OfficeLine.Data;
 using System;
@@ -12,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using combit.Reporting;
-using zenlera.Vending.Helper;
 
 namespace zenlera.Vending.Tourenuebersicht.Views
 {
@@ -431,7 +429,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
                 btnWocheSave_Click(null, null);
             try
             {
-                int _woche = AppCore.VMTourenuebersicht.StartDatum.Year * 100 + AppCore.VMTourenuebersicht.StartDatum.GetWeekOfYearISO8601();
+                int _woche = OLStart.JahrWoche(AppCore.VMTourenuebersicht.StartDatum);
                 vWochendruck _wochendruck = new vWochendruck();
                 _wochendruck.ShowDialog(this, _woche, AppCore.VMTourenuebersicht.Mitarbeiter);
             }
@@ -476,7 +474,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
             if (!string.IsNullOrEmpty(AppCore.VMTourenuebersicht.Mitarbeiter))
                 btnWocheSave_Click(null, null);
             vFuellzetteldruck _winFuellzetteldruck = new vFuellzetteldruck(this);
-            _winFuellzetteldruck.ShowDialog(AppCore.VMTourenuebersicht.StartDatum, AppCore.VMTourenuebersicht.StartDatum.AddDays(7), new string[] { AppCore.VMTourenuebersicht.Mitarbeiter }, string.IsNullOrWhiteSpace(AppCore.VMTourenuebersicht.Tour) ? null : new string[] { AppCore.VMTourenuebersicht.Tour });
+            _winFuellzetteldruck.ShowDialog(AppCore.VMTourenuebersicht.StartDatum, AppCore.VMTourenuebersicht.StartDatum.AddDays(7), new string[] { AppCore.VMTourenuebersicht.Mitarbeiter }, string.IsNullOrWhiteSpace(AppCore.VMTourenuebersicht.Tour) || AppCore.VMTourenuebersicht.Tour == "--- Alle ---" ? null : new string[] { AppCore.VMTourenuebersicht.Tour });
         }
         #endregion
     }
