@@ -53,7 +53,7 @@ namespace zenlera.Vending.Example
                         var result = macro.HostRun(parameters, out bool cancel, out string cancelMessage);
                         Console.WriteLine("Parameters:");
                         foreach (NamedParameter p in result ?? parameters) Console.WriteLine($"  {p.Name} = {p.Value}");
-                        Console.WriteLine($"Cancel: {cancel}{(cancelMessage != null ? " (" + cancelMessage + ")" : "")}");
+                        Console.WriteLine($"Cancel: {cancel}{(string.IsNullOrEmpty(cancelMessage) ? "" : " (" + cancelMessage + ")")}");
                         break;
                     }
                 case "function":
@@ -118,11 +118,15 @@ namespace zenlera.Vending.Example
 
         private static string Show(object value) => value is string || value == null ? (string)value ?? "NULL" : JsonConvert.SerializeObject(value);
 
-        // An argument: a JSON object for a host type (e.g. the COM document AbfBeleg) becomes the stand-in object built from it.
-        private static object Arg(Type t, JToken value, Mandant mandant) =>
-            value is JObject jo && !t.IsValueType && t != typeof(string)
-                ? Build(t.IsInterface ? LoadableTypes(t.Assembly).First(x => x.Namespace?.StartsWith("Sagede") == true && x.IsClass && t.IsAssignableFrom(x)) : t, jo, mandant)
-                : value.ToObject(t);
+        // An argument or property value: a JSON object for a host type that takes the Mandant (for an interface such as
+        // the COM document AbfBeleg, the stand-in class behind it) becomes that object built from it.
+        private static object Arg(Type t, JToken value, Mandant mandant)
+        {
+            if (t.IsInterface && value is JObject)
+                t = LoadableTypes(t.Assembly).First(x => x.Namespace?.StartsWith("Sagede") == true && x.IsClass && t.IsAssignableFrom(x));
+            return value is JObject jo && t.GetConstructors().Any(c => c.GetParameters().Any(p => IsMandant(p.ParameterType)))
+                ? Build(t, jo, mandant) : value.ToObject(t);
+        }
 
         // The stand-in assembly also holds WPF types, which Mono cannot load (hence also the host namespace filter above).
         private static IEnumerable<Type> LoadableTypes(Assembly a)
@@ -155,20 +159,15 @@ namespace zenlera.Vending.Example
             var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => IsMandant(p.ParameterType)))
                 ?? type.GetConstructors().First(c => c.GetParameters().All(p => IsMandant(p.ParameterType) || values?.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null));
             var args = ctor.GetParameters().Where(p => !IsMandant(p.ParameterType)).Select(p => p.Name).ToList();
-            object o = ctor.Invoke(ctor.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Argument(p.ParameterType, values.GetValue(p.Name, StringComparison.OrdinalIgnoreCase), mandant)).ToArray());
+            object o = ctor.Invoke(ctor.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Arg(p.ParameterType, values.GetValue(p.Name, StringComparison.OrdinalIgnoreCase), mandant)).ToArray());
             foreach (var v in values?.Properties().Where(v => !args.Contains(v.Name, StringComparer.OrdinalIgnoreCase)) ?? Enumerable.Empty<JProperty>())
             {
                 var prop = type.GetProperty(v.Name);
-                object value = v.Value is JObject jo && prop.PropertyType.GetConstructors().Any(c => c.GetParameters().All(p => IsMandant(p.ParameterType)))
-                    ? Build(prop.PropertyType, jo, mandant) : v.Value.ToObject(prop.PropertyType);
-                prop.SetValue(o, value);
+                prop.SetValue(o, Arg(prop.PropertyType, v.Value, mandant));
             }
             var mandantProp = type.GetProperty("Mandant");
             if (mandantProp?.CanWrite == true && values?["Mandant"] == null) mandantProp.SetValue(o, mandant);
             return o;
         }
-
-        private static object Argument(Type type, JToken value, Mandant mandant) =>
-            value is JObject jo && type.GetConstructors().Any(c => c.GetParameters().Any(p => IsMandant(p.ParameterType))) ? Build(type, jo, mandant) : value.ToObject(type);
     }
 }

@@ -18,8 +18,10 @@ namespace zenlera.Vending.Core
 
     public class MessageException : Exception
     {
-        public MessageBoxButton Button { get; private set; }
-        public MessageBoxImage Icon { get; private set; }
+        // Kept as numbers, so that the class loads where WPF is missing (Mono); the values are the enums' own.
+        private int button, icon;
+        public MessageBoxButton Button { get { return (MessageBoxButton)button; } private set { button = (int)value; } }
+        public MessageBoxImage Icon { get { return (MessageBoxImage)icon; } private set { icon = (int)value; } }
         public string Caption { get; private set; }
 
         /// <summary>
