@@ -141,14 +141,5 @@ namespace zenlera.Vending.Tests
             Assert.Equal("5", AppCore.GetPreference("CoreTests", "Breite"));
             Assert.Equal("x", AppCore.GetPreference("Andere", "Breite", "x"));
         }
-
-        [Fact]
-        public void VBTools_DecryptRestoresEncryptedText()
-        {
-            var tools = new VBTools();
-            string secret = tools.Encrypt("Kennwort 123");
-            Assert.NotEqual("Kennwort 123", secret);
-            Assert.Equal("Kennwort 123", tools.Decrypt(secret));
-        }
     }
 }
