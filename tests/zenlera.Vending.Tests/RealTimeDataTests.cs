@@ -1,9 +1,7 @@
 /*
  * Macros, app-library functions and the business process of src/RealTimeData, run through the host drivers over the data
- * stand-in. Not run here because they cannot load under Mono (each creates a MessageException, a type with WPF-typed
- * properties): AutomatAfterUpdate, AutomatBeforeDelete, AutomatZaehlerBeforeDelete, AutomatWKVBeforeSave,
- * AutomatWKVAfterUpdate, AutomatFuellartikelAfterUpdate, AutomatFuellartikelBeforeSave. EKBelegPositionFunctions,
- * VKBelegFunctions and the dialog branches of VertragFunctions open WPF windows.
+ * stand-in. EKBelegPositionFunctions, VKBelegFunctions and the dialog branches of VertragFunctions open WPF windows and
+ * are not run here.
  */
 using System;
 using System.Collections.Generic;
@@ -80,6 +78,94 @@ namespace zenlera.Vending.Tests
             Assert.StartsWith("DELETE FROM netSMObjekteFuellartikelAnwahl", cmd.Text);
             Assert.Equal("A1", cmd.Parameters["Objektnummer"]);
             Assert.Equal((short)1, cmd.Parameters["Mandant"]);
+        }
+
+        [Fact]
+        public void AutomatAfterUpdate_AnteileErgebenEins_DoppelteKennungBrichtAb()
+        {
+            var p = Params(("_Field", "AnteilSC2"), ("AnteilSC0", "0.7"), ("AnteilSC1", null), ("AnteilSC2", "0.5"));
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatAfterUpdate(), p, out bool cancel, out _);
+            Assert.False(cancel);
+            Assert.Equal(0.3m, p.TryGetItem("AnteilSC2").GetDecimal());
+            Assert.Equal(0m, p.TryGetItem("AnteilSC1").GetDecimal());
+
+            db.AddRows("FROM netSMObjekte WHERE", new { Objektnummer = "A7" });
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatAfterUpdate(), Params(("_Field", "Objektkennung"), ("Objektnummer", null), ("Objektkennung", "K1")), out cancel, out string message);
+            Assert.True(cancel);
+            Assert.Equal("Die Kennung wird schon bei Automat A7 verwendet!", message);
+            Assert.Contains("@Objektnummer IS NULL OR", db.Executed.Single().Text);
+        }
+
+        [Fact]
+        public void AutomatBeforeDelete_MitGeldzaehlungen_BrichtAb()
+        {
+            db.AddRows("FROM netObjektGeldzaehlungBelege", new { X = 1 });
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatBeforeDelete(), Params(("Objektnummer", "A1")), out bool cancel, out string message);
+            Assert.True(cancel);
+            Assert.StartsWith("Auf diesen Automat wurden bereits Geldzählungen erfasst.", message);
+            Assert.Equal(2, db.Executed.Count);
+        }
+
+        [Fact]
+        public void AutomatZaehlerBeforeDelete_InAbrechnungVerwendet_BrichtMitVereinbarungAb()
+        {
+            db.AddRows("FROM netVereinbarungenAbrechnung", new { Vereinbarung = 42 });
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatZaehlerBeforeDelete(), Params(("Objektnummer", "A1"), ("ZaehlerID", "3")), out bool cancel, out string message);
+            Assert.True(cancel);
+            Assert.StartsWith("Dieser Zähler wird in einer Abrechnung von der Vereinbarung 42 verwendet.", message);
+            Assert.Equal(3, db.Executed.Single().Parameters["ZaehlerID"]);
+        }
+
+        [Fact]
+        public void AutomatWKVBeforeSave_DatumszaehlerOhneBeginn_BrichtAb()
+        {
+            var macro = new RealTimeData.Macros.Automatenstamm.AutomatWKVBeforeSave();
+            macro.HostInit(m, new Dictionary<string, object> { ["ZaehlerIDDatum"] = 3, ["IntervallDatum"] = 2m, ["StartBeiDatum"] = null });
+            macro.HostRun(new NamedParameters(), out bool cancel, out string message);
+            Assert.True(cancel);
+            Assert.Equal("Das Feld \"Beginn (Datum)\" muss gefüllt sein!", message);
+        }
+
+        [Fact]
+        public void AutomatWKVAfterUpdate_Jahresintervall_MultipliziertMitZaehlerIntervall()
+        {
+            db.AddRows("SELECT GETDATE()", new { Datum = new DateTime(2024, 5, 1) });
+            db.AddRows("FROM netSMZaehler WHERE", new { IntervallTyp = "y", Intervall = (short)2 });
+            var p = Params(("_Field", "IntervallDatum"), ("ZaehlerIDDatum", "3"), ("IntervallDatum", "3"), ("StartBeiDatum", "2024-01-15"),
+                ("LetzteAktionDatum", null), ("NaechsteAktionDatum", null), ("AktuellerStandDatum", null));
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatWKVAfterUpdate(), p, out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Equal(new DateTime(2024, 5, 1), p.TryGetItem("AktuellerStandDatum").GetDateTime());
+            Assert.Equal(new DateTime(2030, 1, 15), p.TryGetItem("NaechsteAktionDatum").GetDateTime());
+        }
+
+        [Fact]
+        public void AutomatFuellartikelAfterUpdate_Artikel_FuelltArtikeldatenUndEKBrutto()
+        {
+            db.AddRows("FROM KHKArtikel a JOIN KHKArtikelVarianten v", new { Matchcode = "COLA", Bezeichnung1 = "Cola", Bezeichnung2 = "0,5 l", Basismengeneinheit = "Stk",
+                DezimalstellenBasis = (short)0, Steuersatz = 19m, HatRezeptur = 0, LetzterEK = 1m, MittlererEK = 0.9m, KalkulatorischerEK = 0.8m, ArtikelgruppeBezeichnung = "Getränke" });
+            db.AddRows("END AS SummeEK", new { SummeEK = 1m });
+            var p = Params(("_Field", "Artikelnummer"), ("Artikelnummer", "ART"), ("_ArtikelMatchcode", null), ("_ArtikelBezeichnung", null), ("_ArtikelBezeichnung2", null),
+                ("_Artikelgruppe", null), ("_HatRezeptur", null), ("_ME", null), ("_NKS", null), ("_SummeEKBrutto", null), ("_LEK", null), ("_MEK", null), ("_KEK", null),
+                ("_Preis1", null), ("_PreislisteID", null), ("_Kto", null));
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatFuellartikelAfterUpdate(), p, out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Equal("Cola", p.TryGetItem("_ArtikelBezeichnung").Value);
+            Assert.Equal("Getränke", p.TryGetItem("_Artikelgruppe").Value);
+            Assert.False(p.TryGetItem("_HatRezeptur").GetBoolean());
+            Assert.Equal(0.9m, p.TryGetItem("_MEK").GetDecimal());
+            Assert.Equal(1.19m, p.TryGetItem("_SummeEKBrutto").GetDecimal());
+            Assert.Null(p.TryGetItem("_Preis1").Value);
+        }
+
+        [Fact]
+        public void AutomatFuellartikelBeforeSave_AnwahlPflichtOhneAnwahl_BrichtAb()
+        {
+            var macro = new RealTimeData.Macros.Automatenstamm.AutomatFuellartikelBeforeSave();
+            macro.HostInit(m, new Dictionary<string, object> { ["Anwahlen"] = "" }, null, new Dictionary<string, object> { ["AnwahlenPflicht"] = (short)-1 }, true);
+            macro.HostRun(new NamedParameters(), out bool cancel, out string message);
+            Assert.True(cancel);
+            Assert.Equal("Bitte geben Sie min. eine Anwahl ein.", message);
         }
 
         [Fact]
