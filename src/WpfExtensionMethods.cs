@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 using zenlera.Vending.Tourenuebersicht;
 
 namespace zenlera.Vending
@@ -98,6 +99,25 @@ namespace zenlera.Vending
             if (_Grid.SelectedIndex + 1 >= _Grid.Items.Count) return false;
             _Grid.SetFocusByIndex(_Grid.SelectedIndex + 1);
             return true;
+        }
+
+        /// <summary>
+        /// Eingefrorener Brush zum Farbtext (z.B. KHKKontokorrent.USER_Farbe); weiß wenn leer oder nicht lesbar.
+        /// Eingefroren, damit er auf einem anderen Thread erstellt und im UI-Thread angezeigt werden kann.
+        /// </summary>
+        public static SolidColorBrush ToFrozenBrush(this string _FarbeText)
+        {
+            SolidColorBrush brush;
+            try
+            {
+                brush = string.IsNullOrWhiteSpace(_FarbeText) ? new SolidColorBrush(Colors.White) : new SolidColorBrush((Color)ColorConverter.ConvertFromString(_FarbeText));
+            }
+            catch
+            {
+                brush = new SolidColorBrush(Colors.White);
+            }
+            brush.Freeze();
+            return brush;
         }
     }
 }

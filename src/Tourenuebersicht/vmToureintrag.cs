@@ -179,20 +179,7 @@ namespace zenlera.Vending.Tourenuebersicht
         {
             get
             {
-                if (kundeFarbe == null)
-                {
-                    SolidColorBrush brush;
-                    try
-                    {
-                        brush = string.IsNullOrWhiteSpace(KundeFarbeText) ? new SolidColorBrush(Colors.White) : new SolidColorBrush((Color)ColorConverter.ConvertFromString(KundeFarbeText));
-                    }
-                    catch
-                    {
-                        brush = new SolidColorBrush(Colors.White);
-                    }
-                    brush.Freeze();
-                    kundeFarbe = brush;
-                }
+                if (kundeFarbe == null) kundeFarbe = KundeFarbeText.ToFrozenBrush();
                 return (Brush)kundeFarbe;
             }
             set
