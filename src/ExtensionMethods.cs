@@ -614,5 +614,15 @@ namespace zenlera.Vending
         {
             return _Object?.GetType().GetProperty(_PropertyName)?.GetValue(_Object)?.ToString();
         }
+
+        /// <summary>
+        /// DB-Wert als double; null bei NULL/DBNull. Anders als ToDecimal wird nicht über den Text gelesen:
+        /// ein nicht umwandelbarer Wert wirft (Convert.ToDouble).
+        /// </summary>
+        public static double? ToDouble(this object _Value)
+        {
+            if (_Value == null || _Value is DBNull) return null;
+            return Convert.ToDouble(_Value);
+        }
     }
 }

@@ -3,7 +3,6 @@
  * the money count. The customer colour is kept as text; the brush is built from it on first use
  * and frozen, so rows read on a background thread can be shown on the UI thread.
  */
-using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -62,17 +61,11 @@ namespace zenlera.Vending.Tourenuebersicht
             this.LieferPLZ = _Reader.GetString("LieferPLZ");
             this.Lieferort = _Reader.GetString("Lieferort");
             this.Lieferland = _Reader.GetString("Lieferland");
-            this.AdresseLatitude = ToDouble(_Reader.GetValue("AdresseLatitude"));
-            this.AdresseLongitude = ToDouble(_Reader.GetValue("AdresseLongitude"));
+            this.AdresseLatitude = _Reader.GetValue("AdresseLatitude").ToDouble();
+            this.AdresseLongitude = _Reader.GetValue("AdresseLongitude").ToDouble();
             this.Mitarbeiter = _Reader.GetString("Mitarbeiter");
             this.FuellrhythmusAlleWochen = _Reader.GetNullableInt16("FuellrhythmusAlleWochen");
             this.FuellrhythmusJeTage = _Reader.GetNullableInt16("FuellrhythmusJeTage");
-        }
-
-        private static double? ToDouble(object _Value)
-        {
-            if (_Value == null || _Value is DBNull) return null;
-            return Convert.ToDouble(_Value);
         }
 
         public string Objektnummer { get; private set; }

@@ -48,8 +48,8 @@ namespace zenlera.Vending.Tourenuebersicht
             this.ObjektLieferort = _Reader.GetString("ObjektLieferort");
             this.ObjektLieferland = _Reader.GetString("ObjektLieferland");
             this.KategorieKuerzel = _Reader.GetString("KategorieKuerzel");
-            this.AdresseLatitude = ToDouble(_Reader.GetValue("AdresseLatitude"));
-            this.AdresseLongitude = ToDouble(_Reader.GetValue("AdresseLongitude"));
+            this.AdresseLatitude = _Reader.GetValue("AdresseLatitude").ToDouble();
+            this.AdresseLongitude = _Reader.GetValue("AdresseLongitude").ToDouble();
             this.KundeId = _Reader.GetString("KundeId");
             this.KundeMatchcode = _Reader.GetString("KundeMatchcode");
             this.KundeFarbeText = _Reader.GetString("KundeFarbe");
@@ -127,12 +127,6 @@ namespace zenlera.Vending.Tourenuebersicht
             this.FuellzettelID = null;
             this.GedrucktAm = null;
             this.AngelegtAm = DateTime.Now;
-        }
-
-        private static double? ToDouble(object _Value)
-        {
-            if (_Value == null || _Value is DBNull) return null;
-            return Convert.ToDouble(_Value);
         }
 
         public string Tour { get; set; }
