@@ -152,9 +152,21 @@ namespace zenlera.Tourenplanung
             }
         }
 
+        /// <summary>
+        /// Alle Zeilen von _Command, jede mit _Neu gelesen
+        /// </summary>
+        private static List<T> Lesen<T>(IGenericCommand _Command, Func<IGenericReader, T> _Neu)
+        {
+            List<T> result = new List<T>();
+            using (IGenericReader reader = _Command.ExecuteReader())
+            {
+                while (reader.Read()) result.Add(_Neu(reader));
+            }
+            return result;
+        }
+
         public static List<CTourObjekt> GetTourObjekte(Mandant _Mandant, string _Tour)
         {
-            List<CTourObjekt> result = new List<CTourObjekt>();
             IGenericCommand cmd = _Mandant.CreateCommand();
             cmd.CommandText = "SELECT pos.Tour, o.Objektnummer AS idObjekt, o.Bezeichnung AS nameObjekt, k.Kto AS idKunde, k.Matchcode AS nameKunde, ISNULL(o.Adresse, k.Adresse) AS idAdresse, o.Standort, o.TeilnahmeTourenplanung " +
                 "FROM netObjektTourenplanungPositionen pos " +
@@ -163,11 +175,7 @@ namespace zenlera.Tourenplanung
                 "WHERE pos.Tour=@Tour AND pos.Mandant=@Mandant ORDER BY pos.Reihenfolge";
             cmd.AppendInParameter("Tour", typeof(string), _Tour);
             cmd.AppendInParameter("Mandant", typeof(short), _Mandant.Id);
-            using (IGenericReader reader = cmd.ExecuteReader())
-            {
-                while (reader.Read()) result.Add(new CTourObjekt(reader));
-            }
-            return result;
+            return Lesen(cmd, r => new CTourObjekt(r));
         }
 
         /// <summary>
@@ -175,7 +183,6 @@ namespace zenlera.Tourenplanung
         /// </summary>
         public static List<CAutomatVorschlag> GetVorschlaege(Mandant _Mandant, string _Tour)
         {
-            List<CAutomatVorschlag> result = new List<CAutomatVorschlag>();
             IGenericCommand cmd = _Mandant.CreateCommand();
             cmd.CommandText = "SELECT o.Objektnummer, o.Kto, o.Bezeichnung, k.USER_Tour, o.Standort, a.LieferPLZ, a.LieferOrt " +
                 "FROM netSMObjekte o " +
@@ -186,16 +193,11 @@ namespace zenlera.Tourenplanung
                 "ORDER BY o.Objektnummer";
             cmd.AppendInParameter("Tour", typeof(string), _Tour);
             cmd.AppendInParameter("Mandant", typeof(short), _Mandant.Id);
-            using (IGenericReader reader = cmd.ExecuteReader())
-            {
-                while (reader.Read()) result.Add(new CAutomatVorschlag(reader));
-            }
-            return result;
+            return Lesen(cmd, r => new CAutomatVorschlag(r));
         }
 
         public static List<CObjektSuchErgebnis> SucheObjekte(Mandant _Mandant, string _Suchtext)
         {
-            List<CObjektSuchErgebnis> result = new List<CObjektSuchErgebnis>();
             IGenericCommand cmd = _Mandant.CreateCommand();
             cmd.CommandText = "SELECT TOP(500) o.Objektnummer AS idObjekt, o.Bezeichnung AS nameObjekt, k.Kto AS idKunde, k.Matchcode AS nameKunde, a.Adresse AS idAdresse, o.Standort, a.LieferPLZ, a.LieferOrt " +
                 "FROM netSMObjekte o " +
@@ -205,11 +207,7 @@ namespace zenlera.Tourenplanung
                 "ORDER BY o.Objektnummer";
             cmd.AppendInParameter("Mandant", typeof(short), _Mandant.Id);
             cmd.AppendInParameter("Suche", typeof(string), (_Suchtext ?? "").Replace("*", "%") + "%");
-            using (IGenericReader reader = cmd.ExecuteReader())
-            {
-                while (reader.Read()) result.Add(new CObjektSuchErgebnis(reader));
-            }
-            return result;
+            return Lesen(cmd, r => new CObjektSuchErgebnis(r));
         }
 
         /// <summary>
