@@ -117,12 +117,7 @@ namespace zenlera.Vending.Tourenuebersicht
                 where += " AND t.MitarbeiterNummer=@Mitarbeiter";
                 cmd.AppendInParameter("Mitarbeiter", typeof(string), _Mitarbeiter);
             }
-            cmd.CommandText = TagesTourenSelect + "WHERE tt.Mandant=@Mandant AND tt.Datum >= @DatumVon AND tt.Datum < DATEADD(DAY, 1, @DatumBis)" + where +
-                " ORDER BY t.MitarbeiterNummer, tt.Datum, tt.Tour, tt.Reihenfolge";
-            cmd.AppendInParameter("Mandant", typeof(short), Mandant.Id);
-            cmd.AppendInParameter("DatumVon", typeof(DateTime), _DatumVon.Date);
-            cmd.AppendInParameter("DatumBis", typeof(DateTime), _DatumBis.Date);
-            return FillAuswertung(cmd, "Tourenuebersicht", _FirstRowOnly);
+            return FillTagesTouren(cmd, where, _DatumVon, _DatumBis, "Tourenuebersicht", _FirstRowOnly);
         }
 
         private const string TagesTourenSelect = "SELECT tt.Datum, tt.Tour, t.Bezeichnung AS TourBezeichnung, t.MitarbeiterNummer, m.Matchcode AS MitarbeiterMatchcode, tt.Reihenfolge, tt.USER_Info, tt.Kasse, tt.Checkliste, " +
@@ -135,18 +130,26 @@ namespace zenlera.Vending.Tourenuebersicht
             "\tJOIN KHKAdressen a ON a.Adresse=ISNULL(o.Adresse, k.Adresse) AND a.Mandant=o.Mandant ";
 
         /// <summary>
+        /// Toureinträge der Tage _DatumVon bis _DatumBis, die _Where (mit seinen schon angehängten Parametern) erfüllen
+        /// </summary>
+        private DataSet FillTagesTouren(IGenericCommand _Command, string _Where, DateTime _DatumVon, DateTime _DatumBis, string _Tabelle, bool _FirstRowOnly)
+        {
+            _Command.CommandText = TagesTourenSelect + "WHERE tt.Mandant=@Mandant AND tt.Datum >= @DatumVon AND tt.Datum < DATEADD(DAY, 1, @DatumBis)" + _Where +
+                " ORDER BY t.MitarbeiterNummer, tt.Datum, tt.Tour, tt.Reihenfolge";
+            _Command.AppendInParameter("Mandant", typeof(short), Mandant.Id);
+            _Command.AppendInParameter("DatumVon", typeof(DateTime), _DatumVon.Date);
+            _Command.AppendInParameter("DatumBis", typeof(DateTime), _DatumBis.Date);
+            return FillAuswertung(_Command, _Tabelle, _FirstRowOnly);
+        }
+
+        /// <summary>
         /// Toureinträge der ISO-Wochen _JahrWocheVon bis _JahrWocheBis (yyyyww) je Mitarbeiter
         /// </summary>
         public DataSet GetAuswertungWochenuebersicht(DateTime _DatumVon, DateTime _DatumBis, string _MitarbeiterVon, string _MitarbeiterBis, bool _FirstRowOnly)
         {
             IGenericCommand cmd = Mandant.MainDevice.GenericConnection.CreateCommand(GenericCommandType.Sql, "");
             string where = Bereich(cmd, "t.MitarbeiterNummer", "Mitarbeiter", _MitarbeiterVon, _MitarbeiterBis);
-            cmd.CommandText = TagesTourenSelect + "WHERE tt.Mandant=@Mandant AND tt.Datum >= @DatumVon AND tt.Datum < DATEADD(DAY, 1, @DatumBis)" + where +
-                " ORDER BY t.MitarbeiterNummer, tt.Datum, tt.Tour, tt.Reihenfolge";
-            cmd.AppendInParameter("Mandant", typeof(short), Mandant.Id);
-            cmd.AppendInParameter("DatumVon", typeof(DateTime), _DatumVon.Date);
-            cmd.AppendInParameter("DatumBis", typeof(DateTime), _DatumBis.Date);
-            return FillAuswertung(cmd, "Wochenuebersicht", _FirstRowOnly);
+            return FillTagesTouren(cmd, where, _DatumVon, _DatumBis, "Wochenuebersicht", _FirstRowOnly);
         }
 
         private const string UmsatzSelect = "SELECT o.Objektnummer, o.Objektkennung, o.Bezeichnung, o.Standort, k.Kto, k.Matchcode AS KundeMatchcode, b.BelID, b.Belegkennzeichen, b.Belegdatum, b.Periode, " +
