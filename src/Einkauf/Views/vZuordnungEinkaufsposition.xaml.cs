@@ -147,35 +147,34 @@ namespace zenlera.Vending.Einkauf.Views
 
         private void txtKundennummer_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            switch (e.Key)
-            {
-                case Key.Return:
-                    {
-                        e.Handled = true;
-                        ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
-                        ((TextBox)sender).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
-                        break;
-                    }
-            }
+            UebernehmenUndWeiter(sender, e);
         }
 
         private void txtAdresse_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            switch (e.Key)
-            {
-                case Key.Return:
-                    {
-                        e.Handled = true;
-                        ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
-                        ((TextBox)sender).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
-                        break;
-                    }
-            }
+            UebernehmenUndWeiter(sender, e);
         }
 
         private void txtAdresse_LostFocus(object sender, RoutedEventArgs e)
         {
             ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
+        }
+
+        /// <summary>
+        /// Enter schreibt den Text der TextBox in die Bindung und geht zum nächsten Feld
+        /// </summary>
+        private static void UebernehmenUndWeiter(object sender, KeyEventArgs e)
+        {
+            switch (e.Key)
+            {
+                case Key.Return:
+                    {
+                        e.Handled = true;
+                        ((TextBox)sender).GetBindingExpression(TextBox.TextProperty).UpdateSource();
+                        ((TextBox)sender).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                        break;
+                    }
+            }
         }
     }
 }
