@@ -48,8 +48,8 @@ namespace zenlera.Vending.Tourenuebersicht
             this.ObjektLieferort = _Reader.GetString("ObjektLieferort");
             this.ObjektLieferland = _Reader.GetString("ObjektLieferland");
             this.KategorieKuerzel = _Reader.GetString("KategorieKuerzel");
-            this.AdresseLatitude = ToDouble(_Reader.GetValue("AdresseLatitude"));
-            this.AdresseLongitude = ToDouble(_Reader.GetValue("AdresseLongitude"));
+            this.AdresseLatitude = _Reader.GetValue("AdresseLatitude").ToDouble();
+            this.AdresseLongitude = _Reader.GetValue("AdresseLongitude").ToDouble();
             this.KundeId = _Reader.GetString("KundeId");
             this.KundeMatchcode = _Reader.GetString("KundeMatchcode");
             this.KundeFarbeText = _Reader.GetString("KundeFarbe");
@@ -129,12 +129,6 @@ namespace zenlera.Vending.Tourenuebersicht
             this.AngelegtAm = DateTime.Now;
         }
 
-        private static double? ToDouble(object _Value)
-        {
-            if (_Value == null || _Value is DBNull) return null;
-            return Convert.ToDouble(_Value);
-        }
-
         public string Tour { get; set; }
         public string Objektnummer { get; private set; }
         public DateTime Datum { get; set; }
@@ -179,20 +173,7 @@ namespace zenlera.Vending.Tourenuebersicht
         {
             get
             {
-                if (kundeFarbe == null)
-                {
-                    SolidColorBrush brush;
-                    try
-                    {
-                        brush = string.IsNullOrWhiteSpace(KundeFarbeText) ? new SolidColorBrush(Colors.White) : new SolidColorBrush((Color)ColorConverter.ConvertFromString(KundeFarbeText));
-                    }
-                    catch
-                    {
-                        brush = new SolidColorBrush(Colors.White);
-                    }
-                    brush.Freeze();
-                    kundeFarbe = brush;
-                }
+                if (kundeFarbe == null) kundeFarbe = KundeFarbeText.ToFrozenBrush();
                 return (Brush)kundeFarbe;
             }
             set
