@@ -143,7 +143,7 @@ namespace zenlera.Vending.Tourenuebersicht
         }
 
         /// <summary>
-        /// Toureinträge der ISO-Wochen _JahrWocheVon bis _JahrWocheBis (yyyyww) je Mitarbeiter
+        /// Toureinträge von _DatumVon bis _DatumBis (der Aufrufer rechnet die ISO-Wochen um) je Mitarbeiter
         /// </summary>
         public DataSet GetAuswertungWochenuebersicht(DateTime _DatumVon, DateTime _DatumBis, string _MitarbeiterVon, string _MitarbeiterBis, bool _FirstRowOnly)
         {
