@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Newtonsoft.Json;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Wawi.BelegEngine;
 using Xunit;
@@ -124,12 +123,16 @@ namespace zenlera.Vending.Tests
             var serien = new AutomatSeriennummern { VorlageObjektnummer = "A1", VorlageKundeKopieren = true };
             serien.Add(new AutomatSeriennummer { Objektnummer = "A10", Seriennummer = "S10" });
             serien.Add(new AutomatSeriennummer { Objektnummer = "A11", Seriennummer = " " });
-            // wie im DCM: aus dem JSON des Benutzerfelds
-            var gelesen = JsonConvert.DeserializeObject<AutomatSeriennummern>(serien.ToJSON());
+            db.AddRows("FROM KHKEKBelegarten", new { Eins = 1 });
+            var pos = Position(mandant);
+            pos.Menge = 1;
+            pos.set_UserProperty("USER_Objektanlage", serien.ToJSON());
+            pos.Parent.Positionen.Add(pos);
             var dcm = new DcmAufrufe();
             mandant.DcmCallbacks.Add(dcm);
 
-            Assert.True(new Tools().AutomatenAnlegen(gelesen, Position(mandant)));
+            // wie beim Speichern des Einkaufsbelegs: über das DCM mit dem JSON des Benutzerfelds
+            Assert.True(new DCMListener().Entry(new DcmContextBeleg(mandant, Sagede.OfficeLine.Shared.Customizing.DcmDefinitionManager.DcmListId.EKBelegLesenDatenbeschaffungEnde, pos.Parent)));
 
             var insert = Cmd("INSERT INTO netSMObjekte (");
             Assert.Contains("v.Kto, v.Adresse", insert.Text);

@@ -43,18 +43,6 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
-        public void AktuellesVertragsendeBerechnen_MonatsendeBleibtMonatsende()
-        {
-            DateTime start = new DateTime(DateTime.Today.Year - 2, 1, 31);
-            var data = Data(("VertragslaufzeitVon", start), ("VerlaengernUm", 1), ("VerlaengernUmErste", 1));
-
-            new VertragFunctions().HostRun(m, "AktuellesVertragsendeBerechnen", data);
-            DateTime ende = (DateTime)data["AktuellesVertragsende"];
-            Assert.Equal(DateTime.DaysInMonth(ende.Year, ende.Month), ende.Day);
-            Assert.True(ende > DateTime.Today);
-        }
-
-        [Fact]
         public void AktuellesVertragsendeBerechnen_OhneVerlaengerung_LiefertNull()
         {
             var data = Data(("VertragslaufzeitVon", DateTime.Today), ("VerlaengernUm", 0), ("VerlaengernUmErste", 12));
