@@ -307,6 +307,35 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void TauschFuellartikel_ListeNachKategorieUndUmstellungJeAnwahl()
+        {
+            db.AddRows("FROM netSMObjekteGruppen", new { Objektgruppe = "SN", Bezeichnung = "Snack", Kuerzel = "S" });
+            db.AddRows("FROM netSMObjekteBehaelterTypen", new { ID = 2, Bezeichnung = "Dose", Groesse = 8m });
+            db.AddRows("JOIN netSMObjekteFuellartikelAnwahl fa", new { Objektkennung = "K1", Objektnummer = "A1", Bezeichnung = "Automat 1", Anwahl = "11", Kapazitaet = 5m, BehaelterTyp = 2, NKS = (short)0 });
+            var vm = new vmTauschFuellartikel { FuellartikelAlt = "ART1", FuellartikelNeu = "ART2", AutomatVon = "K1" };
+            vm.KategorieVon = vm.Kategorien.Single();
+
+            vm.LoadList();
+
+            var liste = Cmd("JOIN netSMObjekteFuellartikelAnwahl fa");
+            Assert.Contains("o.Objektgruppe >= @KategorieVon", liste.Text);
+            Assert.DoesNotContain("@KategorieBis", liste.Text);
+            Assert.Equal("SN", liste.Parameters["KategorieVon"]);
+            var e = vm.Eintraege.Single();
+            Assert.Equal(8m, e.KapazitaetDec); // der Behälter bestimmt die Kapazität
+            Assert.False(e.IsKapazitaetEnabled);
+
+            // wie Apply je Eintrag (Apply meldet danach über eine WPF-MessageBox)
+            AppCore.DBLayerAT.UpdateAutomatFuellartikel(e.AutomatNummer, vm.FuellartikelAlt, vm.FuellartikelNeu, e.Anwahl, e.KapazitaetDec, e.BehaelterTyp);
+
+            Assert.Equal("ART2", Cmd("UPDATE netSMObjekteFuellartikel SET Artikelnummer=@ArtikelNeu").Parameters["ArtikelNeu"]);
+            var anwahl = Cmd("UPDATE netSMObjekteFuellartikelAnwahl");
+            Assert.Equal(2, anwahl.Parameters["BehaelterTyp"]);
+            Assert.Equal(8m, anwahl.Parameters["Kapazitaet"]);
+            Assert.Equal("11", anwahl.Parameters["Anwahl"]);
+        }
+
+        [Fact]
         public void Zaehlerstandserfassung_SummeOhneTestanzahl()
         {
             db.AddRows("FROM netSMObjekte o WITH (ReadUncommitted)", new
