@@ -741,7 +741,7 @@ namespace zenlera.Vending.DBLayers
 		// Statusaktualisierung
 		public void ServiceauftragUpdateStatus(Serviceauftrag _Serviceauftrag)
 		{
-			if ((_Serviceauftrag?.ID ?? 0) == 0) return;
+			if (_Serviceauftrag != null ? (_Serviceauftrag.ID ?? 0) == 0 : false) return;
 			ServiceauftragUpdateStatus(_Serviceauftrag.ID.Value, _Serviceauftrag.StatusID, _Serviceauftrag.StatusIDOld);
 		}
 
