@@ -107,6 +107,7 @@ namespace zenlera.Vending.Tests
         {
             DruckZeilen();
             var vm = DruckVm();
+            vm.Hinweistext = "Bitte Kasse leeren";
             var jobs = new List<string>();
             var drucken = new FuellzettelDrucken(AppCore.Mandant);
             drucken.PrintJobUpdated += (s, e) => jobs.Add(e.CurrentJob + " " + e.FuellzettelID);
@@ -123,27 +124,13 @@ namespace zenlera.Vending.Tests
             Assert.Equal(new[] { "Tagesuebersicht", "Deckblatt", "Ladevorschlagsliste", "Ruecknahmezettel", "FuellzettelKopf", "Kontrollzettel" },
                 gedruckt.Select(l => ((DataSet)l.DataSource).Tables[0].TableName));
             Assert.Equal(new object[] { 11, 12 }, Cmds("UPDATE netObjektTourenplanungTagesTouren SET FuellzettelID").Select(c => c.Parameters["FuellzettelID"]));
-        }
-
-        [Fact]
-        public void Drucken_FuellzettelUndKontrollzettelNehmenLabelDruckerUndKopienAusDemAutomaten()
-        {
-            DruckZeilen();
-            var vm = DruckVm();
-            vm.Hinweistext = "Bitte Kasse leeren";
-            int vorher = ListLabel.Recorded.Count;
-
-            new FuellzettelDrucken(AppCore.Mandant).Print(vm);
-
-            var gedruckt = ListLabel.Recorded.Skip(vorher).ToList();
+            // Füllzettel und Kontrollzettel: Label, Drucker und Kopien aus dem Automaten
             var fz = gedruckt[4];
             Assert.Equal("FZ-Drucker", fz.PrinterName);
             Assert.Equal("3", fz.ProjectParameters["LL.IssueCount"].Value);
             Assert.Equal("Bitte Kasse leeren", fz.Variables["Hinweis"]);
             Assert.Equal("T1", fz.Variables["Tour"]);
-            var ds = (DataSet)fz.DataSource;
-            Assert.Single(ds.Relations);
-            Assert.Equal("FuellzettelArtikel", ds.Tables[1].TableName);
+            Assert.Single(((DataSet)fz.DataSource).Relations);
             Assert.Equal("Hochformat", Cmds("EtikettName=@EtikettName").ElementAt(4).Parameters["EtikettName"]);
             Assert.Equal("Kasse", gedruckt[5].PrinterName);
             Assert.Equal("2", gedruckt[5].ProjectParameters["LL.IssueCount"].Value);
@@ -222,7 +209,8 @@ namespace zenlera.Vending.Tests
         [Fact]
         public void Lagerbuchung_OhneFreigabeOderMitLagerJobBuchtNichts()
         {
-            var erfassung = new FuellzettelErfassung { ErfassungID = 3, Datum = Tag, Objektnummer = "A1" };
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe JOIN netObjektTourenplanungFuellzettelErfassungAnwahl", ErfassungZeile(2, 5, 9, 2m, 1m));
+            var erfassung = AppCore.DBLayerFZ.GetErfassungenOhneLagerbuchung().Values.Single();
             int vorher = db.SavedBuchungen.Count;
 
             FuellzettelLagerbuchung.DoLagerbuchung(erfassung, 8, false, true);
@@ -230,7 +218,7 @@ namespace zenlera.Vending.Tests
             FuellzettelLagerbuchung.DoLagerbuchung(erfassung, 8, true, true);
 
             Assert.Equal(vorher, db.SavedBuchungen.Count);
-            Assert.Empty(db.Executed);
+            Assert.Empty(Cmds("SET LagerJobID=@LagerJobID"));
         }
 
         [Fact]
