@@ -161,6 +161,24 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void MDE_Freigabe_legt_Sync_an_und_ohne_Mitarbeiter_wird_sie_geloescht()
+        {
+            GespeicherterAuftrag();
+            db.AddRows("TABLE_NAME='netClient'", new { Freigabe = 1 });
+            Serviceauftrag _Auftrag = LadeAuftrag();
+            _Auftrag.AnMDEUebergeben = true;
+            AppCore.DBLayerSM.SaveServiceauftrag(_Auftrag, false);
+
+            Assert.Equal(new object[] { "M1", "M1" }, Befehle("INSERT INTO netSMVKBelegeSync").Select(x => x.Parameters["Mitarbeiter"]));
+            Assert.All(Befehle("INSERT INTO netSMVKBelegeSync"), x => Assert.Equal((short)MDESyncStatus.FuerSynchBereit, Convert.ToInt16(x.Parameters["SyncStatus"])));
+            Assert.Empty(Befehle("DELETE FROM netSMVKBelegeSync"));
+
+            _Auftrag.Mitarbeiter.RemoveKey("M1");
+            AppCore.DBLayerSM.SaveServiceauftrag(_Auftrag, false);
+            Assert.Equal(100, Befehle("DELETE FROM netSMVKBelegeSync").Single().Parameters["BelID"]);
+        }
+
+        [Fact]
         public void Neue_Checklistenposition_erhaelt_ihren_Listenindex_als_Reihenfolge()
         {
             GespeicherterAuftrag();
