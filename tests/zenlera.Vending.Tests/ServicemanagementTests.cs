@@ -280,6 +280,22 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void Checklistenvorlage_wird_mit_ihren_Positionen_gedruckt()
+        {
+            db.AddRows("FROM vw_netSMChecklisteKopf", new { Kuerzel = "CL", Bezeichnung1 = "Check" });
+            db.AddRows("FROM vw_netSMChecklistePos", new { KuerzelKopf = "CL", Kuerzel = "P1" }, new { KuerzelKopf = "CL", Kuerzel = "P2" });
+            db.AddRows("FROM netEtikett", new { Etikett = new byte[] { 1, 2 }, Drucker = (byte[])null, ProjektTyp = 1 });
+
+            new LLServiceReportPrinter().PrintCheckliste("CL", "Checkliste", "PDF", false, 3);
+
+            ListLabel _LL = ListLabel.Recorded.Last();
+            Assert.Equal("ChecklisteKopf", _LL.DataMember);
+            Assert.Equal("3", _LL.ProjectParameters["LL.IssueCount"].Value);
+            Assert.Equal(2, ((DataSet)_LL.DataSource).Tables["ChecklisteKopf"].Rows[0].GetChildRows("ChecklisteKopfPos").Length);
+            Assert.Equal("Checkliste", Befehle("FROM netEtikett").Last().Parameters["Kategorie"]);
+        }
+
+        [Fact]
         public void Abschluss_verlangt_einen_Endstatus_und_schreibt_Abschlussdaten()
         {
             GespeicherterAuftrag();
