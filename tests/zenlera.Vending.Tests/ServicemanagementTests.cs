@@ -161,6 +161,24 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void MDE_Freigabe_legt_Sync_an_und_ohne_Mitarbeiter_wird_sie_geloescht()
+        {
+            GespeicherterAuftrag();
+            db.AddRows("TABLE_NAME='netClient'", new { Freigabe = 1 });
+            Serviceauftrag _Auftrag = LadeAuftrag();
+            _Auftrag.AnMDEUebergeben = true;
+            AppCore.DBLayerSM.SaveServiceauftrag(_Auftrag, false);
+
+            Assert.Equal(new object[] { "M1", "M1" }, Befehle("INSERT INTO netSMVKBelegeSync").Select(x => x.Parameters["Mitarbeiter"]));
+            Assert.All(Befehle("INSERT INTO netSMVKBelegeSync"), x => Assert.Equal((short)MDESyncStatus.FuerSynchBereit, Convert.ToInt16(x.Parameters["SyncStatus"])));
+            Assert.Empty(Befehle("DELETE FROM netSMVKBelegeSync"));
+
+            _Auftrag.Mitarbeiter.RemoveKey("M1");
+            AppCore.DBLayerSM.SaveServiceauftrag(_Auftrag, false);
+            Assert.Equal(100, Befehle("DELETE FROM netSMVKBelegeSync").Single().Parameters["BelID"]);
+        }
+
+        [Fact]
         public void Neue_Checklistenposition_erhaelt_ihren_Listenindex_als_Reihenfolge()
         {
             GespeicherterAuftrag();
@@ -259,6 +277,22 @@ namespace zenlera.Vending.Tests
             Assert.Equal(2, _Daten.Tables["ChecklisteAuftragKopf"].Rows[0].GetChildRows("ChecklisteAuftragKopfPos").Length);
             Assert.Contains("BelID=@BelID", Befehle("vw_netSMChecklisteAuftragKopf").First().Text);
             Assert.Equal(100, Befehle("UPDATE c SET GedrucktAm").Single().Parameters["BelID"]);
+        }
+
+        [Fact]
+        public void Checklistenvorlage_wird_mit_ihren_Positionen_gedruckt()
+        {
+            db.AddRows("FROM vw_netSMChecklisteKopf", new { Kuerzel = "CL", Bezeichnung1 = "Check" });
+            db.AddRows("FROM vw_netSMChecklistePos", new { KuerzelKopf = "CL", Kuerzel = "P1" }, new { KuerzelKopf = "CL", Kuerzel = "P2" });
+            db.AddRows("FROM netEtikett", new { Etikett = new byte[] { 1, 2 }, Drucker = (byte[])null, ProjektTyp = 1 });
+
+            new LLServiceReportPrinter().PrintCheckliste("CL", "Checkliste", "PDF", false, 3);
+
+            ListLabel _LL = ListLabel.Recorded.Last();
+            Assert.Equal("ChecklisteKopf", _LL.DataMember);
+            Assert.Equal("3", _LL.ProjectParameters["LL.IssueCount"].Value);
+            Assert.Equal(2, ((DataSet)_LL.DataSource).Tables["ChecklisteKopf"].Rows[0].GetChildRows("ChecklisteKopfPos").Length);
+            Assert.Equal("Checkliste", Befehle("FROM netEtikett").Last().Parameters["Kategorie"]);
         }
 
         [Fact]
