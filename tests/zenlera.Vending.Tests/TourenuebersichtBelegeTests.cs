@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Threading;
+using Sagede.OfficeLine.Data;
 using Xunit;
 using zenlera.Vending.Tourenuebersicht;
 using zenlera.Vending.Tourenuebersicht.Functions;
@@ -125,17 +126,22 @@ namespace zenlera.Vending.Tests
             Assert.DoesNotContain(db.Executed, x => x.Text.StartsWith("UPDATE netObjektGeldzaehlungBelege"));
         }
 
-        [Fact]
-        public void Geldzaehlung_mit_Zaehlerstand_gespeichert()
+        private static void Automat(StandInDatabase _Db)
         {
-            var db = TourenuebersichtTests.Start();
-            db.AddRows("WHERE o.Objektnummer=@Objektnummer AND o.Mandant=@Mandant", new
+            _Db.AddRows("WHERE o.Objektnummer=@Objektnummer AND o.Mandant=@Mandant", new
             {
                 Objektnummer = "O1", Objektkennung = "K1", Bezeichnung = "Automat", Standort = "Flur", Besuchsdauer = (int?)null, Jeton01Wert = 0.5m, Jeton02Wert = (decimal?)null, ZaehlerVersion = 1,
                 Befueller = "M7", BefuellerMatchcode = "Meier", Ranking = (int?)null, Artikelnummer = (string)null, ArtikelMatchcode = (string)null, KundeId = "D1", KundeMatchcode = "Kunde",
                 KundeFarbe = (string)null, ErsteTour = "T1", KategorieKuerzel = (string)null, AdresseId = 1, AdresseMatchcode = "A", AdresseName1 = "N", AdresseName2 = (string)null, Lieferstrasse = "S",
                 LieferPLZ = "1", Lieferort = "O", Lieferland = "D", AdresseLatitude = (double?)null, AdresseLongitude = (double?)null, Mitarbeiter = "M7", FuellrhythmusAlleWochen = (short?)null, FuellrhythmusJeTage = (short?)null
             });
+        }
+
+        [Fact]
+        public void Geldzaehlung_mit_Zaehlerstand_gespeichert()
+        {
+            var db = TourenuebersichtTests.Start();
+            Automat(db);
             db.AddRows("JOIN netSMObjekteZaehler oz ON oz.Objektnummer=o.Objektnummer", new { ZaehlerID = 3, Bezeichnung1 = "Haupt", NKS = (short)0, ZaehlerVersion = 2, LZSStand = 100m, LZSDatum = new DateTime(2026, 1, 1), LZSZaehlerVersion = 2 });
             db.AddRows("SELECT CAST(SCOPE_IDENTITY() AS int) AS ID", new { ID = 42 });
             var vm = new vmGeldzaehlungErfassung();
@@ -153,6 +159,58 @@ namespace zenlera.Vending.Tests
             var beleg = db.Executed.Single(x => x.Text.Contains("INSERT INTO netObjektGeldzaehlungBelege"));
             Assert.Equal((42, 50m, "M7"), ((int)beleg.Parameters["ZaehlerstandID"], (decimal)beleg.Parameters["SummeGesamt"], (string)beleg.Parameters["Befueller"]));
             Assert.False(db.Executed.Last().RolledBack);
+        }
+
+        [Fact]
+        public void Geaenderte_Geldzaehlung_schreibt_Summen_und_Kurs_der_Fremdwaehrung()
+        {
+            var db = TourenuebersichtTests.Start();
+            Automat(db);
+            db.AddRows("JOIN netSMObjekteZaehler oz ON oz.Objektnummer=o.Objektnummer");
+            zenlera.Vending.Core.AppCore.Mandant.WaehrungsManager.Add(new Sagede.OfficeLine.Engine.Waehrung("CHF", 0.5));
+            db.AddRows("FROM netObjektGeldzaehlungBelege gb", new
+            {
+                ID = 8, Objektnummer = "O1", Stand = (decimal?)null, ZaehlerID = (int?)null, ZaehlerVersion = (int?)null, AnzahlTest = (decimal?)null, ZaehlerstandID = (int?)null,
+                Erfassung = new DateTime(2026, 3, 2), SummeScheine = 30, SummeMuenzen = 20m, Befueller = "M7", Jeton01 = 0, Jeton02 = 0, AbgeschlossenAm = (DateTime?)null, Kto = "D1",
+                SummeBargeldlos = 0m, SummeRechnung = 0m, SummeZuschuss = 0m, SummeRueckverguetung = 0m, WKz = "CHF", Kontrollzettelnummer = "K7"
+            });
+            var vm = new vmGeldzaehlungErfassung();
+            vm.SetGeldzaehlung(TAppCore.DBLayer.GetGeldZaehlung(8));
+            vm.SummeScheine = 40;
+
+            TAppCore.DBLayer.SaveGeldZaehlungErfassung(vm);
+
+            var update = db.Executed.Single(x => x.Text.Contains("UPDATE netObjektGeldzaehlungBelege"));
+            Assert.Equal((8, 60m, 0.5, 120m, "K7"), ((int)update.Parameters["ID"], (decimal)update.Parameters["SummeGesamt"], (double)update.Parameters["WKzKursFw"],
+                (decimal)update.Parameters["SummeGesamtEW"], (string)update.Parameters["Kontrollzettelnummer"]));
+            Assert.Contains("WKzKursFw=@WKzKursFw", update.Text);
+            Assert.DoesNotContain(db.Executed, x => x.Text.Contains("netSMObjekteZaehlerStaende") && !x.IsQuery);
+        }
+
+        [Fact]
+        public void Preisgruppen_ergeben_Bargeld_und_Differenz()
+        {
+            var db = TourenuebersichtTests.Start();
+            db.AddRows("SELECT Befueller FROM netObjektTourenplanungFuellzettel", new { Befueller = "M1" });
+            db.AddRows("FROM netObjektTourenplanungFuellzettelArtikel fa",
+                new { FuellzettelID = 5, Reihenfolge = 1, ArtikelnummerElement = "A1", AnwahlBehaelter = "11", Bezeichnung = "Cola", Einzelpreis = 1.5m, Kapazitaet = 10m, UmrechnungsfaktorVK = 1m, Verkaufsmengeneinheit = "Stk" },
+                new { FuellzettelID = 5, Reihenfolge = 2, ArtikelnummerElement = "A2", AnwahlBehaelter = "12", Bezeichnung = "Wasser", Einzelpreis = 1.5m, Kapazitaet = 8m, UmrechnungsfaktorVK = 1m, Verkaufsmengeneinheit = "Stk" },
+                new { FuellzettelID = 5, Reihenfolge = 3, ArtikelnummerElement = "A3", AnwahlBehaelter = "13", Bezeichnung = "Riegel", Einzelpreis = 2m, Kapazitaet = 5m, UmrechnungsfaktorVK = 1m, Verkaufsmengeneinheit = "Stk" });
+            db.AddRows("SELECT CAST(SCOPE_IDENTITY() AS int) AS ID", new { ID = 9 });
+            // SetFuellzettelID asks through a WPF MessageBox, so the rows are grouped here as it does: by price
+            var artikel = TAppCore.DBLayer.GetFuellzettelArtikel(5);
+            var vm = new vmFuellzettelErfassungPG { Befueller = TAppCore.DBLayer.GetFuellzettelBefueller(5) };
+            vm.Preisgruppen.Add(new vmFuellzettelErfassungPGZeile(1.5m, artikel.Take(2).ToList(), null) { MengeZurueck = 6m });
+            vm.Preisgruppen.Add(new vmFuellzettelErfassungPGZeile(2m, artikel.Skip(2).ToList(), null) { MengeZurueck = 5m });
+            vm.BargeldEntnommen = 17m;
+            TAppCore.DBLayer.SaveErfassungPG(vm);
+
+            Assert.Equal(("M1", 18m, 1m), (vm.Befueller, vm.BargeldBerechnet, vm.BargeldDifferenz));
+            var erfassung = db.Executed.Single(x => x.Text.Contains("'Preisgruppen-Erfassung'"));
+            Assert.Equal((17m, 18m), ((decimal)erfassung.Parameters["GeldEntnommen"], (decimal)erfassung.Parameters["GeldGezaehlt"]));
+            var gruppen = db.Executed.Where(x => x.Text.Contains("INSERT INTO netObjektTourenplanungFuellzettelErfassungAnwahl")).ToList();
+            Assert.Equal(new object[] { 12m, 0m }, gruppen.Select(x => x.Parameters["Menge"]));
+            Assert.All(gruppen, x => Assert.Equal(9, x.Parameters["ErfassungID"]));
         }
 
         [Fact]

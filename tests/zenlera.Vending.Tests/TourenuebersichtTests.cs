@@ -197,6 +197,36 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void Jeder_weitere_Bericht_gibt_seine_Tabellen_an_List_und_Label()
+        {
+            var db = Start();
+            db.AddRows("FROM netEtikett", new { Etikett = new byte[] { 1 }, Drucker = new byte[] { 2 }, ProjektTyp = 1 });
+            var tag = new DateTime(2026, 1, 5);
+            int vorher = combit.Reporting.ListLabel.Recorded.Count;
+            var ll = new LLAuswertungen(zenlera.Vending.Core.AppCore.Mandant);
+
+            ll.Bargeldentnahmen("O1", null, null, null, null, null, 202601, 202602, 0, true);
+            ll.Objektstammblatt(null, null, "D1", "D9", null, null, true, 5, true);
+            ll.PicklisteAutomat("M1", tag, true);
+            ll.Tagesuebersicht("M1", tag, true);
+            ll.Tourenuebersicht(tag, tag, "T1", null, "M1", true);
+            ll.Umsatzauswertung(null, null, null, null, "G1", "G1", 202601, 202601, 5, true);
+            ll.UmsatzAutomat(tag, tag, null, null, -1, true);
+            ll.UmsatzVendon(tag, tag, false);
+
+            var berichte = combit.Reporting.ListLabel.Recorded.Skip(vorher).ToList();
+            Assert.Equal(new[] { "Bargeldentnahmen", "Objektstammblatt", "Tourenuebersicht", "Umsatzauswertung", "UmsatzAutomat", "UmsatzVendon" },
+                berichte.Where((x, i) => i != 2 && i != 3).Select(x => ((DataSet)x.DataSource).Tables[0].TableName));
+            Assert.Equal("Fuellartikel", ((DataSet)berichte[1].DataSource).Tables[1].TableName);
+            Assert.Equal(tag, berichte[2].Variables["Datum"]);
+            Assert.Equal(("Design", "Print"), (berichte[6].Action, berichte[7].Action));
+            var abfragen = db.Executed.Where(x => x.IsQuery && !x.Text.Contains("netEtikett")).ToList();
+            Assert.Contains("o.Aktiv=0", abfragen.Single(x => x.Text.Contains("fe.GeldEntnommen")).Text);
+            Assert.Contains("b.Erledigt=-1", abfragen.Single(x => x.Text.Contains("b.Erledigt")).Text);
+            Assert.Equal("M1", abfragen.Single(x => x.Text.Contains("t.MitarbeiterNummer=@Mitarbeiter")).Parameters["Mitarbeiter"]);
+        }
+
+        [Fact]
         public void Wochenschluessel_folgt_dem_ISO_Jahr()
         {
             Assert.Equal(202001, OLStart.JahrWoche(new DateTime(2019, 12, 30)));
