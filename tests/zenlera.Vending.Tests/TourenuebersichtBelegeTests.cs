@@ -126,6 +126,33 @@ namespace zenlera.Vending.Tests
             Assert.DoesNotContain(db.Executed, x => x.Text.StartsWith("UPDATE netObjektGeldzaehlungBelege"));
         }
 
+        private static object Zaehlung(int _ID, DateTime _Erfassung) => new
+        {
+            ID = _ID, Objektnummer = "O1", Objektkennung = "K1", AufteilungBargeldDynamisch = false, AnteilSC0 = 0m, AnteilSC1 = 1m, AnteilSC2 = 0m, Kto = "D100", KtoAdresse = 10, Adresse = 11,
+            Befueller = "M1", Zaehlerstand = 100m, Erfassung = _Erfassung, SummeMuenzen = 20m, SummeJetons = 0m, SummeScheine = 30, SummeGesamt = 50m, FuellzettelID = (int?)null,
+            Belegnummer = "G" + _ID, Datenquelle = "MANUELL", Wechselgeld = (decimal?)null, WechselgeldAusBargeld = (bool?)null, Testgeld = (decimal?)null, TestgeldAusBargeld = (bool?)null,
+            Pfandgeld = (decimal?)null, PfandgeldAusBargeld = (bool?)null
+        };
+
+        [Fact]
+        public void Bargeldbelege_aus_Geldzaehlungen_je_Periode()
+        {
+            var db = TourenuebersichtTests.Start();
+            var datum = new DateTime(2026, 3, 10);
+            // every netGrundlagen entry reads "2": amounts from the counting machine, article "2"
+            db.AddRows("netGrundlagen", new { Wert = "2" });
+            db.AddRows("FROM netObjektGeldzaehlungBelege b", Zaehlung(7, datum), Zaehlung(8, datum.AddMonths(-1)));
+
+            Assert.True(new FBelegeErstellen().BargeldbelegeErstellen(datum, 3, true, false, datum.AddMonths(-2), datum, 0, false));
+
+            Assert.Equal(2, db.SavedBelege.Count);
+            var zaehlungen = db.Executed.Where(x => x.Text.StartsWith("UPDATE netObjektGeldzaehlungBelege")).ToList();
+            Assert.Equal(new object[] { 7, 8 }, zaehlungen.Select(x => x.Parameters["ID"]));
+            Assert.Equal(db.SavedBelege[1].Positionen[0].Handle, zaehlungen[1].Parameters["BelPosIDASC1"]);
+            Assert.Equal(50m, db.SavedBelege[0].Positionen.Single().Einzelpreis);
+            Assert.DoesNotContain(db.Executed, x => x.Text.StartsWith("UPDATE netObjektTourenplanungFuellzettelErfassung SET BelID"));
+        }
+
         private static void Automat(StandInDatabase _Db)
         {
             _Db.AddRows("WHERE o.Objektnummer=@Objektnummer AND o.Mandant=@Mandant", new
