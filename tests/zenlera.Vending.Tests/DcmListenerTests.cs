@@ -1,6 +1,6 @@
 /*
  * DCMListener.Entry for each DCM list it handles, with the DCM contexts of the host stand-in over the data stand-in.
- * EKBelegLesenDatenbeschaffungEnde with serial numbers runs Automatenstamm.Tools.AutomatenAnlegen (tested there).
+ * EKBelegLesenDatenbeschaffungEnde with serial numbers runs Automatenstamm.Tools.AutomatenAnlegen (its rules are tested there).
  */
 using System;
 using System.Linq;
@@ -13,6 +13,7 @@ using Sagede.OfficeLine.Wawi.LagerEngine;
 using Sagede.OfficeLine.Wawi.Tools;
 using Sagede.Shared.RealTimeData.Common;
 using Xunit;
+using zenlera.Vending.Automatenstamm.Models;
 using zenlera.Vending.Core;
 
 namespace zenlera.Vending.Tests
@@ -121,6 +122,26 @@ namespace zenlera.Vending.Tests
             beleg.Positionen.Add(new BelegPosition(beleg) { Menge = 1 });
             Assert.True(new DCMListener().Entry(new DcmContextBeleg(m, DcmDefinitionManager.DcmListId.EKBelegLesenDatenbeschaffungEnde, beleg)));
             Assert.Equal("EWE", db.Executed.Single().Parameters["Kennzeichen"]);
+        }
+
+        [Fact]
+        public void EKBelegLesenDatenbeschaffungEnde_Objektanlage_LegtAutomatenDerPositionAn()
+        {
+            db.AddRows("FROM KHKEKBelegarten", new { X = 1 });
+            var beleg = new Beleg(m) { Kennzeichen = "EWE" };
+            foreach (var menge in new[] { 1m, 0m })
+            {
+                var serien = new AutomatSeriennummern();
+                serien.Add(new AutomatSeriennummer { Objektnummer = "A1" + menge, Seriennummer = "S1" + menge });
+                var pos = new BelegPosition(beleg) { Menge = menge };
+                pos.SetArtikel("VM-100", 0);
+                pos.set_UserProperty("USER_Objektanlage", serien.ToJSON());
+                beleg.Positionen.Add(pos);
+            }
+
+            Assert.True(new DCMListener().Entry(new DcmContextBeleg(m, DcmDefinitionManager.DcmListId.EKBelegLesenDatenbeschaffungEnde, beleg)));
+
+            Assert.Equal("A11", db.Executed.Single(c => c.Text.StartsWith("INSERT INTO netSMObjekte (")).Parameters["Objektnummer"]);
         }
 
         [Fact]

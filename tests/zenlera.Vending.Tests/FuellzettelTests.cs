@@ -181,7 +181,7 @@ namespace zenlera.Vending.Tests
             Assert.Empty(Cmds("UPDATE netObjektTourenplanungTagesTouren SET FuellzettelID"));
         }
 
-        private static Dictionary<string, object> ErfassungZeile(int _ErfassungID, int? _PlatzIDEntnahme, int? _PlatzIDZugang, decimal _Menge, decimal? _MengeRueck)
+        internal static Dictionary<string, object> ErfassungZeile(int _ErfassungID, int? _PlatzIDEntnahme, int? _PlatzIDZugang, decimal _Menge, decimal? _MengeRueck)
         {
             return new Dictionary<string, object>
             {

@@ -169,6 +169,27 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void AusstattungAfterUpdate_Artikel_SetztBezeichnungUndGruppe()
+        {
+            db.AddRows("JOIN KHKArtikelgruppen ag", new { Artikelgruppe = "Getränke", Bezeichnung1 = "Cola" });
+            var p = Params(("Artikelnummer", "ART"), ("_ArtikelBezeichnung", null), ("_Artikelgruppe", null));
+            Run(new RealTimeData.Macros.Automatenstamm.AutomatAusstattungAfterUpdate(), p, out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Equal("Cola", p.TryGetItem("_ArtikelBezeichnung").Value);
+            Assert.Equal("Getränke", p.TryGetItem("_Artikelgruppe").Value);
+            Assert.Equal("ART", db.Executed.Single().Parameters["Artikelnummer"]);
+        }
+
+        [Fact]
+        public void KundeFunctions_PreiseAktualisieren_SetztMandantFuerTools()
+        {
+            Run(new RealTimeData.Macros.Automatenstamm.KundeFunctions(), Params(("_Function", "FuellartikelPreisAktualisieren"), ("Kto", "D1")), out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Same(m, AppCore.Mandant);
+            Assert.Equal("D1", db.Executed.Single(c => c.Text.Contains("FROM netSMObjekteFuellartikel f")).Parameters["Kto"]);
+        }
+
+        [Fact]
         public void KundeFunctions_OhneKonto_BrichtAb()
         {
             Run(new RealTimeData.Macros.Automatenstamm.KundeFunctions(), Params(("_Function", "FuellartikelPreisAktualisieren"), ("Kto", "")), out bool cancel, out string message);
@@ -185,6 +206,36 @@ namespace zenlera.Vending.Tests
             Assert.False(cancel);
             Assert.Equal("12", p.TryGetItem("_Adresse").Value);
             Assert.Equal("OE", p.TryGetItem("_Abrechnungsgruppe").Value);
+        }
+
+        [Fact]
+        public void VertragAbrechnungsartikelAfterUpdate_SetztArtikeldatenPreisUndRabatt()
+        {
+            db.AddRows("FROM KHKArtikel WHERE", new { Bezeichnung1 = "Miete", Basismengeneinheit = "Mon", DezimalstellenBasis = (short)0 });
+            db.VKPreise.Add(new StandInVKPreis { Artikelnummer = "M1", Konto = "D1", Einzelpreis = 2.5m, BesondereBesteuerung = true, Rabatt = 10m });
+            var p = Params(("_Field", "Artikelnummer"), ("_Artikelnummer", "M1"), ("_Kto", "D1"), ("_Bezeichnung", null), ("_BME", null), ("_NKS", null),
+                ("_Einzelpreis", null), ("_Rabatt", null));
+            Run(new RealTimeData.Macros.Vertragsverwaltung.VertragAbrechnungsartikelAfterUpdate(), p, out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Equal("Miete", p.TryGetItem("_Bezeichnung").Value);
+            Assert.Equal("Mon", p.TryGetItem("_BME").Value);
+            Assert.Equal(2.5m, p.TryGetItem("_Einzelpreis").GetDecimal());
+            Assert.Equal(10m, p.TryGetItem("_Rabatt").GetDecimal());
+        }
+
+        [Fact]
+        public void MitarbeiterstammEigenschaftOnLoad_LiestMatchcodesUndLagerplatz()
+        {
+            db.AddRows("FROM KHKArtikel WHERE Artikelnummer='A''1' AND Mandant=1", new { Matchcode = "ARBEIT" });
+            db.AddRows("FROM KHKLagerplaetze WHERE PlatzID=5 AND Mandant=1", new { Kurzbezeichnung = "LKW" });
+            var p = Params(("_ArtikelArbeitzeitMatchcode", null), ("_ArtikelFahrKMMatchcode", "alt"), ("_ArtikelFahrzeitMatchcode", "alt"),
+                ("_LagerplatzKurzbezeichnung", null), ("_ArtikelArbeitzeit", "A'1"), ("_ArtikelFahrKM", ""), ("_LagerplatzID", "5"));
+            Run(new RealTimeData.Macros.Mitarbeiterstamm.MitarbeiterstammEigenschaftOnLoad(), p, out bool cancel, out string message);
+            Assert.False(cancel, message);
+            Assert.Equal("ARBEIT", p.TryGetItem("_ArtikelArbeitzeitMatchcode").Value);
+            Assert.Null(p.TryGetItem("_ArtikelFahrKMMatchcode").Value);
+            Assert.Null(p.TryGetItem("_ArtikelFahrzeitMatchcode").Value);
+            Assert.Equal("LKW", p.TryGetItem("_LagerplatzKurzbezeichnung").Value);
         }
 
         [Fact]
@@ -217,12 +268,15 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
-        public void AuswertungErfassungLagerbuchung_LaedtNurDieGewaehltenErfassungen()
+        public void AuswertungErfassungLagerbuchung_BuchtDieGewaehltenErfassungen()
         {
+            db.AddRows("Eigenschaft=@Eigenschaft", new { Wert = "3" });
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe JOIN netObjektTourenplanungFuellzettelErfassungAnwahl", FuellzettelTests.ErfassungZeile(3, 5, 9, 2m, 1m));
             Run(new RealTimeData.Macros.Fuellzettel.AuswertungErfassungLagerbuchung(), Params(("ErfassungID", "3;4")), out bool cancel, out string message);
             Assert.False(cancel, message);
             Assert.Contains("AND fe.ErfassungID IN (3, 4)", db.Executed.Single(c => c.Text.Contains("FROM netObjektTourenplanungFuellzettelErfassung fe")).Text);
-            Assert.Empty(db.SavedBuchungen);
+            // Befüllung in den Automaten, Rücknahme auf den Rücknahmeplatz aus netGrundlagen
+            Assert.Equal(new[] { 9, 3 }, db.SavedBuchungen.Select(b => b.Nach.PlatzID).ToArray());
         }
 
         [Fact]
@@ -296,6 +350,26 @@ namespace zenlera.Vending.Tests
         public void VertragDcmCaller_OhneFunktionsname_GibtNullZurueck()
         {
             Assert.Null(new RealTimeData.AppLibraryExecute.Vertragsverwaltung.VertragDcmCaller().HostRun(m, " ", new DataContainer()));
+        }
+
+        private class Ablehnen : Sagede.OfficeLine.Shared.Customizing.IDcmCallback
+        {
+            public bool Entry(Sagede.OfficeLine.Shared.Customizing.IDcmContext _Context)
+            {
+                var ctx = (RealTimeData.DcmContext.DcmContextGenericDataContainer)_Context;
+                ctx.Cancel = true;
+                ctx.CancelMessage = _Context.Listname + ":" + ctx.DataContainer["Grund"];
+                return true;
+            }
+        }
+
+        [Fact]
+        public void VertragDcmCaller_ListenerBrichtAb_GibtMeldungZurueck()
+        {
+            m.DcmCallbacks.Add(new Ablehnen());
+            var data = new DataContainer();
+            data["Grund"] = "X";
+            Assert.Equal("VertragPruefen:X", new RealTimeData.AppLibraryExecute.Vertragsverwaltung.VertragDcmCaller().HostRun(m, "VertragPruefen", data));
         }
 
         [Fact]
