@@ -134,10 +134,21 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void SaveLabelPrinter_CommitsWithoutRollback()
+        {
+            var db = NewMandant();
+            db.AddRows("FROM netEtikett", new { Etikett = new byte[] { 1 }, Drucker = new byte[] { 2 }, ProjektTyp = 1 });
+            Assert.True(AppCore.DBLayerG.SaveLabelPrinter(AppCore.DBLayerG.GetLabelPrinter("A", "K", "E")));
+            Assert.Equal(new byte[] { 1 }, db.Executed[2].Parameters["Etikett"]);
+            Assert.DoesNotContain(db.Executed, c => c.RolledBack);
+        }
+
+        [Fact]
         public void Preferences_AreStoredPerResourceAsText()
         {
-            NewMandant();
+            var db = NewMandant();
             AppCore.SetPreference(new CoreTests(), "Breite", 5);
+            Assert.Equal("5", db.Preferences["Tester/Abf/netVending/CoreTests/Breite"]);
             Assert.Equal("5", AppCore.GetPreference("CoreTests", "Breite"));
             Assert.Equal("x", AppCore.GetPreference("Andere", "Breite", "x"));
         }
