@@ -296,8 +296,11 @@ namespace zenlera.Vending.Tests
                 ("Belegdatum", "2024-01-31"), ("Datum", null), ("StapeldruckDruckprozess", null), ("BelegZusammenfassen", "0"), ("ProtokollTyp", "7"),
                 ("Stapeldruck", "0"), ("ConnID", null));
             AbrechnungTests.Grundlagen(db);
+            db.AddRows("FROM netSMObjekte o", AbrechnungTests.Automat("A1", "D1", 10));
+            db.AddRows("FROM netSMObjekteZaehlerStaende zs", AbrechnungTests.Stand(7, 1m, null));
             Run(new Zaehlerstandabrechnung(), p, out bool cancel, out string message);
             Assert.False(cancel, message);
+            Assert.Equal(Sagede.OfficeLine.Wawi.Tools.Positionstyp.Zwischensumme, db.SavedBelege.Single().Positionen.Last().Positionstyp);
             var select = db.Executed.Single(c => c.Text.Contains("FROM netSMObjekte o"));
             Assert.Contains("o.Kto >= @KundeVon", select.Text);
             Assert.Contains("o.Objektnummer >= @ObjektnummerVon", select.Text);
