@@ -91,7 +91,7 @@ namespace zenlera.Vending.Tourenuebersicht
         {
             IGenericCommand cmd = Mandant.MainDevice.GenericConnection.CreateCommand(GenericCommandType.Sql, "");
             string where = ObjektFilter(cmd, _ObjektVon, _ObjektBis, _KundeVon, _KundeBis, _GruppeVon, _GruppeBis, _Aktiv);
-            cmd.CommandText = "SELECT " + ObjektSpalten + ", o.* FROM netSMObjekte o " + ObjektJoins + "WHERE o.Mandant=@Mandant" + where + " ORDER BY o.Objektnummer";
+            cmd.CommandText = "SELECT o.*, og.Bezeichnung AS ObjektgruppeBezeichnung, k.Matchcode AS KundeMatchcode, a.Name1, a.Name2, a.LieferStrasse, a.LieferPLZ, a.LieferOrt, a.LieferLand FROM netSMObjekte o " + ObjektJoins + "WHERE o.Mandant=@Mandant" + where + " ORDER BY o.Objektnummer";
             cmd.AppendInParameter("Mandant", typeof(short), Mandant.Id);
             DataSet ds = FillAuswertung(cmd, "Objektstammblatt", _FirstRowOnly);
             if (!_MitFuellartikel) return ds;

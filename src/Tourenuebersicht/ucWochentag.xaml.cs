@@ -187,6 +187,43 @@ namespace zenlera.Vending.Tourenuebersicht
       }
     }
 
+    private void mniGeocode_Executed(object sender, ExecutedRoutedEventArgs e)
+    {
+      try
+      {
+        ListBox view = sender as ListBox;
+        if (view == null)
+          return;
+
+        vmWochentag wochentag = view.DataContext as vmWochentag;
+        if (wochentag == null)
+          return;
+
+        List<vmToureintrag> selectedToureintraege = new List<vmToureintrag>();
+        List<int> required_indices = new List<int>();
+
+        foreach (vmToureintrag t in view.SelectedItems)
+        {
+          selectedToureintraege.Add(t);
+          required_indices.Add(wochentag.Toureintraege.IndexOf(t));
+        }
+
+        if (selectedToureintraege.Count == 0)
+          return;
+
+        foreach (vmToureintrag vmToureintrag in selectedToureintraege)
+        {
+          Geocoder geocoder = new Geocoder();
+          geocoder.GetCoordinates(vmToureintrag.ObjektLieferstrasse + "," + vmToureintrag.ObjektLieferort);
+        }
+
+      }
+      catch (Exception ex)
+      {
+        ExMessageBox.Show(ex);
+      }
+    }
+
     private void btnWochentagDatum_Click(object sender, RoutedEventArgs e)
     {
       try

@@ -108,7 +108,7 @@ namespace zenlera.Vending.Tests
             db.AddRows("netGrundlagen", new { Wert = "1" });
             db.AddRows("'Füllzettel' AS Datenquelle", new
             {
-                ID = 5, Objektnummer = "O1", Objektkennung = "K1", AufteilungBargeldDynamisch = false, AnteilSC0 = 0m, AnteilSC1 = 0.7m, AnteilSC2 = 0.3m, Kto = "D100", KtoAdresse = 10, Adresse = 11,
+                ID = 5, Objektnummer = "O1", Objektkennung = "K1", AufteilungBargeldDynamisch = false, AnteilSC0 = 0.2m, AnteilSC1 = 0.5m, AnteilSC2 = 0.3m, Kto = "D100", KtoAdresse = 10, Adresse = 11,
                 Befueller = "M1", Zaehlerstand = (decimal?)null, Erfassung = datum, SummeMuenzen = (decimal?)null, SummeJetons = (decimal?)null, SummeScheine = (int?)null, SummeGesamt = 100m,
                 FuellzettelID = 5, Belegnummer = (string)null, Datenquelle = "Füllzettel", Wechselgeld = 10m, WechselgeldAusBargeld = true, Testgeld = (decimal?)null, TestgeldAusBargeld = false,
                 Pfandgeld = (decimal?)null, PfandgeldAusBargeld = false
@@ -118,7 +118,7 @@ namespace zenlera.Vending.Tests
 
             Assert.True(ok);
             var beleg = Assert.Single(db.SavedBelege);
-            Assert.Equal(new[] { 70m, 30m, 7m, 3m }, beleg.Positionen.Select(p => p.Einzelpreis));
+            Assert.Equal(new[] { 50m, 30m, 20m, 5m, 3m, 2m }, beleg.Positionen.Select(p => p.Einzelpreis));
             Assert.Contains(db.Executed, x => x.Text.StartsWith("UPDATE netSMObjekte") && x.Text.Contains("AnteilSC0"));
             var erfassung = db.Executed.Single(x => x.Text.StartsWith("UPDATE netObjektTourenplanungFuellzettelErfassung SET BelID"));
             Assert.Equal(beleg.Handle, erfassung.Parameters["BelID"]);

@@ -26,7 +26,7 @@ namespace zenlera.Vending.Fuellzettel.Views
 
         public bool? ShowDialog(DateTime _DatumVon, DateTime _DatumBis, string[] _Mitarbeiter, string[] _Touren)
         {
-            DataContext = vm = new vmFuellzetteldruck();
+            vm = new vmFuellzetteldruck();
             vm.DatumVon = _DatumVon;
             vm.DatumBis = _DatumBis;
 
@@ -35,6 +35,7 @@ namespace zenlera.Vending.Fuellzettel.Views
                 item.IsSelected = true;
             foreach (vmSelectableViewModel item in vm.TourList.Where(x => _Touren?.Contains(x.Key) == true))
                 item.IsSelected = true;
+            DataContext = vm;
 
             vm.VmFilterLadevorschlagsliste.LoadKunden();
 

@@ -143,7 +143,7 @@ namespace zenlera.Vending.Tourenuebersicht.Functions
 
         /// <summary>
         /// Bargeldpositionen eines Zählbelegs: SummeGesamt und (wenn aus dem Bargeld eingelegt) Wechsel-, Test- und Pfandgeld,
-        /// je nach Steuerklasse 1 und 2 anteilig aufgeteilt. Der Anteil der Steuerklasse 0 kommt in eine eigene Position ohne Verweis.
+        /// je nach Steuerklasse 1 und 2 anteilig aufgeteilt. Der Anteil der Steuerklasse 0 kommt jeweils in eine eigene Position ohne Verweis.
         /// </summary>
         internal static void BargeldPositionen(Beleg _Beleg, Geldzaehlung.Beleg _Zaehlung)
         {
@@ -154,16 +154,19 @@ namespace zenlera.Vending.Tourenuebersicht.Functions
             {
                 _Zaehlung.BelPosWSC1 = BetragPosition(_Beleg, "WechselgeldArtikelSC1", _Zaehlung.SummeWechselgeld.Value * _Zaehlung.AnteilSC1);
                 _Zaehlung.BelPosWSC2 = BetragPosition(_Beleg, "WechselgeldArtikelSC2", _Zaehlung.SummeWechselgeld.Value * _Zaehlung.AnteilSC2);
+                BetragPosition(_Beleg, "WechselgeldArtikelSC0", _Zaehlung.SummeWechselgeld.Value * _Zaehlung.AnteilSC0);
             }
             if (_Zaehlung.IsTestgeldAusBargeld && _Zaehlung.SummeTestgeld.HasValue)
             {
                 _Zaehlung.BelPosTSC1 = BetragPosition(_Beleg, "TestgeldArtikelSC1", _Zaehlung.SummeTestgeld.Value * _Zaehlung.AnteilSC1);
                 _Zaehlung.BelPosTSC2 = BetragPosition(_Beleg, "TestgeldArtikelSC2", _Zaehlung.SummeTestgeld.Value * _Zaehlung.AnteilSC2);
+                BetragPosition(_Beleg, "TestgeldArtikelSC0", _Zaehlung.SummeTestgeld.Value * _Zaehlung.AnteilSC0);
             }
             if (_Zaehlung.IsPfandgeldAusBargeld && _Zaehlung.SummePfandgeld.HasValue)
             {
                 _Zaehlung.BelPosPSC1 = BetragPosition(_Beleg, "PfandgeldArtikelSC1", _Zaehlung.SummePfandgeld.Value * _Zaehlung.AnteilSC1);
                 _Zaehlung.BelPosPSC2 = BetragPosition(_Beleg, "PfandgeldArtikelSC2", _Zaehlung.SummePfandgeld.Value * _Zaehlung.AnteilSC2);
+                BetragPosition(_Beleg, "PfandgeldArtikelSC0", _Zaehlung.SummePfandgeld.Value * _Zaehlung.AnteilSC0);
             }
         }
 

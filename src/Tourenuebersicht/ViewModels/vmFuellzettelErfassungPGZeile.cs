@@ -2,6 +2,7 @@ using zenlera.Vending.Core;
 
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Text;
 using System.Windows.Media;
@@ -17,6 +18,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 		/// <summary>
 		/// Liste mit Artikel-Stammdaten des Füllzettels
 		/// </summary>
+		[Display(AutoGenerateField = false)]
 		public List<vmFuellzettelArtikel> FuellzettelArtikel { get; } = null;
 
 		public event Action MengeZurueckChanged = null;
@@ -33,6 +35,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 			}
 		}
 
+		[Display(AutoGenerateField = false)]
 		public SolidColorBrush MengeDifferenzColor
 		{
 			get
@@ -57,6 +60,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 		/// <summary>
 		/// Tooltip für Grid-Zeile. 
 		/// </summary>
+		[Display(AutoGenerateField = false)]
 		public string ToolTipText
 		{
 			get 
