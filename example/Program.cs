@@ -6,12 +6,15 @@
  *   mono Example.exe --evadts audit.txt
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using combit.Reporting;
 using Sagede.Core.Data;
 using Sagede.OfficeLine.Data;
 using Sagede.OfficeLine.Engine;
@@ -37,9 +40,12 @@ namespace zenlera.Vending.Example
             var db = new StandInDatabase();
             foreach (var fragment in (input["rows"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
                 db.AddRows(fragment.Name, fragment.Value.Select(r => (object)r.ToObject<Dictionary<string, object>>()).ToArray());
+            foreach (var price in (input["vkPreise"] as JArray) ?? new JArray()) db.VKPreise.Add(price.ToObject<StandInVKPreis>());
             var mandant = new Mandant((short)(input.Value<int?>("mandant") ?? 1), db);
             zenlera.Vending.Core.AppCore.Mandant = mandant;
             if (input["vensoft"] is JObject vensoft) StartVensoft(vensoft);
+            // the TomTom service: its stand-in server on 127.0.0.1 at the port of the input (setting zenlera.Vending.Schnittstelle.TomTom/BaseAddress)
+            var tomtom = input["tomtom"] is JObject tt ? new StandIns.TomTom.TomTomStandInServer((string)tt["account"], (string)tt["username"], (string)tt["password"], (string)tt["apikey"], (int)tt["port"]) : null;
 
             Type type = FindType((string)input["class"]);
             switch ((string)input["entry"])
@@ -84,23 +90,17 @@ namespace zenlera.Vending.Example
                     }
                 case "com":
                     {
-                        var argsIn = (input["args"] as JArray)?.ToList() ?? new List<JToken>();
-                        var method = type.GetMethods().First(m => m.Name == (string)input["method"]
-                            && m.GetParameters().Count(p => !IsMandant(p.ParameterType)) == argsIn.Count);
-                        int next = 0;
-                        var values = method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Arg(p.ParameterType, argsIn[next++], mandant)).ToArray();
-                        object instance = method.IsStatic ? null : Activator.CreateInstance(type);
+                        object instance = type.GetMethods().Any(m => m.Name == (string)input["method"] && m.IsStatic) ? null : Activator.CreateInstance(type);
                         // "init": the method the host calls with the Mandant before the entry point (Init, InitOL)
                         if (input["init"] != null) type.GetMethod((string)input["init"]).Invoke(instance, new object[] { mandant });
-                        object returned = method.Invoke(instance, values);
-                        Console.WriteLine("Returned: " + (returned is string s ? s : JsonConvert.SerializeObject(returned)));
-                        // "then": further calls on the same instance, e.g. Save after Create_OL, or property getters (get_Betreff)
+                        Console.WriteLine("Returned: " + Show(Call(instance, type, (string)input["method"], input["args"], mandant)));
+                        // "then": further calls on the same instance, e.g. Save after Create_OL, or property getters (get_Betreff),
+                        // or on what a property path leads to (Objekte.AddNew)
                         foreach (JObject call in (input["then"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
                         {
-                            var callArgs = (call["args"] as JArray)?.ToList() ?? new List<JToken>();
-                            var m = type.GetMethods().First(x => x.Name == (string)call["method"] && x.GetParameters().Length == callArgs.Count);
-                            object r = m.Invoke(instance, m.GetParameters().Select((p, i) => Arg(p.ParameterType, callArgs[i], mandant)).ToArray());
-                            Console.WriteLine($"{call["method"]}: " + (r is string rs ? rs : JsonConvert.SerializeObject(r)));
+                            string[] path = ((string)call["method"]).Split('.');
+                            object target = path.Take(path.Length - 1).Aggregate(instance, (o, name) => o.GetType().GetProperty(name).GetValue(o));
+                            Console.WriteLine($"{call["method"]}: " + Show(Call(target, target.GetType(), path.Last(), call["args"], mandant)));
                         }
                         break;
                     }
@@ -113,15 +113,54 @@ namespace zenlera.Vending.Example
                 Console.WriteLine($"  {string.Join(" ", command.Text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))}"
                     + (command.Parameters.Count > 0 ? "  [" + string.Join(", ", command.Parameters.Select(p => $"{p.Key}={p.Value ?? "NULL"}")) + "]" : "")
                     + (command.RolledBack ? "  (rolled back)" : ""));
+            foreach (var ll in ListLabel.Recorded)
+            {
+                Console.WriteLine($"List & Label: {ll.Action}, label {ll.ProjectType} ({ll.ProjectStream?.Length ?? 0} bytes), printer {ll.PrinterName ?? "NULL"}, "
+                    + $"copies {ll.ProjectParameters["LL.IssueCount"].Value ?? "NULL"}, preview {ll.AutoDestination == LlPrintMode.Preview}");
+                foreach (DataTable table in (IEnumerable)(ll.DataSource as DataSet)?.Tables ?? new DataTable[0]) Console.WriteLine($"  {table.TableName}: {table.Rows.Count} rows");
+            }
+            foreach (var b in db.SavedBuchungen)
+                Console.WriteLine($"Stock booking: {b.Artikelnummer}, {b.Von?.PlatzID.ToString() ?? "-"} -> {b.Nach?.PlatzID.ToString() ?? "-"}, {b.MengeBasis} ({b.Bewegungsart})");
+            foreach (var b in db.SavedBelege)
+            {
+                Console.WriteLine($"Document: {b.Kennzeichen}, {b.A0Konto}");
+                foreach (var p in b.Positionen) Console.WriteLine($"  {p.Positionsnummer} {p.Positionstyp} {p.Artikelnummer} {p.Menge} x {p.Einzelpreis}");
+            }
+            tomtom?.Dispose();
             return 0;
         }
 
-        private static string Show(object value) => value is string || value == null ? (string)value ?? "NULL" : JsonConvert.SerializeObject(value);
+        // A returned value as text; an object that refers to itself (a machine through Parent) prints without the loop
+        private static string Show(object value) => value is string || value == null ? (string)value ?? "NULL"
+            : JsonConvert.SerializeObject(value, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+
+        // The method of that name whose parameters take the JSON values (a string only for a string or value parameter),
+        // with the Mandant where it takes one
+        private static object Call(object target, Type type, string name, JToken args, Mandant mandant)
+        {
+            var values = (args as JArray)?.ToList() ?? new List<JToken>();
+            var method = type.GetMethods().First(m => m.Name == name && Takes(m, values));
+            int next = 0;
+            return method.Invoke(target, method.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Arg(p.ParameterType, values[next++], mandant)).ToArray());
+        }
+
+        private static bool Takes(MethodInfo m, List<JToken> values)
+        {
+            var parameters = m.GetParameters().Where(p => !IsMandant(p.ParameterType)).ToList();
+            return parameters.Count == values.Count
+                && parameters.Zip(values, (p, v) => v.Type != JTokenType.String || p.ParameterType == typeof(string) || p.ParameterType.IsValueType).All(x => x);
+        }
 
         // An argument or property value: a JSON object for a host type that takes the Mandant (for an interface such as
         // the COM document AbfBeleg, the stand-in class behind it) becomes that object built from it.
         private static object Arg(Type t, JToken value, Mandant mandant)
         {
+            if (t == typeof(NamedParameters) && value is JObject named)
+            {
+                var parameters = new NamedParameters();
+                foreach (var p in named.Properties()) parameters.Add(p.Name, p.Value.ToObject<object>());
+                return parameters;
+            }
             if (t.IsInterface && value is JObject)
                 t = LoadableTypes(t.Assembly).First(x => x.Namespace?.StartsWith("Sagede") == true && x.IsClass && t.IsAssignableFrom(x));
             return value is JObject jo && t.GetConstructors().Any(c => c.GetParameters().Any(p => IsMandant(p.ParameterType)))
@@ -152,18 +191,26 @@ namespace zenlera.Vending.Example
             new[] { typeof(DCMListener).Assembly, typeof(Mandant).Assembly }.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
             ?? throw new ArgumentException("unknown class " + name);
 
-        // A context or a value held by it: created with the Mandant where it takes one, then filled from the input.
-        private static object Build(Type type, JObject values, Mandant mandant)
+        // A context or a value held by it: created with the Mandant (and the object that holds it, a position's document)
+        // where it takes them, then filled from the input.
+        private static object Build(Type type, JObject values, Mandant mandant, object owner = null)
         {
-            // the constructor taking only the Mandant, else one whose other parameters are all named in the input
-            var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => IsMandant(p.ParameterType)))
-                ?? type.GetConstructors().First(c => c.GetParameters().All(p => IsMandant(p.ParameterType) || values?.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null));
-            var args = ctor.GetParameters().Where(p => !IsMandant(p.ParameterType)).Select(p => p.Name).ToList();
-            object o = ctor.Invoke(ctor.GetParameters().Select(p => IsMandant(p.ParameterType) ? mandant : Arg(p.ParameterType, values.GetValue(p.Name, StringComparison.OrdinalIgnoreCase), mandant)).ToArray());
+            Func<ParameterInfo, object> given = p => IsMandant(p.ParameterType) ? mandant : p.ParameterType.IsInstanceOfType(owner) ? owner : null;
+            // the constructor taking only those, else one whose other parameters are all named in the input
+            var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => given(p) != null))
+                ?? type.GetConstructors().First(c => c.GetParameters().All(p => given(p) != null || values?.GetValue(p.Name, StringComparison.OrdinalIgnoreCase) != null));
+            var args = ctor.GetParameters().Where(p => given(p) == null).Select(p => p.Name).ToList();
+            object o = ctor.Invoke(ctor.GetParameters().Select(p => given(p) ?? Arg(p.ParameterType, values.GetValue(p.Name, StringComparison.OrdinalIgnoreCase), mandant)).ToArray());
             foreach (var v in values?.Properties().Where(v => !args.Contains(v.Name, StringComparer.OrdinalIgnoreCase)) ?? Enumerable.Empty<JProperty>())
             {
                 var prop = type.GetProperty(v.Name);
-                prop.SetValue(o, Arg(prop.PropertyType, v.Value, mandant));
+                if (prop.CanWrite) prop.SetValue(o, Arg(prop.PropertyType, v.Value, mandant));
+                // a read-only list (Beleg.Positionen, SerienNummernCollection): each item goes into the list the object holds
+                else if (prop.GetValue(o) is IList list)
+                    foreach (var item in v.Value)
+                        list.Add(item is JObject jo ? Build(list.GetType().GetGenericArguments()[0], jo, mandant, o) : item.ToObject(list.GetType().GetGenericArguments()[0]));
+                // user properties: through the setter the host uses
+                else foreach (var u in ((JObject)v.Value).Properties()) type.GetMethod("set_UserProperty").Invoke(o, new[] { u.Name, u.Value.ToObject<object>() });
             }
             var mandantProp = type.GetProperty("Mandant");
             if (mandantProp?.CanWrite == true && values?["Mandant"] == null) mandantProp.SetValue(o, mandant);

@@ -22,6 +22,7 @@ namespace Sagede.OfficeLine.Data
         private class Registration
         {
             public string Fragment;
+            public List<KeyValuePair<string, string>> Conditions;
             public List<string> Columns;
             public List<object[]> Rows;
         }
@@ -48,7 +49,8 @@ namespace Sagede.OfficeLine.Data
 
         /// <summary>
         /// Registers rows for every command whose text contains the fragment (case-insensitive, white space folded).
-        /// A row is an anonymous object or an IDictionary&lt;string, object&gt;; null is DB NULL.
+        /// "fragment | Name=Value | ..." answers only commands whose parameters have those values, and wins over a
+        /// registration without conditions. A row is an anonymous object or an IDictionary&lt;string, object&gt;; null is DB NULL.
         /// </summary>
         public void AddRows(string fragment, params object[] rows)
         {
@@ -66,7 +68,9 @@ namespace Sagede.OfficeLine.Data
                 var key = d.Keys.FirstOrDefault(k => string.Equals(k, c, StringComparison.OrdinalIgnoreCase));
                 return key == null ? null : d[key];
             }).ToArray()).ToList();
-            registrations.Add(new Registration { Fragment = Fold(fragment), Columns = columns, Rows = values });
+            var parts = fragment.Split('|');
+            var conditions = parts.Skip(1).Select(c => c.Split(new[] { '=' }, 2)).Select(c => new KeyValuePair<string, string>(c[0].Trim().TrimStart('@'), c[1].Trim())).ToList();
+            registrations.Add(new Registration { Fragment = Fold(parts[0]), Conditions = conditions, Columns = columns, Rows = values });
         }
 
         private static IDictionary<string, object> ToDictionary(object row)
@@ -80,13 +84,12 @@ namespace Sagede.OfficeLine.Data
 
         internal static string Fold(string text) => Regex.Replace(text ?? "", @"\s+", " ").Trim().ToLowerInvariant();
 
-        private Registration Match(string commandText)
+        private Registration Match(string commandText, IDictionary<string, object> parameters)
         {
             var text = Fold(commandText);
-            Registration best = null;
-            foreach (var r in registrations)
-                if (text.Contains(r.Fragment) && (best == null || r.Fragment.Length >= best.Fragment.Length)) best = r;
-            return best;
+            return registrations.Where(r => text.Contains(r.Fragment) && r.Conditions.All(c => parameters.TryGetValue(c.Key, out var v)
+                    && string.Equals((string)StandInSqlCommand.Convert(typeof(string), v), c.Value, StringComparison.OrdinalIgnoreCase)))
+                .OrderBy(r => r.Conditions.Count > 0).ThenBy(r => r.Fragment.Length).LastOrDefault();
         }
 
         internal StandInCommand Record(string text, IDictionary<string, object> parameters, bool isQuery)
@@ -96,13 +99,13 @@ namespace Sagede.OfficeLine.Data
             return c;
         }
 
-        internal StandInReader Query(string text)
+        internal StandInReader Query(string text, IDictionary<string, object> parameters)
         {
-            var r = Match(text);
+            var r = Match(text, parameters);
             return r == null ? new StandInReader(new List<string>(), new List<object[]>()) : new StandInReader(r.Columns, r.Rows);
         }
 
-        internal int NonQueryCount(string text) => Match(text)?.Rows.Count ?? 1;
+        internal int NonQueryCount(string text, IDictionary<string, object> parameters) => Match(text, parameters)?.Rows.Count ?? 1;
 
         internal int NextTan(string table)
         {
@@ -282,7 +285,7 @@ namespace Sagede.OfficeLine.Data
         {
             var c = connection.Db.Record(CommandText, parameters, false);
             connection.Executed(c);
-            return connection.Db.NonQueryCount(CommandText);
+            return connection.Db.NonQueryCount(CommandText, parameters);
         }
 
         public IGenericReader ExecuteReader() => ExecuteReader(GenericReaderBehaviour.SingleRow);
@@ -291,7 +294,7 @@ namespace Sagede.OfficeLine.Data
         {
             var c = connection.Db.Record(CommandText, parameters, true);
             connection.Executed(c);
-            return connection.Db.Query(CommandText);
+            return connection.Db.Query(CommandText, parameters);
         }
     }
 

@@ -30,10 +30,11 @@ namespace StandIns.TomTom
         /// <summary>Copy of the orders received so far, in order of arrival.</summary>
         public List<Dictionary<string, string>> Orders { get { lock (orders) return orders.Select(o => new Dictionary<string, string>(o)).ToList(); } }
 
-        public TomTomStandInServer(string _Account, string _Username, string _Password, string _ApiKey)
+        /// <summary>Listens on the port given, else on a free one.</summary>
+        public TomTomStandInServer(string _Account, string _Username, string _Password, string _ApiKey, int _Port = 0)
         {
             account = _Account; username = _Username; password = _Password; apiKey = _ApiKey;
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, _Port);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
