@@ -54,8 +54,7 @@ namespace zenlera.Vending.Example
                     {
                         var macro = (MacroProcessBase)Activator.CreateInstance(type);
                         macro.HostInit(mandant, Values(input["values"]), Values(input["oldValues"]), Values(input["parentValues"]), input.Value<bool?>("isUpdate") ?? false);
-                        var parameters = new NamedParameters();
-                        foreach (var p in Values(input["parameters"]) ?? new Dictionary<string, object>()) parameters.Add(p.Key, p.Value?.ToString());
+                        var parameters = (NamedParameters)Arg(typeof(NamedParameters), input["parameters"] ?? new JObject(), mandant);
                         var result = macro.HostRun(parameters, out bool cancel, out string cancelMessage);
                         Console.WriteLine("Parameters:");
                         foreach (NamedParameter p in result ?? parameters) Console.WriteLine($"  {p.Name} = {p.Value}");
@@ -207,8 +206,10 @@ namespace zenlera.Vending.Example
                 if (prop.CanWrite) prop.SetValue(o, Arg(prop.PropertyType, v.Value, mandant));
                 // a read-only list (Beleg.Positionen, SerienNummernCollection): each item goes into the list the object holds
                 else if (prop.GetValue(o) is IList list)
-                    foreach (var item in v.Value)
-                        list.Add(item is JObject jo ? Build(list.GetType().GetGenericArguments()[0], jo, mandant, o) : item.ToObject(list.GetType().GetGenericArguments()[0]));
+                {
+                    Type itemType = list.GetType().GetGenericArguments()[0];
+                    foreach (var item in v.Value) list.Add(item is JObject jo ? Build(itemType, jo, mandant, o) : item.ToObject(itemType));
+                }
                 // user properties: through the setter the host uses
                 else foreach (var u in ((JObject)v.Value).Properties()) type.GetMethod("set_UserProperty").Invoke(o, new[] { u.Name, u.Value.ToObject<object>() });
             }
