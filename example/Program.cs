@@ -93,13 +93,13 @@ namespace zenlera.Vending.Example
                         // "init": the method the host calls with the Mandant before the entry point (Init, InitOL)
                         if (input["init"] != null) type.GetMethod((string)input["init"]).Invoke(instance, new object[] { mandant });
                         Console.WriteLine("Returned: " + Show(Call(instance, type, (string)input["method"], input["args"], mandant)));
-                        // "then": further calls on the same instance, e.g. Save after Create_OL, or property getters (get_Betreff),
+                        // "then": further calls on the same instance (the class for static methods), e.g. Save after Create_OL, or property getters (get_Betreff),
                         // or on what a property path leads to (Objekte.AddNew)
                         foreach (JObject call in (input["then"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
                         {
                             string[] path = ((string)call["method"]).Split('.');
                             object target = path.Take(path.Length - 1).Aggregate(instance, (o, name) => o.GetType().GetProperty(name).GetValue(o));
-                            Console.WriteLine($"{call["method"]}: " + Show(Call(target, target.GetType(), path.Last(), call["args"], mandant)));
+                            Console.WriteLine($"{call["method"]}: " + Show(Call(target, path.Length > 1 ? target.GetType() : type, path.Last(), call["args"], mandant)));
                         }
                         break;
                     }
