@@ -57,13 +57,15 @@ namespace zenlera.Vending.Automatenstamm.Views
             {
                 AppCore.Mandant.MainDevice.GenericConnection.BeginTransaction();
 
-                if (vmTauschFuellartikel.Apply())
+                Boolean applied = vmTauschFuellartikel.Apply();
+
+                AppCore.Mandant.MainDevice.GenericConnection.CommitTransaction();
+
+                if (applied)
                 {
                     this.InternalDialogResult = true;
                     this.Close();
                 }
-
-                AppCore.Mandant.MainDevice.GenericConnection.CommitTransaction();
             }
             catch (Exception ex)
             {
