@@ -36,7 +36,12 @@ namespace zenlera.Vending.Core
         public new void Remove(T _Key)
         {
             // For an absent key, base[_Key] throws KeyNotFoundException before anything is logged.
-            ItemsRemoved.Add(_Key, base[_Key]);
+            // Removing a key whose addition is pending cancels that addition.
+            U item = base[_Key];
+            if (ItemsAdded.ContainsKey(_Key))
+                ItemsAdded.Remove(_Key);
+            else
+                ItemsRemoved.Add(_Key, item);
             base.Remove(_Key);
         }
 
@@ -89,13 +94,22 @@ namespace zenlera.Vending.Core
 
         public new void Remove(T _Item)
         {
-            ItemsRemoved.Add(_Item);
+            // Removing an item whose addition is pending cancels that addition instead of
+            // logging a removal, as Add does the other way round.
+            if (ItemsAdded.Contains(_Item))
+                ItemsAdded.Remove(_Item);
+            else
+                ItemsRemoved.Add(_Item);
             base.Remove(_Item);
         }
 
         public new void RemoveAt(int _Index)
         {
-            ItemsRemoved.Add(base[_Index]);
+            T item = base[_Index];
+            if (ItemsAdded.Contains(item))
+                ItemsAdded.Remove(item);
+            else
+                ItemsRemoved.Add(item);
             base.RemoveAt(_Index);
         }
 

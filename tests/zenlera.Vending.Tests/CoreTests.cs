@@ -78,8 +78,8 @@ namespace zenlera.Vending.Tests
             Assert.Equal(new[] { "b" }, list.ItemsRemoved);
             list.Add("x");
             list.Remove("x");
-            Assert.Contains("x", list.ItemsAdded);
-            Assert.Contains("x", list.ItemsRemoved);
+            Assert.DoesNotContain("x", list.ItemsAdded);
+            Assert.DoesNotContain("x", list.ItemsRemoved);
         }
 
         [Fact]
@@ -91,6 +91,9 @@ namespace zenlera.Vending.Tests
             dict.Add(2, "b");
             Assert.Empty(dict.ItemsRemoved);
             Assert.Equal("b", dict.ItemsAdded[2]);
+            dict.Add(3, "c");
+            dict.Remove(3);
+            Assert.False(dict.ItemsAdded.ContainsKey(3) || dict.ItemsRemoved.ContainsKey(3));
             dict.Clear();
             Assert.Equal(2, dict.ItemsRemoved.Count);
             Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => dict.Remove(9));
