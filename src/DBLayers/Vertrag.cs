@@ -77,7 +77,7 @@ WHERE Vertragsnummer=@VertragID";
                 aenderung.Add("Kündigungsdatum: " + _VmVertragKuendigen.Kuendigungsdatum.Value.ToShortDateString());
                 aenderung.Add("Kündigung zum: " + _VmVertragKuendigen.GekuendigtZum.Value.ToShortDateString());
                 aenderung.Add("Bestät. Kündigungstermin: " + _VmVertragKuendigen.BestaetigterKuendigungstermin.Value.ToShortDateString());
-                aenderung.Add("Kündigungsgrund: " + _VmVertragKuendigen.Kuendigungsgrund.Bezeichnung);
+                aenderung.Add("Kündigungsgrund: " + _VmVertragKuendigen.Kuendigungsgrund?.Bezeichnung);
                 aenderung.Add("Kündigungsweg: " + _VmVertragKuendigen.Kuendigungsweg);
                 aenderung.Add("Kündigung Ansprechpartner: " + _VmVertragKuendigen.Ansprechpartner);
                 aenderung.Add("Kündigung Zusatzinfo: " + _VmVertragKuendigen.Zusatzinfo);

@@ -177,9 +177,20 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void VertragKuendigen_OhneGrund_WirdGespeichert()
+        {
+            Assert.True(AppCore.DBLayerV.VertragKuendigen(Kuendigung(false)));
+
+            Assert.Null(Einziger("UPDATE netVereinbarungen SET Kuendigungsdatum").Parameters["Kuendigungsgrund"]);
+            Assert.Contains("Kündigungsgrund: ", (string)Einziger("netVereinbarungenHistorie").Parameters["Text"]);
+            Assert.DoesNotContain(db.Executed, c => c.RolledBack);
+        }
+
+        [Fact]
         public void VertragKuendigen_Fehler_RolltZurueck()
         {
-            var vm = Kuendigung(false); // ohne Kündigungsgrund scheitert die Historie
+            var vm = Kuendigung(true);
+            vm.Kuendigungsdatum = null; // ohne Kündigungsdatum scheitert die Historie
 
             // The catch shows the error through WPF, which Mono lacks; only the recorded statements are checked.
             try { AppCore.DBLayerV.VertragKuendigen(vm); } catch (Exception) { }
