@@ -42,7 +42,12 @@ namespace zenlera.Vending
             {
                 if (reader.Read())
                 {
-                    return (T)reader.GetValue(0);
+                    object value = reader.GetValue(0);
+                    if (value == null || value is DBNull)
+                        return default(T);
+                    if (value is T)
+                        return (T)value;
+                    return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
                 }
                 else
                 {
