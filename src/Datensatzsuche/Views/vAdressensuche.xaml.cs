@@ -36,6 +36,8 @@ namespace zenlera.Vending.Datensatzsuche.Views
 
         public bool? ShowDialog(string _Matchcode, string _WhereClause = null)
         {
+            dialogResult = null;
+            SelectedKey = null;
             vmAdressensuche.WhereClause = _WhereClause;
             if (!string.IsNullOrWhiteSpace(_Matchcode))
             {
@@ -60,6 +62,11 @@ namespace zenlera.Vending.Datensatzsuche.Views
 
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             vmAdressensuche.Adressen.Clear();
             ((System.Collections.Generic.List<Adresse>)e.Result).ForEach(x => vmAdressensuche.Adressen.Add(x));
         }
