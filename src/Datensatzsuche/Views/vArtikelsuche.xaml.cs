@@ -64,6 +64,11 @@ namespace zenlera.Vending.Datensatzsuche.Views
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             VmArtikelSuche.Artikel.Clear();
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             foreach (Artikel artikel in (System.Collections.Generic.List<Artikel>)e.Result) VmArtikelSuche.Artikel.Add(artikel);
         }
 
