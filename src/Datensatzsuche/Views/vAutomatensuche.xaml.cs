@@ -60,6 +60,8 @@ namespace zenlera.Vending.Datensatzsuche.Views
 
             vmAutomatensuche.Kundennummer = _Kundennummer;
 
+            SelectedKey = null;
+            dialogResult = null;
             this.ShowDialog();
             return SelectedKey;
         }
@@ -78,6 +80,8 @@ namespace zenlera.Vending.Datensatzsuche.Views
                 timer_Tick(null, null);
             }
 
+            SelectedKey = null;
+            dialogResult = null;
             this.ShowDialog();
             return dialogResult;
         }
@@ -95,6 +99,11 @@ namespace zenlera.Vending.Datensatzsuche.Views
         void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             vmAutomatensuche.Objekte.Clear();
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             ((List<vmAutomat>)e.Result).ForEach(x => vmAutomatensuche.Objekte.Add(x));
         }
         private void Window_Closing(object sender, CancelEventArgs e)
