@@ -44,6 +44,8 @@ namespace zenlera.Vending.Datensatzsuche.Views
         }
         public bool? ShowDialog(string _Matchcode, string _WhereClause = null)
         {
+            dialogResult = null;
+            SelectedKey = null;
             vmKundensuche.WhereClause = _WhereClause;
 
             if (!string.IsNullOrWhiteSpace(_Matchcode))
@@ -69,6 +71,11 @@ namespace zenlera.Vending.Datensatzsuche.Views
         void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             vmKundensuche.Kunden.Clear();
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             ((List<Kunde>)e.Result).ForEach(x => vmKundensuche.Kunden.Add(x));
         }
         private void Window_Closing(object sender, CancelEventArgs e)
