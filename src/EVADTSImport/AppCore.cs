@@ -1538,7 +1538,7 @@ namespace zenlera.Vending.EVADTSImport
         new EventInfo("OPERATIONS REQUEST", "All Products filled up to restock level", "All Products are filled to the required restock level")
     },
     {
-        "OA1",
+        "OA1C",
         new EventInfo("OPERATIONS REQUEST", "Product filled up to restock level", "Specific Product is filled to the required restock level. Specify product No.(x): OA1C_x")
     },
     {
