@@ -240,6 +240,7 @@ namespace zenlera.Vending
                     {
                         case "":
                         case "0":
+                        case "False":
                             _Element.IsSelected = false;
                             break;                            
                         default:
@@ -264,7 +265,7 @@ namespace zenlera.Vending
         public static void AddGenericRowSetAsTable(this DataSet _DataSet, GenericRowSet _GenericRowSet, string _Tablename, bool _FirstRowOnly = false, int _Quantity = 1)
         {
             if (_GenericRowSet == null) throw new ArgumentNullException("_GenericRowSet", "Das Quell-Rowset darf nicht NULL sein");
-            if (string.IsNullOrWhiteSpace(_Tablename)) throw new ArgumentException("_Tablename", "Es muss ein gültiger Tablename angegeben werden");
+            if (string.IsNullOrWhiteSpace(_Tablename)) throw new ArgumentException("Es muss ein gültiger Tablename angegeben werden", "_Tablename");
 
             DataTable _DataTable = new DataTable();
             _DataTable.TableName = _Tablename;
@@ -436,7 +437,7 @@ namespace zenlera.Vending
         public static bool IsValidEmailAddress(this string _String)
         {
             if (string.IsNullOrWhiteSpace(_String)) return false;
-            var _RegexValidator = new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$");
+            var _RegexValidator = new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,}$");
 
             return _RegexValidator.IsMatch(_String);
         }
