@@ -103,6 +103,7 @@ namespace zenlera.Vending.Pfanderfassung.Views
 		private void btnOK_Click(object sender, RoutedEventArgs e)
         {
 			var beleg = ViewModel.Beleg;
+			var neuePositionen = new List<BelegPosition>();
 
             try
             {
@@ -148,16 +149,19 @@ namespace zenlera.Vending.Pfanderfassung.Views
 					pBelegposition.set_UserProperty("USER_Pfandartikel", true);
 
 					beleg.Positionen.Add(pBelegposition);
+					neuePositionen.Add(pBelegposition);
 				}
 
 				if(negativePfandpositionexist)
-					beleg.Positionen.Add(
-					new BelegPosition(beleg)
+				{
+					var textPosition = new BelegPosition(beleg)
 					{
 						Positionstyp = Sagede.OfficeLine.Wawi.Tools.Positionstyp.Text,
 						Langtext = "Leergutrücknahme"
-					}
-					);
+					};
+					beleg.Positionen.Add(textPosition);
+					neuePositionen.Add(textPosition);
+				}
 
 				foreach (PfandPosition pp in ViewModel.PfandPositionen)
 				{
@@ -186,6 +190,7 @@ namespace zenlera.Vending.Pfanderfassung.Views
                     pBelegposition.set_UserProperty("USER_Pfandartikel", true);
 
 					beleg.Positionen.Add(pBelegposition);
+					neuePositionen.Add(pBelegposition);
 
 				}
 
@@ -212,7 +217,10 @@ namespace zenlera.Vending.Pfanderfassung.Views
 			}
 			catch (Exception ex)
 			{
-				// On error the message is shown and the window stays open without a DialogResult.
+				// On error the lines added here are removed again, the message is shown and the
+				// window stays open without a DialogResult.
+				foreach (var neuePosition in neuePositionen)
+					beleg.Positionen.Remove(neuePosition);
 				ExMessageBox.Show(ex);
 				return;
 			}
