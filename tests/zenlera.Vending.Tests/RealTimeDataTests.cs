@@ -221,6 +221,13 @@ namespace zenlera.Vending.Tests
             Assert.Equal("Mon", p.TryGetItem("_BME").Value);
             Assert.Equal(2.5m, p.TryGetItem("_Einzelpreis").GetDecimal());
             Assert.Equal(10m, p.TryGetItem("_Rabatt").GetDecimal());
+
+            // Der Rabatt gilt auch ohne besondere Besteuerung.
+            db.VKPreise.Add(new StandInVKPreis { Artikelnummer = "M2", Konto = "D1", Einzelpreis = 3m, Rabatt = 5m });
+            p = Params(("_Field", "Artikelnummer"), ("_Artikelnummer", "M2"), ("_Kto", "D1"), ("_Bezeichnung", null), ("_BME", null), ("_NKS", null),
+                ("_Einzelpreis", null), ("_Rabatt", null));
+            Run(new RealTimeData.Macros.Vertragsverwaltung.VertragAbrechnungsartikelAfterUpdate(), p, out cancel, out message);
+            Assert.Equal(5m, p.TryGetItem("_Rabatt").GetDecimal());
         }
 
         [Fact]
@@ -256,7 +263,7 @@ namespace zenlera.Vending.Tests
             Assert.False(cancel);
             var cmd = db.Executed.Single();
             Assert.Contains("GesperrtVon=@Benutzer", cmd.Text);
-            Assert.EndsWith("WHERE ErfassungID IN (1, 2, 0, 0)", cmd.Text);
+            Assert.EndsWith("WHERE ErfassungID IN (1, 2)", cmd.Text);
         }
 
         [Fact]

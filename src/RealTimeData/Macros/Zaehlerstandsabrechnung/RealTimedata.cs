@@ -155,8 +155,7 @@ namespace zenlera.Vending.RealTimeData.Macros.Vertragsverwaltung
 
                     // Preis aus Vk-Preisen vom Kunde
                     Preise.GetVKEinzelpreis(Mandant, aId, 0, debNr, DateTime.Now.Date, 1, ref pe, ref preisDez, ref steuerschluessel, false, ref hatBesondereBesteuerung, ref taxid);
-                    if (hatBesondereBesteuerung)
-                        Preise.GetVKRabattsatz(Mandant, aId, 0, debNr, DateTime.Now.Date, 1, ref rabatt, ref preisDez, ref istAktion);
+                    Preise.GetVKRabattsatz(Mandant, aId, 0, debNr, DateTime.Now.Date, 1, ref rabatt, ref preisDez, ref istAktion);
 
                     pEP.SetDecimal(pe);
                     pRB.SetDecimal(rabatt);
@@ -522,7 +521,7 @@ namespace zenlera.Vending.RealTimeData.Macros.Fuellzettel
                 string erfStr = parameters.TryGetItem("ErfassungID").Value;
                 if (string.IsNullOrWhiteSpace(erfStr))
                     throw new ArgumentNullException("ErfassungID");
-                int[] idArr = erfStr.Split(';').Select(x => (x.ToInt() != null ? x.ToInt().Value : 0)).ToArray();
+                int[] idArr = erfStr.Split(';').Where(x => x.ToInt() != null).Select(x => x.ToInt().Value).ToArray();
                 if (idArr?.Length == 0)
                     throw new Exception("Keine gültigen ErfassungIDs übergeben oder ungültig");
 
@@ -586,7 +585,7 @@ namespace zenlera.Vending.RealTimeData.Macros.Fuellzettel
                     throw new ArgumentNullException("ErfassungID");
                 if (string.IsNullOrWhiteSpace(action))
                     throw new ArgumentNullException("_Aktion");
-                int[] idArr = erfStr.Split(';').Select(x => (x.ToInt() != null ? x.ToInt().Value : 0)).ToArray();
+                int[] idArr = erfStr.Split(';').Where(x => x.ToInt() != null).Select(x => x.ToInt().Value).ToArray();
                 if (idArr?.Length == 0)
                     throw new Exception("Keine gültigen ErfassungIDs übergeben oder ungültig");
 
