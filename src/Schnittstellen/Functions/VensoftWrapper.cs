@@ -127,7 +127,7 @@ namespace zenlera.Vending.Schnittstellen.Functions
                 machine.Id = Client.CreateTransferObject(machine)?.Id ?? 0;
 
                 if (machine.Id == 0)
-                    return null;
+                    throw new VensoftException($"Der Automat \"{_Automat.Kennung}\" ({_Automat.Bezeichnung}) konnte in Vensoft nicht angelegt werden.");
 
                 IGenericCommand cmdMachineUpdateId = AppCore.Mandant.MainDevice.GenericConnection.CreateSqlStringCommand();
                 cmdMachineUpdateId.CommandText = "UPDATE netSMObjekte SET TelemetrieKennung=@TelemetrieKennung WHERE Objektnummer=@Objektnummer AND Mandant=@Mandant";
