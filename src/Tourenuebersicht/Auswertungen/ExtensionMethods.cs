@@ -15,7 +15,7 @@ namespace zenlera.Vending.Tourenuebersicht.Auswertungen
         public static void AddGenericRowSetAsTable(this DataSet _DataSet, GenericRowSet _GenericRowSet, string _Tablename)
         {
             if (_GenericRowSet == null) throw new ArgumentNullException(nameof(_GenericRowSet), $"Das Quell-Rowset darf nicht NULL sein");
-            if (string.IsNullOrWhiteSpace(_Tablename)) throw new ArgumentException(nameof(_Tablename), $"Es muss ein gültiger Tablename angegeben werden");
+            if (string.IsNullOrWhiteSpace(_Tablename)) throw new ArgumentException($"Es muss ein gültiger Tablename angegeben werden", nameof(_Tablename));
 
             DataTable _newDatatable = new DataTable();
             _newDatatable.TableName = _Tablename;
