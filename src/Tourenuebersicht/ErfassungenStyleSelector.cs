@@ -23,7 +23,8 @@ namespace zenlera.Vending.Tourenuebersicht
 				return InvRowStyle;
 			else
 			{
-				IsOtherRow = !IsOtherRow;
+				var itemsControl = ItemsControl.ItemsControlFromItemContainer(container);
+				IsOtherRow = itemsControl != null ? itemsControl.Items.IndexOf(item) % 2 == 0 : !IsOtherRow;
 				return (bool)erf["Erfassung"]
 					? IsOtherRow ? StandardStyle : AlternationStyle
 					: IsOtherRow ? PlanStdStyle : PlanAltStyle;
