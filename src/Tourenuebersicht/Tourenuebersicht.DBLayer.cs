@@ -122,7 +122,7 @@ WHERE o.Mandant=@Mandant";
                         "	JOIN netTour t ON t.Tour=tt.Tour AND t.Mandant=tt.Mandant AND t.MitarbeiterNummer=@Mitarbeiter " +
                         "WHERE tt.Datum=@Datum AND tt.Mandant=@Mandant";
             Command.AppendInParameter("Mitarbeiter", typeof(string), _Mitarbeiter);
-            Command.AppendInParameter("Datum", typeof(DateTime), _Datum);
+            Command.AppendInParameter("Datum", typeof(DateTime), _Datum.Date);
             Command.AppendInParameter("Mandant", typeof(Int16), Mandant.Id);
             Command.ExecuteNonQuery();
             if (_Toureintraege == null)
@@ -135,8 +135,8 @@ WHERE o.Mandant=@Mandant";
                 Command.AppendInParameter("Tour", typeof(string), tourstop.Tour);
                 Command.AppendInParameter("Mandant", typeof(Int16), Mandant.Id);
                 Command.AppendInParameter("Objektnummer", typeof(string), tourstop.Objektnummer);
-                Command.AppendInParameter("Datum", typeof(DateTime), _Datum);
-                Command.AppendInParameter("Periode", typeof(Int32), Mandant.PeriodenManager.Perioden.Date2Periode(_Datum).Value);
+                Command.AppendInParameter("Datum", typeof(DateTime), _Datum.Date);
+                Command.AppendInParameter("Periode", typeof(Int32), Mandant.PeriodenManager.Perioden.Date2Periode(_Datum.Date).Value);
                 Command.AppendInParameter("Kto", typeof(string), tourstop.KundeId);
                 Command.AppendInParameter("Adresse", typeof(Int32), tourstop.AdresseId);
                 Command.AppendInParameter("Reihenfolge", typeof(Int32), tourstop.Index);
