@@ -58,7 +58,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 			_nks = _Reader.GetInt16("NKS");
 			LZSStand = _Reader.GetNullableDecimal("LZSStand");
 			LZSDatum = _Reader.GetNullableDateTime("LZSDatum");
-			LZSZaehlerVersion = _Reader.GetInt32("LZSZaehlerVersion");
+			LZSZaehlerVersion = _Reader.GetNullableInt32("LZSZaehlerVersion");
 		}
 		#endregion
 	}
