@@ -298,6 +298,10 @@ namespace zenlera.Vending.Tourenuebersicht.Views
                         if (fuellzettel == null)
                             return;
 
+                        //abgerechnete oder importierte Füllzettel werden nicht geändert
+                        if (!String.IsNullOrEmpty(fuellzettel.Herkunft) || fuellzettel.BelID.GetValueOrDefault(0) > 0)
+                            return;
+
                         //liegt eine Zeile vor?
                         DataGridRow row = sender as DataGridRow;
                         if (row == null) return;
