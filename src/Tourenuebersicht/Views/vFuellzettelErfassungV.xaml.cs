@@ -166,7 +166,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
             if (VmFuellzettelErfassungV.ToureintragFuellzettelErfassung != null) VmFuellzettelErfassungV.ToureintragFuellzettelErfassung.IsDirty = true;
             CommitBindings();
             AppCore.DBLayer.SaveAnwahlFaecherErfassung(VmFuellzettelErfassungV);
-            VmFuellzettelErfassungV.ToureintragFuellzettelErfassung.NotifyPropertyChanged(nameof(VmFuellzettelErfassungV.ToureintragFuellzettelErfassung.HatLagerbuchung));
+            VmFuellzettelErfassungV.ToureintragFuellzettelErfassung?.NotifyPropertyChanged(nameof(VmFuellzettelErfassungV.ToureintragFuellzettelErfassung.HatLagerbuchung));
 
             if (dgToureintragFuellzettel.SetFocusToNextRow() == false)
                 MessageBox.Show("Es kann nicht zum nächsten Eintrag gewechselt werden, da das Ende der Liste erreicht wurde.", "Ende der Liste erreicht", MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
