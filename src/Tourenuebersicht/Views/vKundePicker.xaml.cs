@@ -37,6 +37,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
 
         public void Show(Window _Owner)
         {
+            this.Owner = _Owner;
             this.Show();
             this.Activate();
         }
