@@ -69,8 +69,13 @@ namespace zenlera.Vending.Tourenuebersicht.Views
 
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // This runs on the UI thread, so the bound collection can be changed here; reading
-            // e.Result rethrows any exception raised in DoWork.
+            // This runs on the UI thread, so the bound collection can be changed here; an
+            // exception raised in DoWork is shown instead of reading e.Result, which would rethrow it.
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             vmObjektPicker.Objekte.Clear();
             foreach (var tmp in (System.Collections.Generic.List<vmObjekt>)e.Result)
                 vmObjektPicker.Objekte.Add(tmp);
