@@ -52,6 +52,11 @@ namespace zenlera.Vending.Tourenuebersicht.Views
         {
             // This runs on the UI thread; reading e.Result rethrows any exception raised in
             // DoWork.
+            if (e.Error != null)
+            {
+                e.Error.Show("Wochenvorlagen laden");
+                return;
+            }
             vmVorlageLaden.WochenVorlagen.Clear();
             foreach (var tmp in (System.Collections.Generic.List<vmWochenVorlage>)e.Result)
                 vmVorlageLaden.WochenVorlagen.Add(tmp);
@@ -59,10 +64,13 @@ namespace zenlera.Vending.Tourenuebersicht.Views
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            // If a load is still running, the timer stays enabled and the tick tries again 500 ms
+            // If a load is still running, the timer is kept enabled and the tick tries again 500 ms
             // later.
             if (backgroundWorker.IsBusy)
+            {
+                timer.IsEnabled = true;
                 return;
+            }
             timer.IsEnabled = false;
             backgroundWorker.RunWorkerAsync();
         }
