@@ -52,6 +52,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
         {
             // No load is triggered here, so reopening the window shows the previous list until a
             // filter changes or Refresh runs.
+            this.Owner = _Owner;
             base.Show();
             this.Activate();
         }
@@ -75,7 +76,12 @@ namespace zenlera.Vending.Tourenuebersicht.Views
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Clears and refills the same collection that the grid and count label are bound to.
-            // If DoWork failed, reading e.Result rethrows its exception.
+            // If DoWork failed, its exception is shown, since reading e.Result would rethrow it.
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             vmObjektPicker.Objekte.Clear();
             foreach (vmObjekt liste in (List<vmObjekt>)e.Result)
                 vmObjektPicker.Objekte.Add(liste);
