@@ -63,6 +63,11 @@ namespace zenlera.Vending.Tourenuebersicht
         DataObject dataObject = new DataObject("zenlera.Vending.Tourenuebersicht.vmToureintrag", new DragDataToureintrag(wochentag, selectedToureintraege));
 
         ListBoxItem item = FindAncestor<ListBoxItem>((DependencyObject)e.OriginalSource);
+        if (item == null)
+        {
+          startDragPosition = null;
+          return;
+        }
 
         DragDrop.DoDragDrop(item, dataObject, DragDropEffects.Copy | DragDropEffects.Move);
 
