@@ -48,6 +48,7 @@ namespace zenlera.Vending.Tourenuebersicht
             set
             {
                 this.geldEntnommen = value;
+                this.NotifyPropertyChanged("GeldEntnommen");
                 this.NotifyPropertyChanged("SummeEntnahme");
                 this.NotifyPropertyChanged("GeldGezaehltColor");
             }
