@@ -181,10 +181,10 @@ namespace zenlera.Vending.Tourenuebersicht
             else if (dropInfo.Data is vmObjekt)
             {
                 Dictionary<string, vmToureintrag> dctOnTour = new Dictionary<string, vmToureintrag>();
-                // Collects the machine numbers already in this day's list; if a number occurs
+                // Collects the machine numbers already in the target day's list; if a number occurs
                 // twice, only the first entry is kept, so that Add does not throw on the
                 // duplicate.
-                foreach (vmToureintrag te in this.Toureintraege) if (!dctOnTour.ContainsKey(te.Objektnummer)) dctOnTour.Add(te.Objektnummer, te);
+                foreach (vmToureintrag te in TargetTag.Toureintraege) if (!dctOnTour.ContainsKey(te.Objektnummer)) dctOnTour.Add(te.Objektnummer, te);
 
                 // A machine that is already on the day is rejected with a warning, and its visit
                 // count stays unchanged.
@@ -228,7 +228,7 @@ namespace zenlera.Vending.Tourenuebersicht
                 {
                     List<vmObjekt> lstObj = lst.Cast<vmObjekt>().ToList();
                     Dictionary<string, vmToureintrag> dctOnTour = new Dictionary<string, vmToureintrag>();
-                    foreach (vmToureintrag te in this.Toureintraege) if (!dctOnTour.ContainsKey(te.Objektnummer)) dctOnTour.Add(te.Objektnummer, te);
+                    foreach (vmToureintrag te in TargetTag.Toureintraege) if (!dctOnTour.ContainsKey(te.Objektnummer)) dctOnTour.Add(te.Objektnummer, te);
 
                     bool SkipInfoDisplayed = false;
                     // The loop runs backwards, so that RemoveAt does not shift elements that are
