@@ -38,7 +38,7 @@ namespace zenlera.Tourenplanung.ClassBase
             TeilnahmeTourenplanung = _Reader.GetBoolean("TeilnahmeTourenplanung");
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return IdObjekt + " " + NameObjekt;
         }
