@@ -58,6 +58,11 @@ namespace zenlera.Vending.Tourenuebersicht.Views
 
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             vmKundePicker.Objekte.Clear();
             foreach (vmObjekt item in (List<vmObjekt>)e.Result)
                 vmKundePicker.Objekte.Add(item);

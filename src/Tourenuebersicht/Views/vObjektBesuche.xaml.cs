@@ -93,7 +93,13 @@ namespace zenlera.Vending.Tourenuebersicht.Views
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Refills the existing collection instead of replacing it, so the bindings keep the
-            // same instance. If DoWork threw, reading e.Result rethrows that exception here.
+            // same instance. If DoWork threw, its exception is shown, since reading e.Result would
+            // rethrow it.
+            if (e.Error != null)
+            {
+                e.Error.Show(Title);
+                return;
+            }
             vmObjektPicker.Objekte.Clear();
             foreach (var liste in (List<vmObjekt>)e.Result)
                 vmObjektPicker.Objekte.Add(liste);
