@@ -55,6 +55,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
             // Calls the tick handler directly so the list loads at once instead of after 500 ms.
             // If a load is still running, the call does nothing.
             timer_Tick(null, null);
+            this.Owner = _Owner;
             base.Show();
             this.Activate();
         }

@@ -98,6 +98,7 @@ namespace zenlera.Vending.Tourenuebersicht.Views
             // Calling the tick directly starts a load at once and stops any pending timer, so the
             // list is fresh when the window appears.
             timer_Tick(null, null);
+            Owner = _Owner;
             base.Show();
             Activate();
             txtFilter.FocusAndSelect();
