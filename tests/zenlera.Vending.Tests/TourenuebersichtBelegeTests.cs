@@ -11,7 +11,7 @@ using TAppCore = zenlera.Vending.Tourenuebersicht.AppCore;
 namespace zenlera.Vending.Tests
 {
     /// <summary>
-    /// Fill-slip capture, money counting and the billing documents of the tour module (issue 11).
+    /// Fill-slip capture, money counting and the billing documents of the tour module.
     /// </summary>
     public class TourenuebersichtBelegeTests
     {

@@ -15,7 +15,7 @@ using TAppCore = zenlera.Vending.Tourenuebersicht.AppCore;
 namespace zenlera.Vending.Tests
 {
     /// <summary>
-    /// Week planning of the tour module (issue 10) over the data stand-in.
+    /// Week planning of the tour module over the data stand-in.
     /// </summary>
     public class TourenuebersichtTests
     {
