@@ -279,7 +279,7 @@ namespace zenlera.Vending.Tourenuebersicht
 			{
 				// wir braunche die Summen später
 				var a = Artikel[ArtikelKey];
-				sumrow[a.ColumnName] = (decimal)a.Summe;
+				sumrow[a.ColumnName] = a.Summe;
 			}
 			dt.Rows.Add(sumrow);
 			#endregion

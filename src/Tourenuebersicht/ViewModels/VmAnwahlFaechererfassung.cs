@@ -43,7 +43,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
             }
 			set
             {
-				var _value = ((String)value).ToDecimal();
+				var _value = value.ToDecimal();
                 // The comparison is between nullable decimals, so 5 against 5.00 counts as equal
                 // and raises no event, while null against 0 counts as a change.
                 if (this.MengeHin != _value)
@@ -61,7 +61,7 @@ namespace zenlera.Vending.Tourenuebersicht.ViewModels
 			}
 			set
 			{
-				var _value = ((String)value).ToDecimal();
+				var _value = value.ToDecimal();
 				if (this.MengeZurueck != _value)
 				{
 					this.MengeZurueck = _value;
