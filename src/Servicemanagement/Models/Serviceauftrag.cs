@@ -193,7 +193,7 @@ namespace zenlera.Vending.Servicemanagement.Models {
 			AbgeschlossenBemerkung = _Reader.GetString("AbgeschlossenBemerkung");
 			AbgeschlossenMitZaehler = _Reader.GetValue("AbgeschlossenMitZaehler").ToBool() ?? false;
 			bearbeiterNummer = _Reader.GetString("BearbeiterNummer");
-			MDESyncStatus = (MDESyncStatus)(_Reader.GetValue("MDESyncStatus").ToInt() ?? 0);
+			MDESyncStatus = (MDESyncStatus)(_Reader.GetValue("MDESyncStatus").ToInt() ?? (int)MDESyncStatus.Undefiniert);
 
 			StatusIDOld = StatusID;
 			BearbeiterNummerOld = BearbeiterNummer;
