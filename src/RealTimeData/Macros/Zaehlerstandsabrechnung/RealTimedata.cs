@@ -45,19 +45,19 @@ namespace zenlera.Vending.RealTimeData.Macros.Zaehlerstandsabrechnung
 		{
 			try
 			{
-				zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung numZaehl = new zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung();
-                numZaehl.KundeVon = parameters.TryGetItem("KundeVon").Value;
-                numZaehl.KundeBis = parameters.TryGetItem("KundeBis").Value;
-                numZaehl.AdresseVon = parameters.TryGetItem("AdresseVon").GetNullableInt32();
-                numZaehl.AdresseBis = parameters.TryGetItem("AdresseBis").GetNullableInt32();
-                numZaehl.ObjektnummerVon = parameters.TryGetItem("AutomatVon").Value;
-                numZaehl.ObjektnummerBis = parameters.TryGetItem("AutomatBis").Value;
-                numZaehl.Belegdatum = parameters.TryGetItem("Belegdatum").GetDateTime();
-                numZaehl.Datum = parameters.TryGetItem("Datum").GetNullableDateTime();
-                numZaehl.StapeldruckDruckprozess = parameters.TryGetItem("StapeldruckDruckprozess").GetNullableInt32();
-                zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung.Zusammenfassung zus = (zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung.Zusammenfassung)parameters.TryGetItem("BelegZusammenfassen").GetInt32();
-                numZaehl.ZwischensummenBilden = true;
-                numZaehl.Abrechnen(zus, parameters.TryGetItem("ProtokollTyp").GetInt32(), parameters.TryGetItem("Stapeldruck").GetBoolean());
+				zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung abrechnung = new zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung();
+                abrechnung.KundeVon = parameters.TryGetItem("KundeVon").Value;
+                abrechnung.KundeBis = parameters.TryGetItem("KundeBis").Value;
+                abrechnung.AdresseVon = parameters.TryGetItem("AdresseVon").GetNullableInt32();
+                abrechnung.AdresseBis = parameters.TryGetItem("AdresseBis").GetNullableInt32();
+                abrechnung.ObjektnummerVon = parameters.TryGetItem("AutomatVon").Value;
+                abrechnung.ObjektnummerBis = parameters.TryGetItem("AutomatBis").Value;
+                abrechnung.Belegdatum = parameters.TryGetItem("Belegdatum").GetDateTime();
+                abrechnung.Datum = parameters.TryGetItem("Datum").GetNullableDateTime();
+                abrechnung.StapeldruckDruckprozess = parameters.TryGetItem("StapeldruckDruckprozess").GetNullableInt32();
+                zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung.Zusammenfassung zusammenfassung = (zenlera.Vending.Abrechnung.Zaehlerstandsabrechnung.Zusammenfassung)parameters.TryGetItem("BelegZusammenfassen").GetInt32();
+                abrechnung.ZwischensummenBilden = true;
+                abrechnung.Abrechnen(zusammenfassung, parameters.TryGetItem("ProtokollTyp").GetInt32(), parameters.TryGetItem("Stapeldruck").GetBoolean());
                 parameters.TryGetItem("ConnID").SetInt32(zenlera.Vending.Core.AppCore.ConnID);
                 cancel = false;
 				cancelMessage = string.Empty;
