@@ -35,11 +35,11 @@ namespace zenlera.Vending.Schnittstellen.Functions
         private void TmpWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = (BackgroundWorker)sender;
-            Grundlagen Grunlagen = new Grundlagen("zenlera.Vending.Schnittstelle.Vensoft");
-            string Username = Grunlagen.GetString("Username");
-            string Password = Grunlagen.GetString("Password");
-            long MandantId = Grunlagen.GetLong("MandantId", 0L);
-            VensoftClient Client = new VensoftClient(Username, Password, MandantId, Grunlagen.GetBool("IsDebug") ?? false);
+            Grundlagen grundlagen = new Grundlagen("zenlera.Vending.Schnittstelle.Vensoft");
+            string Username = grundlagen.GetString("Username");
+            string Password = grundlagen.GetString("Password");
+            long MandantId = grundlagen.GetLong("MandantId", 0L);
+            VensoftClient Client = new VensoftClient(Username, Password, MandantId, grundlagen.GetBool("IsDebug") ?? false);
             Client.validateLogin();
             Client.AutoReconnect = false;
 
@@ -94,11 +94,11 @@ namespace zenlera.Vending.Schnittstellen.Functions
             VensoftClient Client = _Client;
             if (Client == null)
             {
-                Grundlagen Grunlagen = new Grundlagen("zenlera.Vending.Schnittstelle.Vensoft");
-                string Username = Grunlagen.GetString("Username");
-                string Password = Grunlagen.GetString("Password");
-                long MandantId = Grunlagen.GetLong("MandantId", 0L);
-                Client = new VensoftClient(Username, Password, MandantId, Grunlagen.GetBool("IsDebug") ?? false);
+                Grundlagen grundlagen = new Grundlagen("zenlera.Vending.Schnittstelle.Vensoft");
+                string Username = grundlagen.GetString("Username");
+                string Password = grundlagen.GetString("Password");
+                long MandantId = grundlagen.GetLong("MandantId", 0L);
+                Client = new VensoftClient(Username, Password, MandantId, grundlagen.GetBool("IsDebug") ?? false);
             }
 
             // KeyAccount anlegen / ID holen
