@@ -255,7 +255,7 @@ namespace zenlera.Vending
 
         /// <summary>
         /// Fügt ein GenericRowSet als Table mit dem jeweiligen Namen dem DataSet hinzu<br></br>
-        /// Das Zeilen- und Spaltenverhalten erklärt sich aus den vorminator Typen
+        /// Das Zeilen- und Spaltenverhalten erklärt sich aus den Spalten (Name, DataType) des GenericRowSet
         /// </summary>
         /// <param name="_DataSet"></param>
         /// <param name="_GenericRowSet"></param>
