@@ -222,6 +222,19 @@ namespace zenlera.Vending.Tests
         }
 
         [Fact]
+        public void Erfassung_RundetMengenMitDenNachkommastellenDerZeile()
+        {
+            var zeile = ErfassungZeile(2, 5, 9, 1.25m, 0.5m);
+            zeile["NKS"] = (short)2;
+            db.AddRows("FROM netObjektTourenplanungFuellzettelErfassung fe JOIN netObjektTourenplanungFuellzettelErfassungAnwahl", zeile);
+
+            var anwahl = AppCore.DBLayerFZ.GetErfassungenOhneLagerbuchung().Values.Single().Anwahlen.Single();
+
+            Assert.Equal(1.25m, anwahl.MengeHin);
+            Assert.Equal(0.5m, anwahl.MengeZurueck);
+        }
+
+        [Fact]
         public void Drucker_PseudoEintraegeHabenKeineSchaechteUndDruckerwechselMeldetSchacht()
         {
             var beleg = new Druckbeleg(Drucker.Standarddrucker);

@@ -42,11 +42,11 @@ namespace zenlera.Vending.Fuellzettel.Models
             this.IstBehaelter = _Reader.GetNullableBoolean("IstBehaelter");
             this.Einzelpreis = _Reader.GetNullableDecimal("Einzelpreis");
             this.kapazitaet = _Reader.GetNullableDecimal("Kapazitaet");
+            this.nks = _Reader.GetNullableInt16("NKS");
             this.MengeHin = _Reader.GetNullableDecimal("Menge");
             this.MengeZurueck = _Reader.GetNullableDecimal("MengeRueck");
             this.mengeneinheit = _Reader.GetNullableString("Mengeneinheit");
             this.umrechnungsfaktor = _Reader.GetNullableDecimal("Umrechnungsfaktor");
-            this.nks = _Reader.GetNullableInt16("NKS");
             
             short? mengenart = _Reader.GetNullableInt16("Mengenart");
             this.mengenart = mengenart != null ? (ArtikelMengenart)(int)mengenart : (ArtikelMengenart?)null;
