@@ -92,10 +92,14 @@ namespace zenlera.Vending.Vendon
                     machines.Add(vMachine);
                 }
                 // The sort uses the nested path Machine.Name, so rows appear alphabetically by
-                // machine name whatever order the telemetry service returned.
-                myViewModel.MachineList = CollectionViewSource.GetDefaultView(machines);
-                myViewModel.MachineList.SortDescriptions.Clear();
-                myViewModel.MachineList.SortDescriptions.Add(new SortDescription("Machine.Name", ListSortDirection.Ascending));
+                // machine name whatever order the telemetry service returned. The view is made on
+                // the window's thread, which the binding and the sort use.
+                Dispatcher.Invoke(() =>
+                {
+                    myViewModel.MachineList = CollectionViewSource.GetDefaultView(machines);
+                    myViewModel.MachineList.SortDescriptions.Clear();
+                    myViewModel.MachineList.SortDescriptions.Add(new SortDescription("Machine.Name", ListSortDirection.Ascending));
+                });
             }
             catch (Exception ex)
             {
