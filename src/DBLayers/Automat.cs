@@ -666,7 +666,7 @@ namespace zenlera.Vending.DBLayers
         public int GetZaehlerVersion(string _Objektnummer, int? _ZaehlerID)
         {
             IGenericCommand cmd = ((GenericDevice)AppCore.Mandant.MainDevice).GenericConnection.CreateSqlStringCommand();
-            cmd.CommandText = "SELECT TOP(1) ZaehlerVersion FROM netSMObjekteZaehler WHERE Objektnummer=@Objektnummer AND Mandant=@Mandant  AND ZaehlerID=@ZaehlerID";
+            cmd.CommandText = "SELECT TOP(1) ZaehlerVersion FROM netSMObjekteZaehler WHERE Objektnummer=@Objektnummer AND Mandant=@Mandant  AND ZaehlerID=@ZaehlerID ORDER BY ZaehlerVersion DESC";
             cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
             cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
             cmd.AppendInParameter("ZaehlerID", typeof(int), _ZaehlerID);
@@ -796,13 +796,23 @@ namespace zenlera.Vending.DBLayers
         {
             IGenericCommand cmd = AppCore.Mandant.CreateCommand();
             if (DbLookup.Exists("netSMObjekteFuellartikel", "Objektnummer=" + _Objektnummer.ToSQL() + " AND Artikelnummer=" + _FuellartikelNeu.ToSQL(), true))
-                cmd.CommandText = @"DELETE FROM netSMObjekteFuellartikel WHERE Objektnummer=@Objektnummer AND Artikelnummer=@ArtikelAlt AND Mandant=@Mandant";
+                cmd.CommandText = @"DELETE FROM netSMObjekteFuellartikel WHERE Objektnummer=@Objektnummer AND Artikelnummer=@ArtikelAlt AND Mandant=@Mandant
+                                        AND NOT EXISTS (SELECT 1 FROM netSMObjekteFuellartikelAnwahl WHERE Objektnummer=@Objektnummer AND Artikelnummer=@ArtikelAlt AND Mandant=@Mandant AND Anwahl<>@Anwahl)";
             else
-                cmd.CommandText = @"UPDATE netSMObjekteFuellartikel SET Artikelnummer=@ArtikelNeu WHERE Objektnummer=@Objektnummer AND Artikelnummer=@ArtikelAlt AND Mandant=@Mandant";
+                // Liegt der alte Artikel noch in anderen Anwahlen, bekommt der neue eine Kopie der Zeile
+                cmd.CommandText = @"IF EXISTS (SELECT 1 FROM netSMObjekteFuellartikelAnwahl WHERE Objektnummer=@Objektnummer AND Artikelnummer=@ArtikelAlt AND Mandant=@Mandant AND Anwahl<>@Anwahl)
+                                        INSERT INTO netSMObjekteFuellartikel (Objektnummer, Artikelnummer, Mandant, Basis, VorschlagMenge, Preis1, Preis2, Rueckverguetung1, Rueckverguetung2,
+                                                Zuschuss1, Zuschuss2, ProvisionProzent, ProvisionEuro, Pfandbetrag1, Pfandbetrag2)
+                                            SELECT Objektnummer, @ArtikelNeu, Mandant, Basis, VorschlagMenge, Preis1, Preis2, Rueckverguetung1, Rueckverguetung2,
+                                                Zuschuss1, Zuschuss2, ProvisionProzent, ProvisionEuro, Pfandbetrag1, Pfandbetrag2
+                                            FROM netSMObjekteFuellartikel WHERE Objektnummer=@Objektnummer AND Artikelnummer=@ArtikelAlt AND Mandant=@Mandant
+                                    ELSE
+                                        UPDATE netSMObjekteFuellartikel SET Artikelnummer=@ArtikelNeu WHERE Objektnummer=@Objektnummer AND Artikelnummer=@ArtikelAlt AND Mandant=@Mandant";
             cmd.AppendInParameter("ArtikelNeu", typeof(string), _FuellartikelNeu);
             cmd.AppendInParameter("ArtikelAlt", typeof(string), _FuellartikelAlt);
             cmd.AppendInParameter("Objektnummer", typeof(string), _Objektnummer);
             cmd.AppendInParameter("Mandant", typeof(short), AppCore.Mandant.Id);
+            cmd.AppendInParameter("Anwahl", typeof(string), _Anwahl);
             cmd.ExecuteNonQuery();
 
             cmd = AppCore.Mandant.CreateCommand();
