@@ -379,7 +379,7 @@ WHERE pos.idVorlage=@idVorlage AND pos.Mandant=@Mandant AND t.Aktiv=1 ORDER BY D
             }
 
             IGenericCommand cmd = Mandant.MainDevice.GenericConnection.CreateCommand(GenericCommandType.Sql, "");
-            cmd.CommandText = "SELECT Tour FROM netTour WHERE MitarbeiterNummer=@Mitarbeiter AND Aktiv=1 ORDER BY Tour";
+            cmd.CommandText = "SELECT Tour FROM netTour WHERE MitarbeiterNummer=@Mitarbeiter AND Aktiv=1 AND Mandant=@Mandant ORDER BY Tour";
 
             foreach (vmMitarbeiter m in result)
             {
@@ -387,6 +387,7 @@ WHERE pos.idVorlage=@idVorlage AND pos.Mandant=@Mandant AND t.Aktiv=1 ORDER BY D
 
                 cmd.ClearParameters();
                 cmd.AppendInParameter("Mitarbeiter", typeof(string), m.IdMitarbeiter);
+                cmd.AppendInParameter("Mandant", typeof(short), Mandant.Id);
                 using (IGenericReader reader = cmd.ExecuteReader())
                 {
                     while (reader.Read()) m.TourenListe.Add(reader.GetString("Tour"));
